@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using b;
+using C;
+using CameraEffects;
+using d;
+using e;
+using Gameplay;
+using ni.animation;
+using ni.events;
+using ni.game.based;
+using ni.game.based.ui;
+using ni.game.logic;
+using ni.game.logic.features;
+using ni.ui;
+using ni.utils.math;
+
+namespace dracula.ui
+{
+	public class LevelMenuPopup : UIWindowBase
+	{
+		//======================
+		// PRIVATE VARS
+		//======================
+		private Entity myTargetEntity;
+        private List<MenuButtonComponent> myMenuButtons;
+
+        private JobHandle myCloseJob;
+
+		//======================
+		// PRIVATE/PROTECTED METHODS
+		//======================
+		
+		protected override void onCreated()
+		{
+			base.onCreated();
+			
+			this.myMenuButtons = new List<MenuButtonComponent>(0);
+            
+			this.listenEvents<FeaturesMenuEvent> (delegate (FeaturesMenuEvent evt)
+            {
+                if (!evt.myIsShow)
+                {
+                    return;
+                }
+
+                if (this.isActiveDeeply())
+                {
+                    _hide();
+                }
+                
+                freeTargetEntity();
+                freeMenuButtons();
+
+                if (!loadButtons(evt))
+                {
+                    return;
+                }
+                
+                if (evt.myEntity != null)
+                {
+                    myTargetEntity = evt.myEntity;
+                    var transformComponent = myTargetEntity.a<EntityView>(EntityView.cdr);
+                    
+                    var posFeature = myTargetEntity.a<BaseObjectComponent>(BaseObjectComponent.cfo).h();
+                    UnityEngine.Vector3 scale = posFeature;
+                    UnityEngine.Bounds bounds = transformComponent.C().calculateFrameAABB();
+                    
+                    if (transformComponent != null && transformComponent.C() != null)
+                    {
+                        this.transform.position = new UnityEngine.Vector3(
+                            scale.x, 
+                            scale.y + bounds.max.y,
+                            scale.z);
+                        
+                        transformComponent.C().removeCollider();
+                    }
+                }
+                
+                this.showNow();
+                Tween tween = TweenFactory.A(transform, false, 0.5f);
+                tween.a();
+                TweenManager.A(tween);
+            });
+            
+            this.listenEvents<MouseClickEvent> (delegate (MouseClickEvent evt)
+            {
+                if (evt.isLeftButtonClick && myCloseJob == null && isActiveDeeply())
+                {
+                    myCloseJob = GameContext.afq.A(400, delegate 
+                    { 
+                        _hide();
+                        freeTargetEntity();
+                        freeMenuButtons();
+                    }, "HideMenuPopupJob");
+                }
+            });
+		}
+
+        private void _hide()
+        {
+            cancelHideMenuPopupJob();
+            hideNow();
+            GameContext.afo.fireEvent(new FeaturesMenuEvent(null, myTargetEntity, false));
+        }
+
+        private void freeTargetEntity()
+        {
+            if (myTargetEntity != null)
+            {
+                var transformComponent = myTargetEntity.a<EntityView>(EntityView.cdr);
+                if (transformComponent != null && transformComponent.C() != null)
+                {
+                    transformComponent.C().addCollider();
+                }
+                myTargetEntity = null;
+            }
+        }
+
+        private void freeMenuButtons()
+        {
+            for (int i = 0; i < myMenuButtons.Count; i++)
+            {
+                myMenuButtons[i].free();
+            }
+            myMenuButtons.Clear();
+        }
+
+        public void cancelHideMenuPopupJob()
+        {
+            if(myCloseJob != null) 
+            {
+                GameContext.afq.A(myCloseJob);
+                myCloseJob = null;
+            }
+        }
+        
+        private bool loadButtons(FeaturesMenuEvent showFeaturesMenuEvent)
+		{
+			ItemList<FeatureBase> features = showFeaturesMenuEvent.myFeaturesMenuFeature.getFeaturesInMenu();
+			for(int i = features.A() - 1; i >= 0; i--)
+			{
+			    var feature = features.b(i);
+
+			    if (feature.getMinLevel() > LevelObject.getLevelObject().getLevelNum() ||
+			        !feature.checkSwitchVar())
+			    {
+			        continue;
+			    }
+			    
+				var menuButtonComponent = MenuButtonComponent.getOrCreate(feature);
+				menuButtonComponent.setListener(btn =>
+                {
+                    menuButtonComponent.removeAllListeners();
+                    DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.setPopupType();
+                    DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.requeueUpdate();
+
+                    if (DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.myType ==
+                        LevelInfoPopup.LevelInfoPopupType.NotEnoughResourcesAndWorkers)
+                    {
+                        DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup(false, GameRules.r());
+                    }
+                    else
+                    {
+                        DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup(false, 0);
+                    }
+                        
+                    feature.doActions(showFeaturesMenuEvent.myEntity);
+                });
+				menuButtonComponent.setActive(true);
+				menuButtonComponent.initialize(feature, showFeaturesMenuEvent.myEntity);
+				
+				this.myMenuButtons.Add(menuButtonComponent);
+			}
+
+			float step = 1.2f;
+			float offsetAngle = -22 * (this.myMenuButtons.Count - 1);
+			float angleStep = 45.0f;
+			for (int i = 0; i < this.myMenuButtons.Count; i++)
+			{
+				MenuButtonComponent menuButton = this.myMenuButtons[i];
+				UnityEngine.Vector3 position = UnityEngine.Quaternion.AngleAxis(i * angleStep + offsetAngle, UnityEngine.Vector3.forward) * UnityEngine.Vector3.up * step;
+				this.addChild(menuButton, new UnityEngine.Vector3(NIMathUtils.roundXdigits(position.x, 2), NIMathUtils.roundXdigits(position.y, 2), 0f));
+			}
+
+			return this.myMenuButtons.Count > 0;
+		}
+
+        protected override void onShow()
+        {
+            DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup();
+        }
+
+        protected override void onHide()
+        {
+        }
+	}
+}

@@ -1,0 +1,161 @@
+using ni.animation.mesh;
+using ni.serialization;
+using Gameplay;
+
+namespace ni.game.logic.features
+{
+    public class IdleAnimationFeature : FeatureBase
+    {
+        private utils.str.Str myBaseAnimation;
+        private SequenceSwitchType mySkipBaseIn;
+        private readonly ItemList<Animation> myAnimations = new ItemList<Animation>(8);
+        private static readonly utils.str.Str cancelIdle = utils.str.Str.create("cancelIdle");
+        
+        public class Animation
+        {
+            public utils.str.Str name;
+            public int idleTime = 0;
+            public int idleCount = 0;
+            public int idleCurrentCount = 0;
+            public utils.str.Str animId;
+            public int rMin;
+            public int rMax;
+            
+            public Animation()
+            {
+            }
+
+            public Animation(utils.str.Str name, int idleCount)
+            {
+                this.name = name;
+                this.idleCount = idleCount;
+            }
+        }
+        
+        public override void loadFromJson(JsonSerializer json)
+        {
+            base.loadFromJson(json);
+            
+            myBaseAnimation = json.getStr("base");
+            
+            if (json.getBool("skipBaseIn", false))
+            {
+                mySkipBaseIn = SequenceSwitchType.Force;
+            }
+            var animations = json.getArray("animations");
+            if (animations != null)
+            {
+                for (var i = 0; i < animations.size(); i++)
+                {
+                    var aJson = animations.getItem(i);
+
+                    var a = new Animation();
+                    a.animId = utils.str.Str.create("idleAnim." + i);
+                    a.name = aJson.getStr("name");
+                    a.idleTime = aJson.getInt("idleTime", 0);
+                    a.idleCount = aJson.getInt("idleCount", 0);
+                    a.rMin = aJson.getInt("randMin", 0);
+                    a.rMax = aJson.getInt("randMax", 0);
+                    myAnimations.add(a);
+                }
+            }
+        }
+
+        private void queue(Entity entity, EntityView mac, Animation animation, BlackboardComponent blackboardComponent)
+        {
+            var job = GameContext.timeManager.createJob(animation.rMin, animation.rMax, () =>
+            {
+                if (mac.getAnimator().getCurrentSequenceName() == myBaseAnimation && entity.get<BlackboardComponent>(BlackboardComponent.type).myData.get(SystemStrings.str_worker_parked) != null)
+                {
+                    var deltaTimeUpdaterComponent = entity.get<AnimationController>(AnimationController.type);
+                    deltaTimeUpdaterComponent.setEndAnimationHook(() =>
+                    {
+                        mac.getAnimator().setSequence(animation.name);
+                        deltaTimeUpdaterComponent.removeEndAnimationHook();
+                    });
+
+
+                    if (animation.idleTime > 0)
+                    {
+                        var cancelJob = GameContext.timeManager.createJob(animation.idleTime, () =>
+                        {
+                            if (mac.getAnimator().getCurrentSequenceName() == animation.name)
+                            {
+                                deltaTimeUpdaterComponent.setEndAnimationHook(() =>
+                                {
+                                    mac.getAnimator().setSequence(myBaseAnimation, mySkipBaseIn);
+                                    deltaTimeUpdaterComponent.removeEndAnimationHook();
+                                });
+                            }
+                        }, "cancelIdleAnimation");
+
+                        blackboardComponent.myData.set(cancelIdle, cancelJob);
+                    }
+                    else
+                    {
+                        mac.getAnimator().setEndAnimationHook(() =>
+                        {
+                            animation.idleCurrentCount++;
+                            if (animation.idleCurrentCount >= animation.idleCount * 2)
+                            {
+                                animation.idleCurrentCount = 0;
+                                mac.getAnimator().setSequence(myBaseAnimation, mySkipBaseIn);
+                            }
+                        });
+                    }
+                }
+                
+                queue(entity, mac, animation, blackboardComponent);
+                
+            }, animation.animId.String);
+                
+            JobHandle job0 = blackboardComponent.myData.get(animation.animId) as JobHandle;
+            if (job0 != null)
+            {
+                GameContext.timeManager.removeJob(job0);
+            }
+            blackboardComponent.myData.set(animation.animId, job);
+        }
+
+        public override void bind(Entity entity)
+        {
+            base.bind(entity);
+            
+            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            blackboardComponent.myData.set(SystemStrings.str_worker_parked, true);
+            
+            var mac = entity.get<EntityView>(EntityView.type);
+            var bc = entity.get<BlackboardComponent>(BlackboardComponent.type);
+
+            for (int i = 0; i < myAnimations.size(); i++)
+            {
+                var animation = myAnimations.get(i);
+                queue(entity, mac, animation, bc);
+            }
+        }
+
+        public override void unbind(Entity entity)
+        {
+            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            for (int i = 0; i < myAnimations.size(); i++)
+            {
+                var animation = myAnimations.get(i);
+                var job = blackboardComponent.myData.get(animation.animId) as JobHandle;
+                if (job != null)
+                {
+                    GameContext.timeManager.removeJob(job);
+                    blackboardComponent.myData.remove(animation.animId);
+                }
+            }
+            
+            var job0 = blackboardComponent.myData.get(cancelIdle) as JobHandle;
+            if (job0 != null)
+            {
+                GameContext.timeManager.removeJob(job0);
+                blackboardComponent.myData.remove(cancelIdle);
+            }
+            
+            base.unbind(entity);
+        }
+    }
+}

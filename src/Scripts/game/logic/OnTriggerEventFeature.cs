@@ -1,0 +1,62 @@
+using ni.events;
+using ni.serialization;
+using Gameplay;
+
+namespace ni.game.logic.features
+{
+    public class OnTriggerEventFeature : FeatureBase
+    {
+        private static readonly utils.str.Str str_OnTriggerEventFeatureData = utils.str.Str.create("AutoCheckCostFeatureData");
+        private utils.str.Str myTriggerEvent;
+        private bool myUnlistenAfterTrigger = true;
+
+        public override void loadFromJson(JsonSerializer json)
+        {
+            base.loadFromJson(json);
+            myTriggerEvent = json.getStr("event");
+            myUnlistenAfterTrigger = json.getBool("unlistenAfterTrigger", true);
+        }
+
+        public override void bind(Entity entity)
+        {
+            base.bind(entity);
+            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            
+            var listener = blackboardComponent.myData.get(str_OnTriggerEventFeatureData) as IListenerHolder;
+            if (listener != null)
+            {
+                listener.unlisten();
+            }
+            
+            blackboardComponent.myData.set(str_OnTriggerEventFeatureData, 
+                GameContext.eventManager.registerListener<TriggerCompletedEvent>((ni.events.EventCallback<TriggerCompletedEvent>)(action =>
+                {
+                    if (action.TRIGGER_ACTION.Equals(myTriggerEvent.String))
+                    {
+                        if (myUnlistenAfterTrigger)
+                        {
+                            listener = (IListenerHolder)blackboardComponent.myData.get(str_OnTriggerEventFeatureData);
+                            if (listener != null)
+                            {
+                                listener.unlisten();
+                            }
+                        }
+                        
+                        doActions(entity);
+                    }
+                })));
+        }
+
+        public override void unbind(Entity entity)
+        {
+            base.unbind(entity);
+            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var listener = blackboardComponent.myData.get(str_OnTriggerEventFeatureData) as IListenerHolder;
+            if (listener != null)
+            {
+                listener.unlisten();
+                blackboardComponent.myData.remove(str_OnTriggerEventFeatureData);
+            }
+        }
+    }
+}

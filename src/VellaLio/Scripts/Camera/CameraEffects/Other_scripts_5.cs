@@ -1,0 +1,31 @@
+using UnityEngine;
+using ni.camera.effects;
+using ni.serialization;
+
+
+namespace CameraEffects {
+	[ExecuteInEditMode]
+	public class RainEffect : BaseCameraEffect {
+		public RainEffect() {
+		}
+        public override void updateOnAwake(){
+            shader = Shader.Find("VellaLio/Other/RainShader");
+		}
+		
+        public override void updateShader(){
+		}
+		
+        public override void serialize(JsonSerializer js){
+			base.serialize(js);
+        }
+
+		protected override void _unSerializeImpl(JsonSerializer js, bool isInitializedFromAwake)
+		{
+			base._unSerializeImpl(js, false);
+
+			if (isInitializedFromAwake) {
+				onCreated();
+			}
+		}
+	}
+}

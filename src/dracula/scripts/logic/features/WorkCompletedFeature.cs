@@ -1,0 +1,52 @@
+using Gameplay;
+using ni.game.achievements;
+using ni.game.logic;
+using ni.game.logic.features;
+using ni.utils;
+using ni.utils.calc;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+    public class WorkCompletedFeature : FeatureBase
+    {
+		private static float myTime0 = float.MinValue, myTime1 = float.MinValue, myTime2 = float.MinValue;
+		private static readonly Str strBuild3in1minute = Str.create("build3in1minute");
+
+		public override void doActions(d.Entity entity, b.ActionCallback completed = null)
+		{
+			if (completed == null)
+			{
+				completed = delegate
+				{
+				};
+			}
+			b.ActionCallback actionCompleteHandler = delegate
+			{
+				completed();
+                if (AchieveManager.getAchieve(9) != null && !AchieveManager.getAchieve(9).getCompleted())
+				{
+					e.DescriptorComponent descriptorComponent = entity.get<e.DescriptorComponent>(e.DescriptorComponent.TYPE);
+					if (descriptorComponent != null && DraculaLevel.isBuildingForRepairOrUpgrade(descriptorComponent.descriptor.getName()))
+					{
+						myTime0 = myTime1;
+						myTime1 = myTime2;
+						myTime2 = Clock.getTimeFromStart(true);
+						if (myTime2 - myTime0 <= 60f)
+						{
+							GameContext.statLogic.getVariable(strBuild3in1minute).inc(1);
+						}
+					}
+				}
+			};
+			base.doActions(entity, actionCompleteHandler);
+		}
+
+		public static void resetAchieveTime()
+		{
+			myTime0 = float.MinValue;
+			myTime1 = float.MinValue;
+			myTime2 = float.MinValue;
+		}
+	}
+}

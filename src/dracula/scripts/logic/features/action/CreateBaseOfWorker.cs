@@ -1,0 +1,57 @@
+using Gameplay;
+using ni.animation.mesh;
+using ni.events;
+using ni.game.based;
+using ni.game.gameresources.events;
+using ni.game.logic;
+using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.game.logic.workqueue;
+using ni.game.units;
+using ni.serialization;
+using ni.utils;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+	public class CreateBaseOfWorker : ActionBase
+	{
+		Str myActorRole = Str.Empty;
+		private int myActorCount;
+
+		public override void loadFromJson(JsonSerializer json)
+		{
+			base.loadFromJson(json);
+			myActorRole = json.getStr("actorRole");
+			myActorCount = json.getInt("actorCount", 20);
+		}
+
+		public override ActionBase createInstance()
+		{
+			return new CreateBaseOfWorker();
+		}
+
+		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		{
+			base.process(feature, entity, complete);
+			GameContext.objectsManager.registerRoleFabric(myActorRole, delegate
+			{
+				d.Entity entityForAnimator = EELevelObject.createEntityForAnimator(myActorRole, SystemStrings.str_run0);
+				UnitsManager.insertBrain(entityForAnimator, C.BrainFactory.getBrainTaskByTaskName(SystemStrings.str_runToWork));
+				entityForAnimator.get<e.EntityView>(e.EntityView.TYPE).getArt().setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
+				return entityForAnimator;
+			});
+			ni.utils.calc.CalcVarBase calcVarBase = GameContext.statLogic.tryGetVariable(myActorRole);
+			if (calcVarBase != null)
+			{
+				UnitWorkQueue.registerWorkersAmount(myActorRole, (int)calcVarBase.getValue());
+			}
+			else
+			{
+				UnitWorkQueue.registerWorkersAmount(myActorRole, myActorCount);
+			}
+			GameContext.eventsManager.fireEvent(new ActionEvent("registerWorkerRole"));
+			complete();
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using ni.game.logic;
+using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.game.logic.workqueue;
+using ni.game.units;
+using ni.serialization;
+using ni.utils;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+	public class InsertBrain : ActionBase
+	{
+		ni.utils.str.Str myStartBrainTask;
+
+		public override void loadFromJson(JsonSerializer json)
+		{
+			base.loadFromJson(json);
+			myStartBrainTask = json.getStr("startBrainTask");
+		}
+
+		public override ActionBase createInstance()
+		{
+			return new InsertBrain();
+		}
+
+		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		{
+			base.process(feature, entity, complete);
+			if (!Str.isNullOrEmpty(myStartBrainTask))
+			{
+				UnitsManager.setTaskToBrain(entity, C.BrainFactory.getBrainTaskByTaskName(myStartBrainTask));
+			}
+			complete();
+		}
+	}
+}

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using Gameplay;
+using ni.game.based;
+using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.serialization;
+using ni.utils;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+    public class ProcessActionsForObjectAction : ActionBase
+    {
+        private Str myTargerRole;
+		private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
+
+		public override void loadFromJson(JsonSerializer json)
+		{
+			base.loadFromJson(json);
+			myTargerRole = json.getStr("role", Str.Empty);
+			JsonSerializer.Array array = json.getArray("actions");
+			if (array != null)
+			{
+				for (int i = 0; i < array.size(); i++)
+				{
+					JsonSerializer json2 = array.getItem(i);
+					myActions.add(ActionFabric.loadFromJson(json2));
+				}
+			}
+		}
+
+
+		public override ActionBase createInstance()
+		{
+			return new ProcessActionsForObjectAction();
+		}
+
+		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		{
+			base.process(feature, entity, complete);
+            if (checkAllConditions(entity))
+            {
+                List<d.Entity> entities = GameContext.objectsManager.getEntitiesWithRole(myTargerRole);
+
+                if (entities == null || entities.Count == 0)
+                {
+                    complete();
+                    return;
+                }
+
+                for (int i = 0; i < entities.Count; i++)
+                {
+                    processAllActions(feature, myActions, entities[i], complete);
+                }
+            }
+            else
+            {
+                complete();
+            }
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using Gameplay;
+using ni.game.based;
+using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.serialization;
+using ni.utils;
+using ni.utils.math;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+    public class RepeaterAction : ActionBase
+    {
+	    private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
+	    private Str myLevelString;
+        private Str myVar;
+        private int delayBetweenRepeat = 300;
+        
+        public override void loadFromJson(JsonSerializer json)
+        {
+            base.loadFromJson(json);
+            myLevelString = json.getStr("levelString");
+            myVar = json.getStr("var");
+            delayBetweenRepeat = json.getInt("delayBetween", 300);
+
+            JsonSerializer.Array array = json.getArray("actions");
+            if (array != null)
+            {
+                for (int i = 0; i < array.size(); i++)
+                {
+                    JsonSerializer json2 = array.getItem(i);
+                    myActions.add(ActionFabric.loadFromJson(json2));
+                }
+            }
+        }
+
+
+        public override ActionBase createInstance()
+        {
+            return new RepeaterAction();
+        }
+
+        public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+        {
+            base.process(feature, entity, complete);
+            if (checkAllConditions(entity))
+            {
+                Str s = LevelObject.getLevelObject().getLevelString(myLevelString);
+                if (s != Str.Empty)
+                {
+                    string[] strings = s.String.Split(';');
+                    foreach (var stringItems in strings)
+                    {
+                        string[] vars = stringItems.Split('+');
+                        if (vars[0] == myVar.ToString())
+                        {
+
+                            GameContext.timeManager.schedule(delayBetweenRepeat, delegate { processAllActions(feature, myActions, entity, complete); }, "RepeaterAction", true, NIMathUtils.ParseToInt(vars[1]));
+                            break;
+                        }
+                    }
+                }
+            }
+            complete();
+        }
+    }
+}

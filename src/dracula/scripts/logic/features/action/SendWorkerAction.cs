@@ -1,0 +1,85 @@
+using ni.game.logic;
+using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.game.logic.workqueue;
+using ni.game.units;
+using ni.serialization;
+using ni.utils;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+	public class SendWorkerAction : ActionBase
+	{
+		private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
+		private C.ItemList<ActionBase> myActionsOnTarget = new C.ItemList<ActionBase>(8);
+		private Str entityDot;
+		private Str mySequence;
+		private Str blackboardEntity;
+
+		public override void loadFromJson(JsonSerializer json)
+		{
+			base.loadFromJson(json);
+			blackboardEntity = json.getStr("blackboardEntity");
+			entityDot = json.getStr("dot");
+			mySequence = json.getStr("sequence");
+			JsonSerializer.Array array = json.getArray("actionsAtPlace");
+			JsonSerializer.Array array2;
+			if (array != null)
+			{
+				for (int i = 0; i < array.size(); i++)
+				{
+					JsonSerializer json2 = array.getItem(i);
+					myActions.add(ActionFabric.loadFromJson(json2));
+				}
+			}
+			array2 = json.getArray("actionsAtPlaceOnTarget");
+			if (array2 != null)
+			{
+				for (int j = 0; j < array2.size(); j++)
+				{
+					JsonSerializer json3 = array2.getItem(j);
+					myActionsOnTarget.add(ActionFabric.loadFromJson(json3));
+				}
+			}
+		}
+
+		public override ActionBase createInstance()
+		{
+			return new SendWorkerAction();
+		}
+
+		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		{
+			base.process(feature, entity, complete);
+			if (checkAllConditions(entity))
+			{
+				CameraEffects.WorkCenterComponent workCenter = entity.get<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.TYPE);
+				e.EntityView component = entity.get<e.EntityView>(e.EntityView.TYPE);
+				AddEntityToQueueEvent workRequest = workCenter.queueEvent;
+				if (workRequest != null)
+				{
+					//если не указана сущуность, то отправляем вошедшее, иначе заранее записанную в блэкборду
+					e.BlackboardComponent blackboardComponent = entity.get<e.BlackboardComponent>(e.BlackboardComponent.TYPE);
+					d.Entity targetEntity = Str.isNullOrEmpty(blackboardEntity) == false ? (d.Entity)blackboardComponent.blackboard.getParameter(blackboardEntity) : workRequest.myEntity;
+
+					UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, entityDot);
+					component.getArt().setSequence(Str.isNullOrEmpty(mySequence)? SystemStrings.str_run0 : mySequence);
+					entity.get<e.FollowToDotComponent>(e.FollowToDotComponent.TYPE).onEndListener = delegate
+					{
+						processAllActions(feature, myActions, entity, complete);
+						EntityUtils.rotateEntityToPoint(entity, e.DotComponent.getDotWorldPosition(targetEntity));
+						processAllActions(feature, myActionsOnTarget, targetEntity, delegate
+						{
+						});
+						blackboardComponent.blackboard.deleteParameter(blackboardEntity);
+					};
+				}
+			}
+			else
+			{
+				complete();
+			}
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using Gameplay;
+using ni.events;
+using ni.game.logic;
+using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.serialization;
+using ni.utils.str;
+
+namespace dracula.logic.features
+{
+    public class WaitEventAction : ActionBase
+    {
+	    private static readonly Str str_waitEvent = Str.create("waitEvent");
+		private Str myEvent;
+
+
+        public override void loadFromJson(JsonSerializer json)
+		{
+			base.loadFromJson(json);
+			myEvent = json.getStr("event");
+		}
+
+		public override ActionBase createInstance()
+		{
+			return new WaitEventAction();
+		}
+
+		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		{
+			base.process(feature, entity, complete);
+			e.BlackboardComponent blackboardComponent = entity.get<e.BlackboardComponent>(e.BlackboardComponent.TYPE);
+			IListenerHolder listener = blackboardComponent.blackboard.getParameter(str_waitEvent) as IListenerHolder;
+			if (listener != null)
+			{
+				listener.unlisten();
+			}
+			listener = GameContext.eventsManager.registerListener<TriggerCompletedEvent>(action =>
+			{
+				if (action.TRIGGER_ACTION.Equals(myEvent.String))
+				{
+					listener.unlisten();
+					complete();
+				}
+			});
+			entity.get<e.EntityView>(e.EntityView.TYPE).getArt().addDestroyHandler(new HookHandler(delegate
+			{
+				listener.unlisten();
+				listener = null;
+			}));
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using ni.events;
+
+namespace dracula.ui
+{
+    public class HideCraftPopupEvent : AbstractEvent
+    { 
+    }
+}
