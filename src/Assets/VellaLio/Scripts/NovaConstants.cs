@@ -18,127 +18,127 @@ namespace Gameplay {
 		}
 		public static void LoadAll() {
 			NEWBIE_MODE_3_STARS_EXTRA_TIME_ = getConfigIntValue("NewbieMode3StarsExtraTime");
-			configIntValues.a(Str.create("NewbieMode3StarsExtraTime"), NEWBIE_MODE_3_STARS_EXTRA_TIME_);
+			configIntValues.set(Str.create("NewbieMode3StarsExtraTime"), NEWBIE_MODE_3_STARS_EXTRA_TIME_);
 			
 			AMULET_BOOSTER_WORKER_RUNSPEED_TIME_ = getConfigIntValue("boosterWorkerRunspeedAmuletTime");
-			configIntValues.a(Str.create("boosterWorkerRunspeedAmuletTime"), AMULET_BOOSTER_WORKER_RUNSPEED_TIME_);
+			configIntValues.set(Str.create("boosterWorkerRunspeedAmuletTime"), AMULET_BOOSTER_WORKER_RUNSPEED_TIME_);
 			
 			CHARACTER_SPEED_ = getConfigFloatValue("CharacterSpeed");
-			configFloatValues.a(Str.create("CharacterSpeed"), CHARACTER_SPEED_);
+			configFloatValues.set(Str.create("CharacterSpeed"), CHARACTER_SPEED_);
 			
 			TIMEOUT_BUILDING_INCOME_ = getConfigIntValue("TimeoutBuildingIncome");
-			configIntValues.a(Str.create("TimeoutBuildingIncome"), TIMEOUT_BUILDING_INCOME_);
+			configIntValues.set(Str.create("TimeoutBuildingIncome"), TIMEOUT_BUILDING_INCOME_);
 			
 			BOOSTER_PRODUCTION_SPEED_AMULET_ = getConfigFloatValue("booster_productionspeed_amulet");
-			configFloatValues.a(Str.create("booster_productionspeed_amulet"), BOOSTER_PRODUCTION_SPEED_AMULET_);
+			configFloatValues.set(Str.create("booster_productionspeed_amulet"), BOOSTER_PRODUCTION_SPEED_AMULET_);
 			
 			AMULET_BOOSTER_PRODUCTION_TIME_ = getConfigIntValue("boosterProduceAmuletTime");
-			configIntValues.a(Str.create("boosterProduceAmuletTime"), AMULET_BOOSTER_PRODUCTION_TIME_);
+			configIntValues.set(Str.create("boosterProduceAmuletTime"), AMULET_BOOSTER_PRODUCTION_TIME_);
 			
 			AMULET_BOOSTER_WORKER_JOBSPEED_TIME_ = getConfigIntValue("boosterWorkerJobspeedAmuletTime");
-			configIntValues.a(Str.create("boosterWorkerJobspeedAmuletTime"), AMULET_BOOSTER_WORKER_JOBSPEED_TIME_);
+			configIntValues.set(Str.create("boosterWorkerJobspeedAmuletTime"), AMULET_BOOSTER_WORKER_JOBSPEED_TIME_);
 			
 			AMULET_BOOSTER_STONE_VALUE_ = getConfigIntValue("boosterStoneAmuletIncValue");
-			configIntValues.a(Str.create("boosterStoneAmuletIncValue"), AMULET_BOOSTER_STONE_VALUE_);
+			configIntValues.set(Str.create("boosterStoneAmuletIncValue"), AMULET_BOOSTER_STONE_VALUE_);
 			
 			ACHIEVE_TOOLTIP_OFFSET_ = getConfigFloatValue("achieveTooltipOffsetY");
-			configFloatValues.a(Str.create("achieveTooltipOffsetY"), ACHIEVE_TOOLTIP_OFFSET_);
+			configFloatValues.set(Str.create("achieveTooltipOffsetY"), ACHIEVE_TOOLTIP_OFFSET_);
 			
 			ACHIEVE_FOUND_TIMEOUT_ = getConfigIntValue("timeToShowAchieveFoundPopup");
-			configIntValues.a(Str.create("timeToShowAchieveFoundPopup"), ACHIEVE_FOUND_TIMEOUT_);
+			configIntValues.set(Str.create("timeToShowAchieveFoundPopup"), ACHIEVE_FOUND_TIMEOUT_);
 			
 			AMULET_BOOSTER_LEVELUP_TIME_ = getConfigIntValue("boosterLevelupAmuletTime");
-			configIntValues.a(Str.create("boosterLevelupAmuletTime"), AMULET_BOOSTER_LEVELUP_TIME_);
+			configIntValues.set(Str.create("boosterLevelupAmuletTime"), AMULET_BOOSTER_LEVELUP_TIME_);
 			
 			AMULET_BOOSTER_WORKER_ADD_TIME_ = getConfigIntValue("boosterWorkerAddAmuletTime");
-			configIntValues.a(Str.create("boosterWorkerAddAmuletTime"), AMULET_BOOSTER_WORKER_ADD_TIME_);
+			configIntValues.set(Str.create("boosterWorkerAddAmuletTime"), AMULET_BOOSTER_WORKER_ADD_TIME_);
 			
 			WORKER_ADD_BOOSTER_TIME_ = getConfigIntValue("booster_worker_add");
-			configIntValues.a(Str.create("booster_worker_add"), WORKER_ADD_BOOSTER_TIME_);
+			configIntValues.set(Str.create("booster_worker_add"), WORKER_ADD_BOOSTER_TIME_);
 			
 			MAP_INFO_POPUP_SHOW_TIMEOUT_ = getConfigIntValue("mapInfoPopupShowTimeout");
-			configIntValues.a(Str.create("mapInfoPopupShowTimeout"), MAP_INFO_POPUP_SHOW_TIMEOUT_);
+			configIntValues.set(Str.create("mapInfoPopupShowTimeout"), MAP_INFO_POPUP_SHOW_TIMEOUT_);
 			
 			AMULET_BOOSTER_STONE_VARIABLE_ = getConfigStringValue("boosterStoneAmuletVariable");
-			configStringValues.a(Str.create("boosterStoneAmuletVariable"), AMULET_BOOSTER_STONE_VARIABLE_);
+			configStringValues.set(Str.create("boosterStoneAmuletVariable"), AMULET_BOOSTER_STONE_VARIABLE_);
 			
 			AMULET_BOOSTER_RUNSPEED_TIME_ = getConfigIntValue("boosterRunspeedAmuletTime");
-			configIntValues.a(Str.create("boosterRunspeedAmuletTime"), AMULET_BOOSTER_RUNSPEED_TIME_);
+			configIntValues.set(Str.create("boosterRunspeedAmuletTime"), AMULET_BOOSTER_RUNSPEED_TIME_);
 			
 			WORKER_IDLE_TIME_AFTER_JOB_ = getConfigIntValue("WorkerIdleTimeAfterJob");
-			configIntValues.a(Str.create("WorkerIdleTimeAfterJob"), WORKER_IDLE_TIME_AFTER_JOB_);
+			configIntValues.set(Str.create("WorkerIdleTimeAfterJob"), WORKER_IDLE_TIME_AFTER_JOB_);
 			
 			AMULET_BOOSTER_STONE_TIME_ = getConfigIntValue("boosterStoneAmuletTime");
-			configIntValues.a(Str.create("boosterStoneAmuletTime"), AMULET_BOOSTER_STONE_TIME_);
+			configIntValues.set(Str.create("boosterStoneAmuletTime"), AMULET_BOOSTER_STONE_TIME_);
 			
 			MAP_INFO_POPUP_HIDE_TIMEOUT_ = getConfigIntValue("mapInfoPopupHideTimeout");
-			configIntValues.a(Str.create("mapInfoPopupHideTimeout"), MAP_INFO_POPUP_HIDE_TIMEOUT_);
+			configIntValues.set(Str.create("mapInfoPopupHideTimeout"), MAP_INFO_POPUP_HIDE_TIMEOUT_);
 			
 			AMULET_BOOSTER_JOBSPEED_TIME_ = getConfigIntValue("boosterJobspeedAmuletTime");
-			configIntValues.a(Str.create("boosterJobspeedAmuletTime"), AMULET_BOOSTER_JOBSPEED_TIME_);
+			configIntValues.set(Str.create("boosterJobspeedAmuletTime"), AMULET_BOOSTER_JOBSPEED_TIME_);
 			
 			MAP_INFO_POPUP_OFFSET_ = getConfigIntValue("mapInfoPopupOffsetY");
-			configIntValues.a(Str.create("mapInfoPopupOffsetY"), MAP_INFO_POPUP_OFFSET_);
+			configIntValues.set(Str.create("mapInfoPopupOffsetY"), MAP_INFO_POPUP_OFFSET_);
 			
 			BOOSTERS_COUNT_ = getConfigIntValue("boostersCount");
-			configIntValues.a(Str.create("boostersCount"), BOOSTERS_COUNT_);
+			configIntValues.set(Str.create("boostersCount"), BOOSTERS_COUNT_);
 			
 			BOOSTER_WORKER_JOBSPEED_AMULET_ = getConfigFloatValue("booster_worker_jobspeed_amulet");
-			configFloatValues.a(Str.create("booster_worker_jobspeed_amulet"), BOOSTER_WORKER_JOBSPEED_AMULET_);
+			configFloatValues.set(Str.create("booster_worker_jobspeed_amulet"), BOOSTER_WORKER_JOBSPEED_AMULET_);
 			
 			MA_WORKER_ = getConfigStringValue("WorkerMAName");
-			configStringValues.a(Str.create("WorkerMAName"), MA_WORKER_);
+			configStringValues.set(Str.create("WorkerMAName"), MA_WORKER_);
 			
 			MAX_WORKER_ICONS_TO_SHOW_ = getConfigIntValue("maxWorkerIconsToShow");
-			configIntValues.a(Str.create("maxWorkerIconsToShow"), MAX_WORKER_ICONS_TO_SHOW_);
+			configIntValues.set(Str.create("maxWorkerIconsToShow"), MAX_WORKER_ICONS_TO_SHOW_);
 			
 			LEVEL_COMPLETED_EVENT_DELAY_ = getConfigIntValue("LevelCompletedEventDelay");
-			configIntValues.a(Str.create("LevelCompletedEventDelay"), LEVEL_COMPLETED_EVENT_DELAY_);
+			configIntValues.set(Str.create("LevelCompletedEventDelay"), LEVEL_COMPLETED_EVENT_DELAY_);
 			
 			AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_ = getConfigIntValue("booster_worker_add_amulet");
-			configIntValues.a(Str.create("booster_worker_add_amulet"), AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_);
+			configIntValues.set(Str.create("booster_worker_add_amulet"), AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_);
 			
 			BOOSTER_RUNSPEED_AMULET_ = getConfigFloatValue("booster_runspeed_amulet");
-			configFloatValues.a(Str.create("booster_runspeed_amulet"), BOOSTER_RUNSPEED_AMULET_);
+			configFloatValues.set(Str.create("booster_runspeed_amulet"), BOOSTER_RUNSPEED_AMULET_);
 			
 			COMMENT_ = getConfigStringValue("comment");
-			configStringValues.a(Str.create("comment"), COMMENT_);
+			configStringValues.set(Str.create("comment"), COMMENT_);
 			
 			BOOSTER_JOBSPEED_AMULET_ = getConfigFloatValue("booster_jobspeed_amulet");
-			configFloatValues.a(Str.create("booster_jobspeed_amulet"), BOOSTER_JOBSPEED_AMULET_);
+			configFloatValues.set(Str.create("booster_jobspeed_amulet"), BOOSTER_JOBSPEED_AMULET_);
 			
 			AMULET_BOOSTER_PRODUCTIONSPEED_TIME_ = getConfigIntValue("boosterProductionspeedAmuletTime");
-			configIntValues.a(Str.create("boosterProductionspeedAmuletTime"), AMULET_BOOSTER_PRODUCTIONSPEED_TIME_);
+			configIntValues.set(Str.create("boosterProductionspeedAmuletTime"), AMULET_BOOSTER_PRODUCTIONSPEED_TIME_);
 			
 			AMULET_BOOSTER_WOOD_VALUE_ = getConfigIntValue("boosterWoodAmuletIncValue");
-			configIntValues.a(Str.create("boosterWoodAmuletIncValue"), AMULET_BOOSTER_WOOD_VALUE_);
+			configIntValues.set(Str.create("boosterWoodAmuletIncValue"), AMULET_BOOSTER_WOOD_VALUE_);
 			
 			BLINK_CRAFT_BUTTON_TIMEOUT_ = getConfigIntValue("timeToBlinkCraftButton");
-			configIntValues.a(Str.create("timeToBlinkCraftButton"), BLINK_CRAFT_BUTTON_TIMEOUT_);
+			configIntValues.set(Str.create("timeToBlinkCraftButton"), BLINK_CRAFT_BUTTON_TIMEOUT_);
 			
 			AMULET_BOOSTER_GATHER_TIME_ = getConfigIntValue("boosterGatherAmuletTime");
-			configIntValues.a(Str.create("boosterGatherAmuletTime"), AMULET_BOOSTER_GATHER_TIME_);
+			configIntValues.set(Str.create("boosterGatherAmuletTime"), AMULET_BOOSTER_GATHER_TIME_);
 			
 			VERTICAL_PROGRESSBAR_TIMEOUT_ = getConfigIntValue("boosterVerticalProgressbarTime");
-			configIntValues.a(Str.create("boosterVerticalProgressbarTime"), VERTICAL_PROGRESSBAR_TIMEOUT_);
+			configIntValues.set(Str.create("boosterVerticalProgressbarTime"), VERTICAL_PROGRESSBAR_TIMEOUT_);
 			
 			BOOSTER_WORKER_RUNSPEED_AMULET_ = getConfigFloatValue("booster_worker_runspeed_amulet");
-			configFloatValues.a(Str.create("booster_worker_runspeed_amulet"), BOOSTER_WORKER_RUNSPEED_AMULET_);
+			configFloatValues.set(Str.create("booster_worker_runspeed_amulet"), BOOSTER_WORKER_RUNSPEED_AMULET_);
 			
 			AMULET_BOOSTER_WOOD_TIME_ = getConfigIntValue("boosterWoodAmuletTime");
-			configIntValues.a(Str.create("boosterWoodAmuletTime"), AMULET_BOOSTER_WOOD_TIME_);
+			configIntValues.set(Str.create("boosterWoodAmuletTime"), AMULET_BOOSTER_WOOD_TIME_);
 			
 			HORIZONTAL_PROGRESSBAR_TIMEOUT_ = getConfigIntValue("boosterHorizontalProgressbarTime");
-			configIntValues.a(Str.create("boosterHorizontalProgressbarTime"), HORIZONTAL_PROGRESSBAR_TIMEOUT_);
+			configIntValues.set(Str.create("boosterHorizontalProgressbarTime"), HORIZONTAL_PROGRESSBAR_TIMEOUT_);
 			
 			AMULET_BOOSTER_WOOD_VARIABLE_ = getConfigStringValue("boosterWoodAmuletVariable");
-			configStringValues.a(Str.create("boosterWoodAmuletVariable"), AMULET_BOOSTER_WOOD_VARIABLE_);
+			configStringValues.set(Str.create("boosterWoodAmuletVariable"), AMULET_BOOSTER_WOOD_VARIABLE_);
 			
 			BOOSTER_INFO_POPUP_LIFETIME_ = getConfigIntValue("boosterInfoPopupLifetime");
-			configIntValues.a(Str.create("boosterInfoPopupLifetime"), BOOSTER_INFO_POPUP_LIFETIME_);
+			configIntValues.set(Str.create("boosterInfoPopupLifetime"), BOOSTER_INFO_POPUP_LIFETIME_);
 			
 			WORKER_SPEED_ = getConfigFloatValue("WorkerSpeed");
-			configFloatValues.a(Str.create("WorkerSpeed"), WORKER_SPEED_);
+			configFloatValues.set(Str.create("WorkerSpeed"), WORKER_SPEED_);
 			
 		}
 		public static int NewbieMode3StarsExtraTime {
@@ -403,25 +403,25 @@ namespace Gameplay {
 			return GetInt(Str.create(name));
 		}
 		public static int GetInt(Str name) {
-			return configIntValues.B(name);
+			return configIntValues.get(name);
 		}
 		public static float GetFloat(string name) {			
 			return GetFloat(Str.create(name));
 		}
 		public static float GetFloat(Str name) {
-			return configFloatValues.B(name);
+			return configFloatValues.get(name);
 		}
 		public static bool GetBool(string name) {			
 			return GetBool(Str.create(name));
 		}
 		public static bool GetBool(Str name) {
-			return configBooleanValues.B(name);
+			return configBooleanValues.get(name);
 		}
 		public static Str GetString(string name) {
 			return GetString(Str.create(name));
 		}
 		public static Str GetString(Str name) {
-			return configStringValues.B(name);
+			return configStringValues.get(name);
 		}
 		
 		private static Str KEY_CONFIG_PATH = Str.create("Config/appConfig");

@@ -1,4 +1,5 @@
 using Gameplay;
+using b;
 using ni.utils.str;
 
 namespace Timing
