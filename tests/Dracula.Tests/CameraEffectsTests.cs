@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using CameraEffects;
 using ni.camera.effects;
-using ni.game.based;
 using ni.serialization;
 using UnityEngine;
 using Xunit;
@@ -23,7 +22,7 @@ namespace Dracula.Tests
 		[MemberData(nameof(Effects))]
 		public void ParametersLoadFromJsonRoundTripAndReachTheMaterial(Type type)
 		{
-			var effect = (BaseCameraEffect)BaseObject.createObject(type, null, true, true);
+			var effect = (BaseCameraEffect)new GameObject(type.Name).AddComponent(type);
 			Assert.NotNull(effect.shader);
 			Assert.StartsWith("VellaLio/", effect.shader.name);
 
