@@ -8,6 +8,23 @@ namespace UnityEngine
 	{
 		public string name { get; set; }
 
+		/// <summary>Every live component of type T, in creation order.</summary>
+		public static T[] FindObjectsOfType<T>() where T : class
+		{
+			var result = new List<T>();
+			foreach (var go in GameObject.liveObjects)
+			{
+				foreach (var c in go.components)
+				{
+					if (c is T t)
+					{
+						result.Add(t);
+					}
+				}
+			}
+			return result.ToArray();
+		}
+
 		public static void Destroy(Object obj)
 		{
 			if (obj is GameObject go)
@@ -65,6 +82,11 @@ namespace UnityEngine
 
 	public sealed class GameObject : Object
 	{
+		internal static readonly List<GameObject> liveObjects = new List<GameObject>();
+
+		/// <summary>The live objects that have no parent, in creation order: the scene's roots.</summary>
+		public static List<GameObject> roots => liveObjects.FindAll(go => go.transform.parent == null);
+
 		internal readonly List<Component> components = new List<Component>();
 		private bool myActiveSelf = true;
 		public bool isDestroyed { get; private set; }
@@ -77,6 +99,7 @@ namespace UnityEngine
 			transform = rect ? new RectTransform() : new Transform();
 			transform.gameObject = this;
 			components.Add(transform);
+			liveObjects.Add(this);
 		}
 
 		public bool activeSelf => myActiveSelf;
@@ -126,6 +149,7 @@ namespace UnityEngine
 				return;
 			}
 			isDestroyed = true;
+			liveObjects.Remove(this);
 			foreach (var child in transform.children.ToArray())
 			{
 				child.gameObject.destroyed();
