@@ -1,0 +1,25 @@
+// Stand-in for the ni framework's pair of values.
+namespace ni.utils
+{
+	public class Pair<A, B>
+	{
+		private readonly A myFirst;
+		private readonly B mySecond;
+
+		public Pair(A first, B second)
+		{
+			myFirst = first;
+			mySecond = second;
+		}
+
+		public A getFirst()
+		{
+			return myFirst;
+		}
+
+		public B getSecond()
+		{
+			return mySecond;
+		}
+	}
+}
