@@ -30,7 +30,7 @@ namespace dracula.ui
 			
 			if (!string.IsNullOrEmpty(myText))
 			{
-				var popup = GameContext.WindowsController.openWindow<FaceTutorialPopup>(str_DataWindows_FaceTutorialPopup, WindowType.Tooltip);
+				var popup = GameContext.windowManager.openWindow<FaceTutorialPopup>(str_DataWindows_FaceTutorialPopup, WindowType.Tooltip);
 				popup.transform.localRotation = Quaternion.Euler(0, 0, 10);
 				
 				popup.TransformDataComponent.isLerpEnabled = true;
@@ -40,7 +40,7 @@ namespace dracula.ui
 				myContentWindow.addChild(popup, new Vector3(0, 0.7f + popup.getSize().y, -0.1f));
 
 				Tween tween = TweenFactory.alphaTween(popup, false, 0.5f);
-				TweenManager.addTween(tween);
+				TweenManager.startTween(tween);
 				popup.addDestroyHandler(() => {tween.destroy(false);});
 			}
 			

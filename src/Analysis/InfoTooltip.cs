@@ -18,7 +18,7 @@ namespace dracula.ui
 		
 		protected override BaseObject getContent()
 		{
-			var uiWindow = GameContext.WindowsController.createAsControl<UIWindowBaseObject>(strInfoTooltipPath.String);
+			var uiWindow = GameContext.windowManager.createAsControl<UIWindowBaseObject>(strInfoTooltipPath.String);
 			uiWindow.loadFromFile(strInfoTooltipPath);
 			return uiWindow;
 		}

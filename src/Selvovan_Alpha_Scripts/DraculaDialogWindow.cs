@@ -40,7 +40,7 @@ namespace dracula.ui
         {
             if (myTextBoxTween != null)
             {
-                myTextBoxTween.setActive(false);
+                myTextBoxTween.setEnable(false);
                 myTextBoxTween.destroy(false);
             }
         }
@@ -119,13 +119,13 @@ namespace dracula.ui
 
         public void setLeftCharacterText(string text, bool useTween)
         {
-            myDialogText.setTextAsIs(string.Format(GameContext.Strings.get(text), GameContext.Localization.getDracula()));
+            myDialogText.setTextAsIs(string.Format(GameContext.TranslationManager.getLocalizedString(text), GameContext.TranslationManager.getDracula()));
             destroyTextBoxTween();
             if(useTween)
             {
                 myTextBoxTween = TweenFactory.createPosition(myTextBox.transform, new Vector3(rightBoxX, myTextBox.transform.position.y, myTextBox.transform.position.z), false, 0.4f);
-                myTextBoxTween.reset();
-                TweenManager.start(myTextBoxTween);
+                myTextBoxTween.restart();
+                TweenManager.startTween(myTextBoxTween);
             }
             else
             {
@@ -136,13 +136,13 @@ namespace dracula.ui
 
         public void setRightCharacterText(string text, bool useTween)
         {
-            myDialogText.setTextAsIs(string.Format(GameContext.Strings.get(text), GameContext.Localization.getDracula()));
+            myDialogText.setTextAsIs(string.Format(GameContext.TranslationManager.getLocalizedString(text), GameContext.TranslationManager.getDracula()));
             destroyTextBoxTween();
             if (useTween)
             {
                 myTextBoxTween = TweenFactory.createPosition(myTextBox.transform, new Vector3(leftBoxX, myTextBox.transform.position.y, myTextBox.transform.position.z), false, 0.4f);
-                myTextBoxTween.reset();
-                TweenManager.start(myTextBoxTween);
+                myTextBoxTween.restart();
+                TweenManager.startTween(myTextBoxTween);
             }
             else
             {

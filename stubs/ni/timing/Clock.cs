@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Gameplay
 {
-	public static class Clock
+	public static partial class Clock
 	{
 		private static float myStoppedTotal;
 		private static float myStopStart;

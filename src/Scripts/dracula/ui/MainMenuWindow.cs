@@ -44,13 +44,13 @@ namespace dracula.ui
 		{
 			base.onCreated();
 
-			if (!GameContext.UserAccount.isAuthorized())
+			if (!GameContext.userProfiles.isAuthorized())
 			{
 				setAllButtonsEnabled(false);
 			}
-			GameContext.EventManager.fireEvent(new ActionEvent("mainMenuWindowCreated"));
+			GameContext.eventsManager.fireEvent(new ActionEvent("mainMenuWindowCreated"));
 			this.listenEvents(delegate(UserChangedEvent evt) {
-				var localUserName = GameContext.UserAccount.getUserName();
+				var localUserName = GameContext.userProfiles.getCurrentProfileName();
 				setUserName(localUserName);
 				myUserName.setActive(true);
 				setAllButtonsEnabled(true);
@@ -60,7 +60,7 @@ namespace dracula.ui
 			myExitButton = getChildByName<NIButtonMesh>("ExitButton");
 			if (myExitButton != null) {
 				myExitButton.addListener(delegate(NIButtonBaseMesh btn) {
-					var alert = GameContext.WindowsManager.openWindowWithFog<ConfirmationWindowMesh>(GameRules.ConfirmationWindow(), WindowType.System, null);
+					var alert = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameRules.ConfirmationWindowPath(), WindowType.System, null);
 					alert.setFirstText("%exit_game?%");
 					alert.setActionButtonText("%yes_btn%");
 					alert.setCancelButtonText("%no_btn%");
@@ -82,8 +82,8 @@ namespace dracula.ui
 			}
 
 			myUserName = getChildByName<TextObjectTMP>("UserName");
-			var userName = GameContext.UserAccount.isAuthorized()
-				? GameContext.UserAccount.getUserName() : string.Empty;
+			var userName = GameContext.userProfiles.isAuthorized()
+				? GameContext.userProfiles.getCurrentProfileName() : string.Empty;
 			if (!string.IsNullOrEmpty(userName)) {
 				setUserName(userName);
 			} else {
@@ -125,7 +125,7 @@ namespace dracula.ui
 				});
 			}
 
-			if (GameContext.UserAccount.isAuthorized()) {
+			if (GameContext.userProfiles.isAuthorized()) {
 				LogicHelper.setTutorialsPermissions();
 			}
 
@@ -135,7 +135,7 @@ namespace dracula.ui
 
 			if(myGameplayModesTooltip == null) {
 				myGameplayModesTooltip = createObject<BonusButtonInfoPopup>();
-				myGameplayModesTooltip.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(), 0.25f);
+				myGameplayModesTooltip.initialize(GameConfig.MapInfoPopupShowTimeout, GameConfig.MapInfoPopupHideTimeout, 0.25f);
 				GameContext.addObject(myGameplayModesTooltip);
 			}
 
@@ -201,7 +201,7 @@ namespace dracula.ui
 		}
 
 		public void setUserName(string name) {
-			myUserName.setTextAsIs(string.Format(GameContext.TranslationManager.translate(str_helloPlayerKey), "<color=#FFFFFF>" + name));
+			myUserName.setTextAsIs(string.Format(GameContext.TranslationManager.getLocalizedString(str_helloPlayerKey), "<color=#FFFFFF>" + name));
 		}
 
 		protected override void setLogoPosition() {

@@ -59,7 +59,7 @@ namespace dracula.ui
                 });
             }
 
-            myActionEventListenerHolder = GameContext.EventCenter.registerListener<ActionEvent>((evt) =>
+            myActionEventListenerHolder = GameContext.eventsManager.registerListener<ActionEvent>((evt) =>
             {
                 switch (evt.ACTION)
                 {
@@ -76,7 +76,7 @@ namespace dracula.ui
                         }
                     case "levelCompleted":
                         {
-                            GameContext.DelayedJobManager.milestone(0, () =>
+                            GameContext.jobManager.addDelayed(0, () =>
                             {
                                 cancelShow();
                             }, "CancelShowAchieveFoundWindowJob", false, 0);
@@ -104,7 +104,7 @@ namespace dracula.ui
         {
             if (myShowQueueJob == null)
             {
-                myShowQueueJob = GameContext.RepeatableJobManager.milestone(2500, () =>
+                myShowQueueJob = GameContext.jobManager.addDelayed(2500, () =>
                 {
                     if (!isWindowShown && !Clock.isFullscreenUIShown() && !TutorialManager.isTutorialActive())
                     {
@@ -121,7 +121,7 @@ namespace dracula.ui
 
         private void destroyShowJob()
         {
-            GameContext.RepeatableJobManager.remove(myShowQueueJob);
+            GameContext.jobManager.removeJob(myShowQueueJob);
             myShowQueueJob = null;
         }
 
@@ -134,7 +134,7 @@ namespace dracula.ui
             {
                 Tween[] tweens =
                 {
-                    new FloatTween(0.5f, 0.6f, 1.06f, Ease.backOut, value =>
+                    new FloatTween(0.5f, 0.6f, 1.06f, Ease.BackOut, value =>
                     {
                         var scale = (float)value;
                         transform.localScale = new Vector3(scale, scale, transform.localScale.z);
@@ -147,8 +147,8 @@ namespace dracula.ui
                 };
                 myTween1 = new TweenSequence(tweens, false);
             }
-            myTween1.start();
-            TweenManager.run(myTween1);
+            myTween1.restart();
+            TweenManager.startTween(myTween1);
 
             if (myTween2 == null)
             {
@@ -157,16 +157,16 @@ namespace dracula.ui
                     transform.localPosition = new Vector3(myPositionOffset.x, myPositionOffset.y + (float)value, myPositionOffset.z);
                 }, false);
             }
-            myTween2.start();
-            TweenManager.run(myTween2);
+            myTween2.restart();
+            TweenManager.startTween(myTween2);
 
             if (myClickToContinueText != null)
             {
                 if(myClickToContinueTextTween == null)
                 {
-                    myClickToContinueTextTween = new TweenSequence(TweenFactory.alphaTween(myClickToContinueText, false, 1.0f, 0.0f, 1.0f, null), false).start(true);
+                    myClickToContinueTextTween = new TweenSequence(TweenFactory.alphaTween(myClickToContinueText, false, 1.0f, 0.0f, 1.0f, null), false).setLooped(true);
                 }
-                TweenManager.run(myClickToContinueTextTween);
+                TweenManager.startTween(myClickToContinueTextTween);
             }
         }
 
@@ -174,15 +174,15 @@ namespace dracula.ui
         {
             if (myTween1 != null)
             {
-                TweenManager.stop(myTween1);
+                TweenManager.killTween(myTween1);
             }
             if (myTween2 != null)
             {
-                TweenManager.stop(myTween2);
+                TweenManager.killTween(myTween2);
             }
             if(myClickToContinueTextTween != null)
             {
-                TweenManager.stop(myClickToContinueTextTween);
+                TweenManager.killTween(myClickToContinueTextTween);
             }
             if (myOkButton != null)
             {
@@ -214,16 +214,16 @@ namespace dracula.ui
                 myAchieveIcon.setMesh(achieve.getIcon());
             }
 
-            GameContext.VibrationManager.vibrate("achiev_recieved", false, 8, false);
+            GameContext.soundManager.playSound("achiev_recieved", false, 8, false);
 
             showNow();
             isWindowShown = true;
 
             if (myCancelShowAchieveTooltipJob != null)
             {
-                GameContext.DelayedJobManager.remove(myCancelShowAchieveTooltipJob);
+                GameContext.jobManager.removeJob(myCancelShowAchieveTooltipJob);
             }
-            myCancelShowAchieveTooltipJob = GameContext.DelayedJobManager.milestone(GameConfig.TimeToShowAchieveFoundPopup(), () =>
+            myCancelShowAchieveTooltipJob = GameContext.jobManager.addDelayed(GameConfig.TimeToShowAchieveFoundPopup, () =>
             {
                 cancelShow();
             }, "CancelShowAchieveTooltipJob", false, 0);
@@ -235,7 +235,7 @@ namespace dracula.ui
             {
                 if (myCancelShowAchieveTooltipJob != null)
                 {
-                    GameContext.DelayedJobManager.remove(myCancelShowAchieveTooltipJob);
+                    GameContext.jobManager.removeJob(myCancelShowAchieveTooltipJob);
                     myCancelShowAchieveTooltipJob = null;
                 }
                 hideNow();

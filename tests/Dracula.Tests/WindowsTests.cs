@@ -1,0 +1,273 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using dracula;
+using dracula.manuscript;
+using dracula.ui;
+using Gameplay;
+using ni.config;
+using ni.core;
+using ni.events;
+using ni.game.achievements;
+using ni.game.based;
+using ni.game.based.text;
+using ni.game.based.ui;
+using ni.game.briefings;
+using ni.game.logic;
+using ni.game.tutorial;
+using ni.manuscript;
+using ni.ui;
+using ni.utils.str;
+using UnityEngine;
+using Xunit;
+
+namespace Dracula.Tests
+{
+	/// <summary>Each test starts with a fresh data folder, profiles, events, jobs, windows and the three gameplay modes.</summary>
+	public abstract class WindowsTestBase : IDisposable
+	{
+		protected WindowsTestBase()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "dracula-windows-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("DRACULA_DATA_DIR", folder);
+			GameContext.userProfiles = new ProfileStorage();
+			GameContext.eventsManager = new EventsManager();
+			GameContext.jobManager = new b.JobManager(false);
+			GameContext.windowManager = new WindowsManager();
+			GameContext.setDifficulty(0, DraculaStrings.str_newbie, true, true);
+			GameContext.setDifficulty(1, DraculaStrings.str_expert, true, true);
+			GameContext.setDifficulty(2, DraculaStrings.str_relax, false, true);
+		}
+
+		public void Dispose()
+		{
+			foreach (var window in GameContext.windowManager.getWindows().ToArray())
+			{
+				window.destroy();
+			}
+		}
+
+		protected static void frames(float seconds)
+		{
+			for (int i = 0; i < seconds / PlayerLoop.FRAME_TIME; i++)
+			{
+				PlayerLoop.step();
+			}
+		}
+
+		protected static T window<T>() where T : UIWindowBaseObject
+		{
+			return GameContext.windowManager.getWindows().OfType<T>().LastOrDefault();
+		}
+
+		protected static string text(BaseObject parent, string childName)
+		{
+			return parent.getChildByName<TextObjectTMP>(childName).getText();
+		}
+	}
+
+	public class MainMenuWindowTests : WindowsTestBase
+	{
+		private static readonly Str str_path = Str.create("Data/Windows/mainMenuStandard");
+
+		private static MainMenuWindow openMenu()
+		{
+			GameContext.windowManager.registerWindowFabric(str_path, new MainMenuWindowFabric());
+			return (MainMenuWindow)GameContext.windowManager.openWindow(str_path);
+		}
+
+		private static void click(BaseObject parent, string childName)
+		{
+			parent.getChildByName<NIButtonMesh>(childName).click();
+		}
+
+		[Fact]
+		public void GreetsThePlayerAndModeButtonsStepAndWrap()
+		{
+			var menu = openMenu();
+			Assert.Contains("Hello, ", text(menu, "UserName"));
+			Assert.Contains("Player", text(menu, "UserName"));
+			Assert.Equal("Newbie", text(menu, "GameplayModeText"));
+
+			click(menu, "ChangeGameplayModeButton1");
+			Assert.Equal("Expert", text(menu, "GameplayModeText"));
+			click(menu, "ChangeGameplayModeButton1");
+			click(menu, "ChangeGameplayModeButton1");
+			Assert.Equal("Newbie", text(menu, "GameplayModeText"));
+			click(menu, "ChangeGameplayModeButton0");
+			Assert.Equal("Relax", text(menu, "GameplayModeText"));
+			Assert.Equal(DraculaStrings.str_relax, GameContext.getGameplayMode());
+		}
+
+		[Fact]
+		public void PlayModeButtonsShowTheirTooltipOnHoverAndLockOnClick()
+		{
+			var menu = openMenu();
+			var tooltip = (BonusButtonInfoPopup)typeof(MainMenuWindow).GetField("myGameplayModesTooltip", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var expert = menu.getChildByName<NIButtonMesh>("ExpertModeButton");
+
+			expert.hoverEnter();
+			Assert.False(tooltip.isActive());
+			frames(0.5f);
+			Assert.True(tooltip.isActive());
+			Assert.Equal("Expert: tight time limits.", tooltip.getTitleText());
+			expert.hoverLeave();
+			frames(0.3f);
+			Assert.False(tooltip.isActive());
+
+			expert.click();
+			Assert.Equal(DraculaStrings.str_expert, GameContext.getGameplayMode());
+			foreach (var name in new[] { "NewbieModeButton", "ExpertModeButton", "RelaxModeButton" })
+			{
+				Assert.False(menu.getChildByName<NIButtonMesh>(name).isEnabled());
+			}
+			click(menu, "RelaxModeButton");
+			expert.hoverEnter();
+			frames(0.5f);
+			Assert.Equal(DraculaStrings.str_expert, GameContext.getGameplayMode());
+			Assert.False(tooltip.isActive());
+		}
+
+		[Fact]
+		public void ExitAsksForConfirmationAndItsActionQuits()
+		{
+			var menu = openMenu();
+			click(menu, "ExitButton");
+			var confirmation = window<ConfirmationWindowMesh>();
+			Assert.Equal("Do you really want to quit?", text(confirmation, "FirstText"));
+			Assert.Equal("Yes", text(confirmation, "ActionButtonText"));
+			click(confirmation, "CancelButton");
+			Assert.Null(window<ConfirmationWindowMesh>());
+			Assert.False(BaseBootManager.isQuitRequested);
+
+			click(menu, "ExitButton");
+			click(window<ConfirmationWindowMesh>(), "ActionButton");
+			Assert.True(BaseBootManager.isQuitRequested);
+		}
+	}
+
+	public class AchievementWindowsTests : WindowsTestBase
+	{
+		public AchievementWindowsTests()
+		{
+			AchieveManager.loadConfig("achieve");
+			AchieveManager.reset("achieve");
+		}
+
+		[Fact]
+		public void ListShowsEveryAchievementWithItsStateAndTheCount()
+		{
+			AchieveManager.setAchieveCompleted(2, false);
+			var achieves = GameContext.windowManager.openWindowWithFog<AchievesWindow>(Str.create("Data/Windows/achieves"), WindowType.System, null);
+			var items = achieves.getChildByName<GridTable>("Content").getItems();
+
+			Assert.Equal(5, items.Count);
+			Assert.Equal("Castle keeper", text(items[0], "achieveName"));
+			Assert.Equal("Complete the first level.", text(items[0], "achieveDesc"));
+			Assert.False(items[0].getChildByName<NICheckboxMesh>("achieveCheckbox").isChecked());
+			Assert.Equal("achievementsico0", items[0].getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
+			Assert.True(items[2].getChildByName<NICheckboxMesh>("achieveCheckbox").isChecked());
+			Assert.Equal("achievementsico3", items[2].getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
+			Assert.Equal("Collected: 1/5", text(achieves, "CollectedText"));
+		}
+
+		[Fact]
+		public void CompletedAchievementShowsInTheFoundWindowAndHidesOnOkOrAfterItsTimeout()
+		{
+			var found = GameContext.windowManager.openWindow<AchieveFoundWindow>(Str.create("Data/Windows/AchieveFound"), WindowType.Popup);
+			found.hideNow();
+			AchieveManager.startListen(1);
+			GameContext.eventsManager.fireEvent(new TriggerCompletedEvent("levelCompleted"));
+			AchieveManager.stopListen();
+
+			frames(2.6f);
+			Assert.True(found.isActive());
+			Assert.Equal("Castle keeper", text(found, "AchieveName"));
+			Assert.Equal("Collected: 1/5", text(found, "CollectedAchievesText"));
+			Assert.Equal("achievementsico1", found.getChildByName<MeshAnimatorObject>("AchieveIcon").getResName().String);
+			Assert.False(ManuscriptEngine.isExecutionAllowed());
+			found.getChildByName<NIButtonMesh>("OkButton").click();
+			Assert.False(found.isActive());
+			Assert.True(ManuscriptEngine.isExecutionAllowed());
+
+			AchieveManager.setAchieveCompleted(3, true);
+			frames(2.6f);
+			Assert.Equal("Amulet bearer", text(found, "AchieveName"));
+			Assert.Equal("Collected: 2/5", text(found, "CollectedAchievesText"));
+			frames(GameConfig.TimeToShowAchieveFoundPopup / 1000f - 0.5f);
+			Assert.True(found.isActive());
+			frames(0.6f);
+			Assert.False(found.isActive());
+		}
+	}
+
+	public class TutorialAndDialogWindowsTests : WindowsTestBase
+	{
+		[Fact]
+		public void FaceTutorialBoxCommandShowsItsTextInThePopup()
+		{
+			Manuscript.addFactoryClass(new OpenFaceTutorialBox());
+			Manuscript.execute("faceTutorialBox", "%tutorial_first_building%");
+
+			var popup = window<FaceTutorialPopup>();
+			var text = popup.getChildByName<TextObjectTMP>("Text");
+			Assert.Equal("Click the building to repair it.", text.getText());
+			Assert.True(popup.getSize().x >= text.getTextWidth());
+			var face = popup.getParent();
+			Assert.Equal("gamemapava0", ((MeshAnimatorObject)face).getResName().String);
+			Assert.IsType<FaceTutorialBox>(face.getParent());
+			Assert.True(TutorialManager.isTutorialActive());
+			frames(0.6f);
+			Assert.Equal(1f, popup.getAlpha());
+			face.getParent().destroy();
+			Assert.False(TutorialManager.isTutorialActive());
+		}
+
+		[Fact]
+		public void InfoTooltipShowsItsTextOnABackSizedToIt()
+		{
+			var owner = BaseObject.createObject<MeshAnimatorObject>();
+			var tooltip = BaseObject.createObject<InfoTooltip>();
+			tooltip.initialize("%tutorial_first_building%", owner);
+
+			var text = tooltip.getChildByName<TextObjectTMP>("Text");
+			Assert.Equal("Click the building to repair it.", text.getText());
+			Assert.Equal(text.getTextWidth() - 0.68f, tooltip.getChildByName<Multiline>("Back").myWidths[2], 3);
+			Assert.Same(owner, tooltip.getParent());
+		}
+
+		[Fact]
+		public void DialogFramesShowTheSpeakerTextWithDraculasNameOnTheSpeakersSide()
+		{
+			var dialogWindow = GameContext.windowManager.openWindow<DraculaDialogWindow>(Str.create("Data/Windows/DialogScreen"), WindowType.Popup);
+			var dialog = new Dialog(new System.Collections.Generic.List<DialogFrame>
+			{
+				new DialogFrame { myBackgroundRes = Str.create("castlehall"), myLeftRes = Str.create("dracula"), myLeftText = "%dialog_wake_up%" },
+				new DialogFrame { myRightRes = Str.create("igor"), myRightText = "%dialog_reply%" }
+			});
+			dialogWindow.setDialog(dialog);
+
+			Assert.False(dialogWindow.getChildByName<BaseObject>("FogSprite").isActive());
+			Assert.Equal("castlehall", dialogWindow.getChildByName<MeshAnimatorObject>("BackScreen").getResName().String);
+			Assert.StartsWith("Dracula has woken up!", text(dialogWindow, "DialogText"));
+			var left = dialogWindow.getChildByName<MeshAnimatorObject>("Character0");
+			Assert.True(left.isActive());
+			Assert.Equal(2f - 9.6f, left.transform.localPosition.x, 3);
+			Assert.False(dialogWindow.getChildByName<MeshAnimatorObject>("Character1").isActive());
+			var textBox = dialogWindow.getChildByName<Multiline>("TextBox");
+			Assert.Equal(-6.13f, textBox.transform.position.x, 3);
+
+			dialogWindow.click();
+			Assert.Equal("Yes, master.", text(dialogWindow, "DialogText"));
+			Assert.True(dialogWindow.getChildByName<MeshAnimatorObject>("Character1").isActive());
+			Assert.False(left.isActive());
+			frames(0.5f);
+			Assert.Equal(-4.25f, textBox.transform.position.x, 3);
+
+			dialogWindow.click();
+			Assert.True(dialog.myIsFinished);
+			Assert.False(dialogWindow.isAlive());
+		}
+	}
+}
