@@ -238,6 +238,62 @@ namespace Dracula.Tests
 		}
 
 		[Fact]
+		public void TutorialWindowSizesItsBoxToItsText()
+		{
+			var box = BaseObject.createObject<DraculaTutorialWindow>();
+			box.setTutorialText("%authors_text%");
+			box.setup(null);
+
+			var text = box.getChildByName<TextObjectTMP>("Text");
+			Assert.Equal("Dracula\nA time-management game", text.getText());
+			var back = box.getChildByName<Multiline>("Back");
+			Assert.Equal(Mathf.Max(text.getTextWidth() - 0.75f, 3.5f), back.myWidths[2], 3);
+			Assert.Equal(text.getTextHeight() - 1f < 0 ? 0f : text.getTextHeight() - 1f, back.myHeights[2], 3);
+			Assert.Equal(back.getWindowWidth() / 2, text.transform.localPosition.x, 3);
+			box.destroy();
+		}
+
+		[Fact]
+		public void LobbyInfoPopupShowsItsTextAfterItsTimeout()
+		{
+			var popup = BaseObject.createObject<LobbyInfoPopup>();
+			popup.initialize(200, 100, 0.25f);
+			popup.setTexts("%relax_mode_desc%");
+			popup.showPopup(new Vector3(1, 2, 0));
+			Assert.False(popup.isActive());
+			frames(0.3f);
+			Assert.True(popup.isActive());
+			Assert.Equal("Relax: no time limits.", popup.getTitleText());
+			Assert.True(popup.getWindowWidth() >= popup.getChildByName<TextObjectTMP>("Text").getTextWidth());
+			popup.hidePopup(false);
+			frames(0.2f);
+			Assert.False(popup.isActive());
+			popup.destroy();
+		}
+
+		[Fact]
+		public void ChangePlayerWindowCreatesSelectsAndDeletesPlayers()
+		{
+			var players = GameContext.windowManager.openWindowWithFog<DraculaChangePlayerWindow>(Str.create("Data/Windows/changePlayerWindow"), WindowType.System, null);
+			int changes = 0;
+			GameContext.eventsManager.registerListener<UserChangedEvent>(evt => changes++);
+			players.getChildByName<NIButtonMesh>("CreatePlayerButton").click();
+			window<InfoWindow>().getChildByName<NIButtonMesh>("OkButton").click();
+			var items = players.getChildByName<GridTable>("Content").getItems();
+			Assert.Equal(new[] { "Player", "Player 2" }, items.Select(i => text(i, "PlayerName")));
+			Assert.Equal("btnprofileactive", items[1].getChildByName<NIButtonMesh>("PlayerNameButton").getResName().String);
+
+			items[0].getChildByName<NIButtonMesh>("PlayerNameButton").click();
+			players.getChildByName<NIButtonMesh>("DeletePlayerButton").click();
+			window<ConfirmationWindowMesh>().getChildByName<NIButtonMesh>("ActionButton").click();
+			Assert.Equal(new[] { "Player 2" }, GameContext.userProfiles.getProfileNames());
+			players.getChildByName<NIButtonMesh>("SelectPlayerButton").click();
+			Assert.Equal(1, changes);
+			Assert.Equal("Player 2", GameContext.userProfiles.getCurrentProfileName());
+			Assert.False(players.isAlive());
+		}
+
+		[Fact]
 		public void DialogFramesShowTheSpeakerTextWithDraculasNameOnTheSpeakersSide()
 		{
 			var dialogWindow = GameContext.windowManager.openWindow<DraculaDialogWindow>(Str.create("Data/Windows/DialogScreen"), WindowType.Popup);
