@@ -294,6 +294,21 @@ namespace Dracula.Tests
 		}
 
 		[Fact]
+		public void OptionsCheckboxesKeepTheirStateInTheProfile()
+		{
+			var path = Str.create("Data/Windows/options");
+			var options = GameContext.windowManager.openWindowWithFog<DraculaOptionsWindow>(path, WindowType.System, null);
+			options.getChildByName<NICheckboxMesh>("MUSIC_ON").click();
+			Assert.True(GameContext.userProfiles.getValue("MUSIC_ON", false));
+			options.getChildByName<NIButtonMesh>("CloseButton").click();
+			Assert.False(GameContext.windowManager.isFogShown());
+
+			options = GameContext.windowManager.openWindowWithFog<DraculaOptionsWindow>(path, WindowType.System, null);
+			Assert.True(options.getChildByName<NICheckboxMesh>("MUSIC_ON").isChecked());
+			Assert.False(options.getChildByName<NICheckboxMesh>("SOUND_ON").isChecked());
+		}
+
+		[Fact]
 		public void DialogFramesShowTheSpeakerTextWithDraculasNameOnTheSpeakersSide()
 		{
 			var dialogWindow = GameContext.windowManager.openWindow<DraculaDialogWindow>(Str.create("Data/Windows/DialogScreen"), WindowType.Popup);

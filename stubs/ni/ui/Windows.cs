@@ -215,7 +215,7 @@ namespace ni.ui
 			return getWindowSize().x;
 		}
 
-		/// <summary>The size of the window's back (its first multiline), or of its widest child.</summary>
+		/// <summary>The size of the window's back (its child "Back"); zero without one.</summary>
 		public Vector2 getWindowSize()
 		{
 			var back = getChildByName<Multiline>("Back");
@@ -329,7 +329,7 @@ namespace ni.ui
 		}
 	}
 
-	/// <summary>A popup with a title text on a multiline back; it shows after its show timeout and hides after its hide timeout.</summary>
+	/// <summary>A popup with a title text on a multiline back; it shows (fading in) after its show timeout and hides after its hide timeout.</summary>
 	public class InfoPopupBase : UIWindowBase
 	{
 		protected NITextContainer myTitleHolder;
@@ -411,6 +411,7 @@ namespace ni.ui
 				myShowJob = null;
 				layout();
 				showNow();
+				TweenManager.startTween(TweenFactory.alphaTween(this, false, myShowTweenDuration));
 			}, "ShowInfoPopupJob");
 		}
 

@@ -77,6 +77,10 @@ namespace ni.ui
 
 		public override void click()
 		{
+			if (currentDialog == null)
+			{
+				return;
+			}
 			if (currentDialog.next())
 			{
 				initialize(currentDialog.getFrame());
