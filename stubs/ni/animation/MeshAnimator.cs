@@ -58,7 +58,7 @@ namespace ni.animation
 		}
 	}
 
-	public static class AnimatorRegistry
+	public static partial class AnimatorRegistry
 	{
 		/// <summary>Creates an animator showing the named art (a blank placeholder: no art files are shipped).</summary>
 		public static T createFromResource<T>(Str resourceName, bool isActive = true, bool addCollider = false, BaseObject parent = null, bool isUI = false) where T : MeshAnimator
@@ -148,6 +148,7 @@ namespace ni.animation.mesh
 			if (myFrame >= SEQUENCE_FRAMES)
 			{
 				myFrame -= SEQUENCE_FRAMES;
+				myControllerEndHook?.Invoke();
 				myEndHook?.Invoke();
 			}
 		}

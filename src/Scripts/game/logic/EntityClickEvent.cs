@@ -1,5 +1,7 @@
 using ni.events;
 using ni.game.logic.actions;
+using C;
+using d;
 
 namespace ni.game.logic.features
 {

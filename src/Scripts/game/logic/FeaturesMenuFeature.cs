@@ -7,6 +7,10 @@ using ni.serialization;
 using UnityEngine;
 using Gameplay;
 using CameraEffects;
+using b;
+using C;
+using d;
+using e;
 
 namespace ni.game.logic.features
 {
@@ -95,7 +99,7 @@ namespace ni.game.logic.features
                 var feature = getUpgradeFeature();
                 if (feature != null)
                 {
-                    var component = entity.get<DescriptorComponent>(DescriptorComponent.type);
+                    var component = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
                     setupUpgradeIndicator(entity, component, () =>
                     {
                         return feature.canDoActions(null);
@@ -106,12 +110,12 @@ namespace ni.game.logic.features
 
         public override void doActions(Entity entity, ActionCallback completed = null)
         {
-            var blackboard = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var blackboard = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
             
-            var work = blackboard.myData.get(SystemStrings.str_acceptedForWork);
-            if (work == null && !blackboard.myData.has(SystemStrings.str_clickActionsDisabled))
+            var work = blackboard.blackboard.getParameter(SystemStrings.str_acceptedForWork);
+            if (work == null && !blackboard.blackboard.containsKey(SystemStrings.str_clickActionsDisabled))
             {
-                GameContext.eventManager.fireEvent<FeaturesMenuEvent>(new FeaturesMenuEvent(this, entity, true));
+                GameContext.eventsManager.fireEvent<FeaturesMenuEvent>(new FeaturesMenuEvent(this, entity, true));
             }
         }
 
@@ -120,11 +124,11 @@ namespace ni.game.logic.features
             MeshAnimator indicator = (MeshAnimator)AnimatorRegistry.createFromResource(upgradeIndicator, true);
             indicator.setSequence(SystemStrings.str_idle0, SequenceSwitchType.Normal);
             
-            var meshRenderComponent = entity.get<BaseObjectComponent>(BaseObjectComponent.type);
+            var meshRenderComponent = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
             var effectsObject = meshRenderComponent.getBaseObject();
             effectsObject.addPart(SystemStrings.str_indicator, indicator, Vector3.zero, PartTypeEnum.indicator, true);
             
-            var job = GameContext.timeManager.createJob(350, () =>
+            var job = GameContext.gameplayJobManager.addDelayed(350, () =>
             {
                 if (condition())
                 {
@@ -138,9 +142,9 @@ namespace ni.game.logic.features
 
             gameObjectDescriptorComponent.addBehaviour(this, () =>
             {
-                GameContext.timeManager.removeJob(job);
+                GameContext.gameplayJobManager.removeJob(job);
                 effectsObject.removePart(indicator);
-                GameContext.timeManager.createJob(0, () => { if (indicator.isAlive()) { indicator.destroy(); }}, "destroy indicator");
+                GameContext.gameplayJobManager.addDelayed(0, () => { if (indicator.isAlive()) { indicator.destroy(); }}, "destroy indicator");
             });
         }
     }

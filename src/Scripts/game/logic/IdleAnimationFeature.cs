@@ -1,6 +1,10 @@
 using ni.animation.mesh;
 using ni.serialization;
 using Gameplay;
+using b;
+using C;
+using d;
+using e;
 
 namespace ni.game.logic.features
 {
@@ -63,11 +67,11 @@ namespace ni.game.logic.features
 
         private void queue(Entity entity, EntityView mac, Animation animation, BlackboardComponent blackboardComponent)
         {
-            var job = GameContext.timeManager.createJob(animation.rMin, animation.rMax, () =>
+            var job = GameContext.gameplayJobManager.addDelayed(animation.rMin, animation.rMax, () =>
             {
-                if (mac.getAnimator().getCurrentSequenceName() == myBaseAnimation && entity.get<BlackboardComponent>(BlackboardComponent.type).myData.get(SystemStrings.str_worker_parked) != null)
+                if (mac.getAnimator().getCurrentSequenceName() == myBaseAnimation && entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.getParameter(SystemStrings.str_worker_parked) != null)
                 {
-                    var deltaTimeUpdaterComponent = entity.get<AnimationController>(AnimationController.type);
+                    var deltaTimeUpdaterComponent = entity.getComponent<AnimationController>(AnimationController.typeId);
                     deltaTimeUpdaterComponent.setEndAnimationHook(() =>
                     {
                         mac.getAnimator().setSequence(animation.name);
@@ -77,7 +81,7 @@ namespace ni.game.logic.features
 
                     if (animation.idleTime > 0)
                     {
-                        var cancelJob = GameContext.timeManager.createJob(animation.idleTime, () =>
+                        var cancelJob = GameContext.gameplayJobManager.addDelayed(animation.idleTime, () =>
                         {
                             if (mac.getAnimator().getCurrentSequenceName() == animation.name)
                             {
@@ -89,7 +93,7 @@ namespace ni.game.logic.features
                             }
                         }, "cancelIdleAnimation");
 
-                        blackboardComponent.myData.set(cancelIdle, cancelJob);
+                        blackboardComponent.blackboard.setParameter(cancelIdle, cancelJob);
                     }
                     else
                     {
@@ -109,23 +113,23 @@ namespace ni.game.logic.features
                 
             }, animation.animId.String);
                 
-            JobHandle job0 = blackboardComponent.myData.get(animation.animId) as JobHandle;
+            JobHandle job0 = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
             if (job0 != null)
             {
-                GameContext.timeManager.removeJob(job0);
+                GameContext.gameplayJobManager.removeJob(job0);
             }
-            blackboardComponent.myData.set(animation.animId, job);
+            blackboardComponent.blackboard.setParameter(animation.animId, job);
         }
 
         public override void bind(Entity entity)
         {
             base.bind(entity);
             
-            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
-            blackboardComponent.myData.set(SystemStrings.str_worker_parked, true);
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+            blackboardComponent.blackboard.setParameter(SystemStrings.str_worker_parked, true);
             
-            var mac = entity.get<EntityView>(EntityView.type);
-            var bc = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var mac = entity.getComponent<EntityView>(EntityView.typeId);
+            var bc = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
 
             for (int i = 0; i < myAnimations.size(); i++)
             {
@@ -136,23 +140,23 @@ namespace ni.game.logic.features
 
         public override void unbind(Entity entity)
         {
-            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
             for (int i = 0; i < myAnimations.size(); i++)
             {
                 var animation = myAnimations.get(i);
-                var job = blackboardComponent.myData.get(animation.animId) as JobHandle;
+                var job = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
                 if (job != null)
                 {
-                    GameContext.timeManager.removeJob(job);
-                    blackboardComponent.myData.remove(animation.animId);
+                    GameContext.gameplayJobManager.removeJob(job);
+                    blackboardComponent.blackboard.deleteParameter(animation.animId);
                 }
             }
             
-            var job0 = blackboardComponent.myData.get(cancelIdle) as JobHandle;
+            var job0 = blackboardComponent.blackboard.getParameter(cancelIdle) as JobHandle;
             if (job0 != null)
             {
-                GameContext.timeManager.removeJob(job0);
-                blackboardComponent.myData.remove(cancelIdle);
+                GameContext.gameplayJobManager.removeJob(job0);
+                blackboardComponent.blackboard.deleteParameter(cancelIdle);
             }
             
             base.unbind(entity);

@@ -1,6 +1,10 @@
 using ni.animation.mesh;
 using ni.serialization;
 using Gameplay;
+using b;
+using C;
+using d;
+using e;
 
 namespace ni.game.logic.features
 {
@@ -63,14 +67,14 @@ namespace ni.game.logic.features
 
         private void queue(Entity entity, EntityView mac, Animation animation, BlackboardComponent blackboardComponent)
         {
-            var job = GameContext.timeManager.createJob(animation.rMin, animation.rMax, () =>
+            var job = GameContext.gameplayJobManager.addDelayed(animation.rMin, animation.rMax, () =>
             {
                 if (mac.getAnimator().getCurrentSequenceName() == myBaseAnimation &&
-                    blackboardComponent.myData.get(SystemStrings.str_worker_parked) != null)
+                    blackboardComponent.blackboard.getParameter(SystemStrings.str_worker_parked) != null)
                 {
                     mac.getAnimator().setEndAnimationHook(() =>
                     {
-                        var animatedMesh = entity.get<AnimationController>(AnimationController.type);
+                        var animatedMesh = entity.getComponent<AnimationController>(AnimationController.typeId);
                         if (mac.getAnimator().getCurrentSequence().outSequence != null)
                         {
                             animatedMesh.setEndAnimationHook(() =>
@@ -86,7 +90,7 @@ namespace ni.game.logic.features
 
                         if (animation.idleTime > 0)
                         {
-                            var cancelJob = GameContext.timeManager.createJob(animation.idleTime, () =>
+                            var cancelJob = GameContext.gameplayJobManager.addDelayed(animation.idleTime, () =>
                             {
                                 if (mac.getAnimator().getCurrentSequenceName() == animation.name)
                                 {
@@ -100,14 +104,14 @@ namespace ni.game.logic.features
 
                             }, "cancelIdleAnimation");
 
-                            blackboardComponent.myData.set(cancelIdle, cancelJob);
+                            blackboardComponent.blackboard.setParameter(cancelIdle, cancelJob);
                         }
                         else
                         {
-                            blackboardComponent.myData.set(SystemStrings.str_idleCount, 0);
+                            blackboardComponent.blackboard.setParameter(SystemStrings.str_idleCount, 0);
                             mac.getAnimator().setEndAnimationHook(() =>
                             {
-                                var i = (int)blackboardComponent.myData.get(SystemStrings.str_idleCount);
+                                var i = (int)blackboardComponent.blackboard.getParameter(SystemStrings.str_idleCount);
                                 i++;
                                 if (i == animation.idleCount)
                                 {
@@ -116,7 +120,7 @@ namespace ni.game.logic.features
                                     mac.getAnimator().setEndAnimationHook(null);
                                 }
 
-                                blackboardComponent.myData.set(SystemStrings.str_idleCount, i);
+                                blackboardComponent.blackboard.setParameter(SystemStrings.str_idleCount, i);
 
                             });
                         }
@@ -127,24 +131,24 @@ namespace ni.game.logic.features
 
             }, animation.animId.String);
 
-            JobHandle job0 = blackboardComponent.myData.get(animation.animId) as JobHandle;
+            JobHandle job0 = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
             if (job0 != null)
             {
-                GameContext.timeManager.removeJob(job0);
+                GameContext.gameplayJobManager.removeJob(job0);
             }
 
-            blackboardComponent.myData.set(animation.animId, job);
+            blackboardComponent.blackboard.setParameter(animation.animId, job);
         }
 
         public override void bind(Entity entity)
         {
             base.bind(entity);
 
-            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
-            blackboardComponent.myData.set(SystemStrings.str_worker_parked, true);
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+            blackboardComponent.blackboard.setParameter(SystemStrings.str_worker_parked, true);
 
-            var mac = entity.get<EntityView>(EntityView.type);
-            var bc = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var mac = entity.getComponent<EntityView>(EntityView.typeId);
+            var bc = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
 
             for (int i = 0; i < myAnimations.size(); i++)
             {
@@ -155,23 +159,23 @@ namespace ni.game.logic.features
 
         public override void unbind(Entity entity)
         {
-            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
             for (int i = 0; i < myAnimations.size(); i++)
             {
                 var animation = myAnimations.get(i);
-                var job = blackboardComponent.myData.get(animation.animId) as JobHandle;
+                var job = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
                 if (job != null)
                 {
-                    GameContext.timeManager.removeJob(job);
-                    blackboardComponent.myData.remove(animation.animId);
+                    GameContext.gameplayJobManager.removeJob(job);
+                    blackboardComponent.blackboard.deleteParameter(animation.animId);
                 }
             }
 
-            var job0 = blackboardComponent.myData.get(cancelIdle) as JobHandle;
+            var job0 = blackboardComponent.blackboard.getParameter(cancelIdle) as JobHandle;
             if (job0 != null)
             {
-                GameContext.timeManager.removeJob(job0);
-                blackboardComponent.myData.remove(cancelIdle);
+                GameContext.gameplayJobManager.removeJob(job0);
+                blackboardComponent.blackboard.deleteParameter(cancelIdle);
             }
 
             base.unbind(entity);

@@ -1,6 +1,8 @@
 using ni.events;
 using ni.serialization;
 using Gameplay;
+using d;
+using e;
 
 namespace ni.game.logic.features
 {
@@ -20,22 +22,22 @@ namespace ni.game.logic.features
         public override void bind(Entity entity)
         {
             base.bind(entity);
-            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
             
-            var listener = blackboardComponent.myData.get(str_OnTriggerEventFeatureData) as IListenerHolder;
+            var listener = blackboardComponent.blackboard.getParameter(str_OnTriggerEventFeatureData) as IListenerHolder;
             if (listener != null)
             {
                 listener.unlisten();
             }
             
-            blackboardComponent.myData.set(str_OnTriggerEventFeatureData, 
-                GameContext.eventManager.registerListener<TriggerCompletedEvent>((ni.events.EventCallback<TriggerCompletedEvent>)(action =>
+            blackboardComponent.blackboard.setParameter(str_OnTriggerEventFeatureData, 
+                GameContext.eventsManager.registerListener<TriggerCompletedEvent>((ni.events.EventCallback<TriggerCompletedEvent>)(action =>
                 {
                     if (action.TRIGGER_ACTION.Equals(myTriggerEvent.String))
                     {
                         if (myUnlistenAfterTrigger)
                         {
-                            listener = (IListenerHolder)blackboardComponent.myData.get(str_OnTriggerEventFeatureData);
+                            listener = (IListenerHolder)blackboardComponent.blackboard.getParameter(str_OnTriggerEventFeatureData);
                             if (listener != null)
                             {
                                 listener.unlisten();
@@ -50,12 +52,12 @@ namespace ni.game.logic.features
         public override void unbind(Entity entity)
         {
             base.unbind(entity);
-            var blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.type);
-            var listener = blackboardComponent.myData.get(str_OnTriggerEventFeatureData) as IListenerHolder;
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+            var listener = blackboardComponent.blackboard.getParameter(str_OnTriggerEventFeatureData) as IListenerHolder;
             if (listener != null)
             {
                 listener.unlisten();
-                blackboardComponent.myData.remove(str_OnTriggerEventFeatureData);
+                blackboardComponent.blackboard.deleteParameter(str_OnTriggerEventFeatureData);
             }
         }
     }

@@ -33,11 +33,11 @@ namespace dracula.logic.actions
             {
                 if (UnitWorkQueue.getTotalWorkersCount(myActorRole) == 0 && myFirstSpawnVar != Str.Empty)
                 {
-                    GameContext.statLogic.getVariable(myFirstSpawnVar).inc(1);
+                    GameContext.gameVariableRegistry.getVariable(myFirstSpawnVar).inc(1);
                 }
                 else
                 {
-                    UnitWorkQueue.registerWorkersAmount(myActorRole, GameConfig.BoosterWorkerAdd());
+                    UnitWorkQueue.registerWorkersAmount(myActorRole, GameConfig.BoosterWorkerAdd);
                     GameContext.eventsManager.fireEvent(new WorkersAmountAtBaseChangedEvent(myActorRole, UnitWorkQueue.getWorkersAtBaseCount(myActorRole)));
                     GameContext.eventsManager.fireEvent(new ActionEvent("registerWorkerRole"));
                 }

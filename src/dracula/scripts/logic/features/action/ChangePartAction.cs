@@ -38,7 +38,7 @@ namespace dracula.logic.features
 			base.process(feature, entity, complete);
 			if (checkAllConditions(entity))
 			{
-				List<SequencePart> parts = entity.get<e.EntityView>(e.EntityView.TYPE).getArt().getParts();
+				List<SequencePart> parts = entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().getParts();
 				if (searchFoolName)
 				{
 					for (int i = 0; i < parts.Count; i++)

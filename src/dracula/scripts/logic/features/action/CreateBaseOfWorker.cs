@@ -38,10 +38,10 @@ namespace dracula.logic.features
 			{
 				d.Entity entityForAnimator = EELevelObject.createEntityForAnimator(myActorRole, SystemStrings.str_run0);
 				UnitsManager.insertBrain(entityForAnimator, C.BrainFactory.getBrainTaskByTaskName(SystemStrings.str_runToWork));
-				entityForAnimator.get<e.EntityView>(e.EntityView.TYPE).getArt().setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
+				entityForAnimator.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
 				return entityForAnimator;
 			});
-			ni.utils.calc.CalcVarBase calcVarBase = GameContext.statLogic.tryGetVariable(myActorRole);
+			ni.utils.calc.CalcVarBase calcVarBase = GameContext.gameVariableRegistry.tryGetVariable(myActorRole);
 			if (calcVarBase != null)
 			{
 				UnitWorkQueue.registerWorkersAmount(myActorRole, (int)calcVarBase.getValue());

@@ -29,7 +29,7 @@ namespace dracula.logic.features
 			base.process(feature, entity, complete);
 			if (!Str.isNullOrEmpty(myStartBrainTask))
 			{
-				UnitsManager.setTaskToBrain(entity, C.BrainFactory.getBrainTaskByTaskName(myStartBrainTask));
+				UnitsManager.insertBrain(entity, C.BrainFactory.getBrainTaskByTaskName(myStartBrainTask));
 			}
 			complete();
 		}

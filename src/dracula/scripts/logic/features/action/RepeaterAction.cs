@@ -55,7 +55,7 @@ namespace dracula.logic.features
                         if (vars[0] == myVar.ToString())
                         {
 
-                            GameContext.timeManager.schedule(delayBetweenRepeat, delegate { processAllActions(feature, myActions, entity, complete); }, "RepeaterAction", true, NIMathUtils.ParseToInt(vars[1]));
+                            GameContext.gameplayJobManager.addDelayed(delayBetweenRepeat, delegate { processAllActions(feature, myActions, entity, complete); }, "RepeaterAction", true, NIMathUtils.ParseToInt(vars[1]));
                             break;
                         }
                     }

@@ -21,11 +21,11 @@ namespace dracula.logic.features
             base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                e.DotComponent component = entity.get<e.DotComponent>(e.DotComponent.TYPE);
-                e.BlackboardComponent blackboardComponent = entity.get<e.BlackboardComponent>(e.BlackboardComponent.TYPE);
+                e.DotComponent component = entity.getComponent<e.DotComponent>(e.DotComponent.typeId);
+                e.BlackboardComponent blackboardComponent = entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId);
 
                 C.EntityCollection<Dot> dotsInside = component.getDots();
-                for (int i = 0; i < dotsInside.count(); i++)
+                for (int i = 0; i < dotsInside.getCount(); i++)
                 {
                     Vector3 pos = e.DotComponent.getDotWorldPosition(entity, dotsInside.get(i).myData);
 

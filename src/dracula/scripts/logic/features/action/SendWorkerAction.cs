@@ -54,18 +54,18 @@ namespace dracula.logic.features
 			base.process(feature, entity, complete);
 			if (checkAllConditions(entity))
 			{
-				CameraEffects.WorkCenterComponent workCenter = entity.get<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.TYPE);
-				e.EntityView component = entity.get<e.EntityView>(e.EntityView.TYPE);
+				CameraEffects.WorkCenterComponent workCenter = entity.getComponent<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.typeId);
+				e.EntityView component = entity.getComponent<e.EntityView>(e.EntityView.typeId);
 				AddEntityToQueueEvent workRequest = workCenter.queueEvent;
 				if (workRequest != null)
 				{
 					//если не указана сущуность, то отправляем вошедшее, иначе заранее записанную в блэкборду
-					e.BlackboardComponent blackboardComponent = entity.get<e.BlackboardComponent>(e.BlackboardComponent.TYPE);
+					e.BlackboardComponent blackboardComponent = entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId);
 					d.Entity targetEntity = Str.isNullOrEmpty(blackboardEntity) == false ? (d.Entity)blackboardComponent.blackboard.getParameter(blackboardEntity) : workRequest.myEntity;
 
 					UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, entityDot);
-					component.getArt().setSequence(Str.isNullOrEmpty(mySequence)? SystemStrings.str_run0 : mySequence);
-					entity.get<e.FollowToDotComponent>(e.FollowToDotComponent.TYPE).onEndListener = delegate
+					component.getAnimator().setSequence(Str.isNullOrEmpty(mySequence)? SystemStrings.str_run0 : mySequence);
+					entity.getComponent<e.FollowToDotComponent>(e.FollowToDotComponent.typeId).onEndListener = delegate
 					{
 						processAllActions(feature, myActions, entity, complete);
 						EntityUtils.rotateEntityToPoint(entity, e.DotComponent.getDotWorldPosition(targetEntity));

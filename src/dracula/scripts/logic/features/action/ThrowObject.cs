@@ -74,17 +74,17 @@ namespace dracula.logic.features
 			base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                CameraEffects.WorkCenterComponent workCenter = entity.get<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.TYPE);
+                CameraEffects.WorkCenterComponent workCenter = entity.getComponent<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.typeId);
 
                 AddEntityToQueueEvent workRequest = workCenter.queueEvent;
                 if (workRequest != null)
                 {
                     d.Entity newEntity = GameContext.objectsManager.createAndBindEntity(myRole);
-                    newEntity.get<e.NameComponent>(e.NameComponent.TYPE).setName(myObjName);
+                    newEntity.getComponent<e.NameComponent>(e.NameComponent.typeId).setName(myObjName);
                     GameContext.objectsManager.bindEntity(newEntity);
 
-                    CameraEffects.BaseObjectComponent tdc = newEntity.get<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.TYPE);
-                    e.EntityView m = newEntity.get<e.EntityView>(e.EntityView.TYPE);
+                    CameraEffects.BaseObjectComponent tdc = newEntity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId);
+                    e.EntityView m = newEntity.getComponent<e.EntityView>(e.EntityView.typeId);
 
                     tdc.setScale(0.2f, 0.2f);
                     float oldScaleX = tdc.getScaleX();
@@ -119,11 +119,11 @@ namespace dracula.logic.features
                             tdc.setAngle(angle);
                         }
                     }, true);
-                    m.getArt().addDestroyHandler(new HookHandler(delegate { if (!tween.isFinished()) { tween.complete(false); tween.destroy(); } }));
+                    m.getAnimator().addDestroyHandler(new HookHandler(delegate { if (!tween.isFinished()) { tween.complete(false); tween.destroy(); } }));
                     
-                    TweenManager.start(tween);
+                    TweenManager.startTween(tween);
                     
-                    newEntity.get<e.FollowToDotComponent>(e.FollowToDotComponent.TYPE).onEndListener = delegate
+                    newEntity.getComponent<e.FollowToDotComponent>(e.FollowToDotComponent.typeId).onEndListener = delegate
                     {
                         if (!tween.isFinished())
                         {
@@ -147,9 +147,9 @@ namespace dracula.logic.features
 
         private void flyToTarget(d.Entity entity, Vector3 startPosition, Vector3 finishPosition)
         {
-            e.FlyComponent flyComponent = entity.get<e.FlyComponent>(GameContext.componentsManager.getType<e.FlyComponent>());
+            e.FlyComponent flyComponent = entity.getComponent<e.FlyComponent>(GameContext.componentsManager.getType<e.FlyComponent>());
             flyComponent.flySpeedFunction = () => mySpeed;
-            e.FollowToDotComponent followComponent = entity.get<e.FollowToDotComponent>(GameContext.componentsManager.getType<e.FollowToDotComponent>());
+            e.FollowToDotComponent followComponent = entity.getComponent<e.FollowToDotComponent>(GameContext.componentsManager.getType<e.FollowToDotComponent>());
             followComponent.isFlying = true;
 
 		    float shakeY = Math.Abs(finishPosition.x - startPosition.x) < 0.4 ? 0 : -(0.01f) + Math.Abs(finishPosition.x - startPosition.x);

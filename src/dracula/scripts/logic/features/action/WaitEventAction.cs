@@ -28,7 +28,7 @@ namespace dracula.logic.features
 		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
-			e.BlackboardComponent blackboardComponent = entity.get<e.BlackboardComponent>(e.BlackboardComponent.TYPE);
+			e.BlackboardComponent blackboardComponent = entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId);
 			IListenerHolder listener = blackboardComponent.blackboard.getParameter(str_waitEvent) as IListenerHolder;
 			if (listener != null)
 			{
@@ -42,7 +42,7 @@ namespace dracula.logic.features
 					complete();
 				}
 			});
-			entity.get<e.EntityView>(e.EntityView.TYPE).getArt().addDestroyHandler(new HookHandler(delegate
+			entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().addDestroyHandler(new HookHandler(delegate
 			{
 				listener.unlisten();
 				listener = null;

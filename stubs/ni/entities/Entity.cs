@@ -1,0 +1,59 @@
+// Stand-in for the ni framework's entities (namespace d): an entity holds its components by component type; one type id per component class.
+using System;
+using System.Collections.Generic;
+using Gameplay;
+
+namespace d
+{
+	public class ComponentType
+	{
+		public readonly Type componentClass;
+
+		internal ComponentType(Type componentClass)
+		{
+			this.componentClass = componentClass;
+		}
+	}
+
+	public class ComponentsManager
+	{
+		private readonly Dictionary<Type, ComponentType> myTypes = new Dictionary<Type, ComponentType>();
+
+		/// <summary>The one type id of component class T.</summary>
+		public ComponentType getType<T>()
+		{
+			ComponentType type;
+			if (!myTypes.TryGetValue(typeof(T), out type))
+			{
+				type = new ComponentType(typeof(T));
+				myTypes[typeof(T)] = type;
+			}
+			return type;
+		}
+	}
+
+	public class Entity
+	{
+		private readonly Dictionary<ComponentType, object> myComponents = new Dictionary<ComponentType, object>();
+
+		/// <summary>The component of that type, or null where the entity has none.</summary>
+		public T getComponent<T>(ComponentType type) where T : class
+		{
+			object component;
+			return myComponents.TryGetValue(type, out component) ? component as T : null;
+		}
+
+		internal void addComponent(ComponentType type, object component)
+		{
+			myComponents[type] = component;
+		}
+	}
+}
+
+namespace ni.game.logic
+{
+	/// <summary>The entity class the registry creates: d.Entity under its other name.</summary>
+	public class EntityObject : d.Entity
+	{
+	}
+}
