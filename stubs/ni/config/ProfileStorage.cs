@@ -7,7 +7,7 @@ using System.Text.Json.Nodes;
 
 namespace ni.config
 {
-	public class ProfileStorage
+	public partial class ProfileStorage
 	{
 		private JsonObject myRoot;
 		private bool myInitialized;

@@ -122,7 +122,7 @@ namespace dracula.logic
 		//itemNum != faceTypeID
 		public static bool isShopItemPurchased(int itemNum)
 		{
-			return GameContext.settingsStorage.hasKey(GameContext.getState() + "_SHOP_ITEM_PURCHASED_" + itemNum);
+			return GameContext.userProfiles.hasKey(GameContext.getLevelsKeyPrefix() + "_SHOP_ITEM_PURCHASED_" + itemNum);
 		}
 
 		public static Str getRandomIdleSequence(d.Entity entity)
@@ -136,39 +136,39 @@ namespace dracula.logic
 
 		public static int getEvidenceVariableValue(int evidenceIndex)
 		{
-			return GameContext.statLogic.getVariableValueAsInt(Str.create("evidence" + evidenceIndex));
+			return GameContext.gameVariableRegistry.getVariableValueAsInt(Str.create("evidence" + evidenceIndex));
 		}
 
 		public static bool isEvidenceFound(string evidenceIndexString)
 		{
-			return GameContext.settingsStorage.getBool(GameContext.getState() + "_EVIDENCE_FOUND_" + evidenceIndexString);
+			return GameContext.userProfiles.getBool(GameContext.getLevelsKeyPrefix() + "_EVIDENCE_FOUND_" + evidenceIndexString);
 		}
 
 		public static int getCriminalTagVariableValue(int criminalTagIndex)
 		{
-			return GameContext.statLogic.getVariableValueAsInt(Str.create("criminalTag" + criminalTagIndex));
+			return GameContext.gameVariableRegistry.getVariableValueAsInt(Str.create("criminalTag" + criminalTagIndex));
 		}
 
 		public static bool isCriminalTagFound(int criminalTagIndex)
 		{
-			return GameContext.settingsStorage.getBool(GameContext.getState() + "_CRIMINAL_TAG_FOUND_" + criminalTagIndex);
+			return GameContext.userProfiles.getBool(GameContext.getLevelsKeyPrefix() + "_CRIMINAL_TAG_FOUND_" + criminalTagIndex);
 		}
 
 		public static bool isCriminalTagWasShown(int criminalTagIndex)
 		{
-			return GameContext.settingsStorage.getBool(GameContext.getState() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex);
+			return GameContext.userProfiles.getBool(GameContext.getLevelsKeyPrefix() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex);
 		}
 
 		public static void setCriminalTagShown(int criminalTagIndex)
 		{
-			GameContext.settingsStorage.setBool(GameContext.getState() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex, true);
+			GameContext.userProfiles.setValue(GameContext.getLevelsKeyPrefix() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex, true);
 		}
 
 		public static void setTotalCoinsText(ni.game.based.text.TextObjectTMP textObject)
 		{
 			if (textObject != null)
 			{
-				int shopPoints = GameContext.settingsStorage.getInt(GameContext.getState() + "_SHOP_POINTS");
+				int shopPoints = GameContext.userProfiles.getValue(GameContext.getLevelsKeyPrefix() + "_SHOP_POINTS");
 				textObject.setTextAsIs(StringUtils.formatInt(shopPoints));
 			}
 		}

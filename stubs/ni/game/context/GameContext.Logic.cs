@@ -1,6 +1,7 @@
-// Stand-in for the ni framework's GameContext logic services: the component types and the object registry.
+// Stand-in for the ni framework's GameContext logic services: the component types, the object registry and the prefix of the level keys in the profile.
 using d;
 using ni.game.logic;
+using ni.utils.str;
 
 namespace Gameplay
 {
@@ -9,5 +10,14 @@ namespace Gameplay
 		public static ComponentsManager componentsManager = new ComponentsManager();
 
 		public static ObjectsRegistry objectsManager = new ObjectsRegistry();
+
+		/// <summary>The gameplay mode whose level keys the profile holds (the first of newbie/expert/relax until modes are chosen).</summary>
+		private static Str myLevelsKeyPrefix = Str.create("newbie");
+
+		/// <summary>Prefix of the current gameplay mode's level keys in the profile, e.g. "newbie" in "newbie_SHOP_POINTS".</summary>
+		public static Str getLevelsKeyPrefix()
+		{
+			return myLevelsKeyPrefix;
+		}
 	}
 }
