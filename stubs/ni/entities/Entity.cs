@@ -5,13 +5,11 @@ using Gameplay;
 
 namespace d
 {
+	/// <summary>Identifies one component class.</summary>
 	public class ComponentType
 	{
-		public readonly Type componentClass;
-
-		internal ComponentType(Type componentClass)
+		internal ComponentType()
 		{
-			this.componentClass = componentClass;
 		}
 	}
 
@@ -25,7 +23,7 @@ namespace d
 			ComponentType type;
 			if (!myTypes.TryGetValue(typeof(T), out type))
 			{
-				type = new ComponentType(typeof(T));
+				type = new ComponentType();
 				myTypes[typeof(T)] = type;
 			}
 			return type;
