@@ -1,25 +1,6 @@
-// Stand-in for the ni framework's text object, number formatting and value conversion, only as far as DraculaLogicHelper calls them (the windows part of the stand-in may hold fuller ones: keep one).
+// Stand-in for the ni framework's number formatting and value conversion.
 using System;
 using System.Globalization;
-
-namespace ni.game.based.text
-{
-	public class TextObjectTMP : BaseObject
-	{
-		private string myText = "";
-
-		/// <summary>Shows the text untranslated.</summary>
-		public void setTextAsIs(string text)
-		{
-			myText = text ?? "";
-		}
-
-		public string getText()
-		{
-			return myText;
-		}
-	}
-}
 
 namespace ni.utils.str
 {
