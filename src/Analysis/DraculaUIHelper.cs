@@ -137,7 +137,7 @@ namespace dracula.ui
 				(JobHandle)EntityUtils.getObjectFromBlackboard(entity, str_otherCirclesRunnerJob);
 			if (otherCirclesRunnerJob != null)
 			{
-				GameContext.Dispatcher.removeJob(otherCirclesRunnerJob);
+				GameContext.jobManager.removeJob(otherCirclesRunnerJob);
 			}
 		}
 
@@ -153,15 +153,15 @@ namespace dracula.ui
 			
 			removeCirclesEffect(entity);
 			
-			var entityView = entity.getComponent<EntityView>(EntityView.componentType);
+			var entityView = entity.getComponent<EntityView>(EntityView.typeId);
 			
-			GameContext.Dispatcher.addJob(0, () => {_runCircle(entityView.getWorldLevel(), circlesColor);}, 
+			GameContext.jobManager.addDelayed(0, () => {_runCircle(entityView.getWorldLevel(), circlesColor);}, 
 				"FirstCircleRunnerJob", false);
 			
 			if (circlesCount > 1)
 			{
 				JobHandle otherCirclesRunnerJob =
-					GameContext.Dispatcher.addJob(800,
+					GameContext.jobManager.addDelayed(800,
 						() => {_runCircle(entityView.getWorldLevel(), circlesColor);},
 						"OtherCirclesRunnerJob", true, circlesCount - 1);
 				EntityUtils.setBlackboardValue(entity, str_otherCirclesRunnerJob, otherCirclesRunnerJob);
@@ -171,7 +171,7 @@ namespace dracula.ui
 			{
 				IListenerHolder mouseClickListener = null;
 				mouseClickListener =
-					GameContext.EventsManager.registerListener<MouseClickEvent>((evt) =>
+					GameContext.eventsManager.registerListener<MouseClickEvent>((evt) =>
 					{
 						mouseClickListener.unlisten();
 						
@@ -181,7 +181,7 @@ namespace dracula.ui
 			
 			if (myLevelUnloadedListener == null)
 			{
-				myLevelUnloadedListener = GameContext.EventsManager.registerListener<LevelUnLoadedEvent>(evt =>
+				myLevelUnloadedListener = GameContext.eventsManager.registerListener<LevelUnLoadedEvent>(evt =>
 				{
 					for (int i = 0; i < myUsedCircles.Count; i++)
 					{
@@ -203,14 +203,14 @@ namespace dracula.ui
 			circle.rendererHolder.updateShader();
 			
 			Tween scaleTween = TweenFactory.scaleTween(circle.transform, 0.3f, 2.4f, true, 3);
-			TweenManager.addTween(scaleTween);
+			TweenManager.startTween(scaleTween);
 			
 			Tween alphaTween = TweenFactory.alphaTween(circle.rendererHolder, true, 1, 0, 0.7f, null);
 			alphaTween.setCompleteHandler(() => {freeCircle(circle);});
 			
-			GameContext.Dispatcher.addJob(2300, () =>
+			GameContext.jobManager.addDelayed(2300, () =>
 			{
-				TweenManager.addTween(alphaTween);
+				TweenManager.startTween(alphaTween);
 				
 			}, "AlphaTweenRunnerJob", false);
 		}
@@ -240,7 +240,7 @@ namespace dracula.ui
 			{
 				myCirclesHolder = BaseObject.createObject<BaseObject>();
 				myCirclesHolder.name = "CirclesHolder";
-				GameContext.addToWorld(myCirclesHolder);
+				GameContext.addObject(myCirclesHolder);
 				myCirclesHolder.setActive(false);
 			}
 

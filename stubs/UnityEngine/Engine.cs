@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public static class PlayerLoop
+	public static partial class PlayerLoop
 	{
 		/// <summary>Length of one frame in seconds.</summary>
 		public const float FRAME_TIME = 1f / 30f;
@@ -69,17 +69,17 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Time
+	public static partial class Time
 	{
 		public static float realtimeSinceStartup;
 	}
 
-	public static class Application
+	public static partial class Application
 	{
 		public static int targetFrameRate = -1;
 	}
 
-	public static class QualitySettings
+	public static partial class QualitySettings
 	{
 		public static int vSyncCount;
 		public static int qualityLevel { get; private set; }
@@ -91,12 +91,12 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public class ExecuteInEditMode : Attribute
+	public partial class ExecuteInEditMode : Attribute
 	{
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public class RangeAttribute : Attribute
+	public partial class RangeAttribute : Attribute
 	{
 		public readonly float min;
 		public readonly float max;

@@ -148,7 +148,7 @@ namespace UnityEngine
 		public Vector3 max => center + size / 2;
 	}
 
-	public static class Mathf
+	public static partial class Mathf
 	{
 		public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
@@ -156,7 +156,7 @@ namespace UnityEngine
 		public static float Min(float a, float b) { return a < b ? a : b; }
 	}
 
-	public static class Random
+	public static partial class Random
 	{
 		private static readonly System.Random myRandom = new System.Random();
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Object
+	public partial class Object
 	{
 		public string name { get; set; }
 
@@ -37,7 +37,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Component : Object
+	public partial class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
 
@@ -71,16 +71,16 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
+	public partial class Behaviour : Component
 	{
 		public bool enabled = true;
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 	}
 
-	public sealed class GameObject : Object
+	public sealed partial class GameObject : Object
 	{
 		internal static readonly List<GameObject> liveObjects = new List<GameObject>();
 
@@ -165,7 +165,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Transform : Component
+	public partial class Transform : Component
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		private Transform myParent;
@@ -206,7 +206,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class RectTransform : Transform
+	public partial class RectTransform : Transform
 	{
 		public Vector2 pivot;
 		public Vector2 sizeDelta;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Shader : Object
+	public partial class Shader : Object
 	{
 		private static readonly Dictionary<string, Shader> myShaders = new Dictionary<string, Shader>();
 
@@ -19,7 +19,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Material : Object
+	public partial class Material : Object
 	{
 		private readonly Dictionary<string, object> myProperties = new Dictionary<string, object>();
 
@@ -41,7 +41,7 @@ namespace UnityEngine
 		public bool HasProperty(string property) { return myProperties.ContainsKey(property); }
 	}
 
-	public class ParticleSystem : Component
+	public partial class ParticleSystem : Component
 	{
 		public struct MainModule
 		{

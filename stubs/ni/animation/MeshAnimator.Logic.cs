@@ -13,7 +13,7 @@ namespace ni.animation.mesh
 		indicator
 	}
 
-	public class Sequence
+	public partial class Sequence
 	{
 		public readonly Str name;
 		public float fps = 10f;
@@ -26,7 +26,7 @@ namespace ni.animation.mesh
 		}
 	}
 
-	public class SequencePart
+	public partial class SequencePart
 	{
 		public readonly Str mySequenceName;
 		public readonly object mySequencePart;
@@ -99,9 +99,9 @@ namespace ni.animation
 {
 	public static partial class AnimatorRegistry
 	{
-		public static BaseObject createFromResource(Str resourceName, bool isActive)
+		public static BaseObject createFromResource(Str resourceName, bool isActive, bool addCollider = false, bool isUI = false)
 		{
-			return createFromResource<MeshAnimator>(resourceName, isActive);
+			return createFromResource<MeshAnimator>(resourceName, isActive, addCollider, null, isUI);
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ni.audio
 {
-	public class SoundManager
+	public partial class SoundManager
 	{
 		public readonly List<string> playedSounds = new List<string>();
 		public string currentMusic;

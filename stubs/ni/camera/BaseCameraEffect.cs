@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace ni.camera.effects
 {
-	public class BaseCameraEffect : BaseObject
+	public partial class BaseCameraEffect : BaseObject
 	{
 		public Shader shader;
 		public Material material;

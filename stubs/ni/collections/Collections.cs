@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace C
 {
-	public class LookupTable<K, V> : IEnumerable<KeyValuePair<K, V>>
+	public partial class LookupTable<K, V> : IEnumerable<KeyValuePair<K, V>>
 	{
 		private readonly Dictionary<K, V> myItems = new Dictionary<K, V>();
 
@@ -45,7 +45,7 @@ namespace C
 		}
 	}
 
-	public class ItemList<T> : IEnumerable<T>
+	public partial class ItemList<T> : IEnumerable<T>
 	{
 		private readonly List<T> myItems;
 
@@ -90,7 +90,7 @@ namespace C
 		}
 	}
 
-	public class EntityCollection<T>
+	public partial class EntityCollection<T>
 	{
 		private readonly List<T> myItems;
 

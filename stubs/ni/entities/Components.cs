@@ -16,7 +16,7 @@ using UnityEngine;
 namespace e
 {
 	/// <summary>One key/value store.</summary>
-	public class Blackboard
+	public partial class Blackboard
 	{
 		private readonly Dictionary<Str, object> myValues = new Dictionary<Str, object>();
 
@@ -45,13 +45,13 @@ namespace e
 		}
 	}
 
-	public class BlackboardComponent
+	public partial class BlackboardComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<BlackboardComponent>();
 		public readonly Blackboard blackboard = new Blackboard();
 	}
 
-	public class EntityView
+	public partial class EntityView
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<EntityView>();
 		private MeshAnimator myAnimator;
@@ -67,7 +67,7 @@ namespace e
 		}
 	}
 
-	public class DescriptorComponent
+	public partial class DescriptorComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<DescriptorComponent>();
 		public GameObjectDescriptor descriptor;
@@ -89,7 +89,7 @@ namespace e
 		}
 	}
 
-	public class NameComponent
+	public partial class NameComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<NameComponent>();
 		private Str myName;
@@ -117,7 +117,7 @@ namespace e
 		}
 	}
 
-	public class DotComponent
+	public partial class DotComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<DotComponent>();
 		private readonly List<Dot> myDots = new List<Dot>();
@@ -142,14 +142,14 @@ namespace e
 		}
 	}
 
-	public class FlyComponent
+	public partial class FlyComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<FlyComponent>();
 		public FloatGetter flySpeedFunction = () => 0.05f;
 	}
 
 	/// <summary>Moves the entity through POINTS on gameplay time; at the last one calls onEndListener once.</summary>
-	public class FollowToDotComponent
+	public partial class FollowToDotComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<FollowToDotComponent>();
 		/// <summary>Distance a walking entity covers per frame.</summary>
@@ -199,7 +199,7 @@ namespace e
 	}
 
 	/// <summary>Plays the entity's animator; its end hook runs each time the current sequence ends.</summary>
-	public class AnimationController
+	public partial class AnimationController
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<AnimationController>();
 		private readonly MeshAnimator myAnimator;
@@ -224,7 +224,7 @@ namespace e
 namespace CameraEffects
 {
 	/// <summary>The entity's object in the scene: position, scale and angle.</summary>
-	public class BaseObjectComponent
+	public partial class BaseObjectComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<BaseObjectComponent>();
 		private BaseObject myBaseObject;
@@ -276,7 +276,7 @@ namespace CameraEffects
 	}
 
 	/// <summary>A building that takes work: it keeps the last request of an entity queued for work at it.</summary>
-	public class WorkCenterComponent
+	public partial class WorkCenterComponent
 	{
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<WorkCenterComponent>();
 		public AddEntityToQueueEvent queueEvent;
@@ -298,7 +298,7 @@ namespace CameraEffects
 namespace ni.game.logic.workqueue
 {
 	/// <summary>An entity is queued for work at a work center.</summary>
-	public class AddEntityToQueueEvent : AbstractEvent
+	public partial class AddEntityToQueueEvent : AbstractEvent
 	{
 		public readonly Entity myWorkCenter;
 		public readonly Entity myEntity;
@@ -314,7 +314,7 @@ namespace ni.game.logic.workqueue
 namespace ni.game.spots
 {
 	/// <summary>A named point of an entity, offset from its position.</summary>
-	public class Dot
+	public partial class Dot
 	{
 		public readonly Str myData;
 		public readonly Vector3 myOffset;
@@ -323,6 +323,18 @@ namespace ni.game.spots
 		{
 			myData = name;
 			myOffset = offset;
+		}
+	}
+}
+
+namespace e
+{
+	public partial class EntityView
+	{
+		/// <summary>The object the entity is shown by in the world: its art.</summary>
+		public ni.game.based.BaseObject getWorldLevel()
+		{
+			return getAnimator();
 		}
 	}
 }

@@ -6,14 +6,14 @@ using Gameplay;
 namespace d
 {
 	/// <summary>Identifies one component class.</summary>
-	public class ComponentType
+	public partial class ComponentType
 	{
 		internal ComponentType()
 		{
 		}
 	}
 
-	public class ComponentsManager
+	public partial class ComponentsManager
 	{
 		private readonly Dictionary<Type, ComponentType> myTypes = new Dictionary<Type, ComponentType>();
 
@@ -30,7 +30,7 @@ namespace d
 		}
 	}
 
-	public class Entity
+	public partial class Entity
 	{
 		private readonly Dictionary<ComponentType, object> myComponents = new Dictionary<ComponentType, object>();
 
@@ -51,7 +51,7 @@ namespace d
 namespace ni.game.logic
 {
 	/// <summary>The entity class the registry creates: d.Entity under its other name.</summary>
-	public class EntityObject : d.Entity
+	public partial class EntityObject : d.Entity
 	{
 	}
 }

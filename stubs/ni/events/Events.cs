@@ -8,7 +8,7 @@ namespace ni.events
 
 	public delegate void EventCallback<T>(T evt);
 
-	public class AbstractEvent
+	public partial class AbstractEvent
 	{
 	}
 
@@ -18,7 +18,7 @@ namespace ni.events
 		void unlisten();
 	}
 
-	public class EventsManager
+	public partial class EventsManager
 	{
 		private class ListenerHolder : IListenerHolder
 		{
@@ -85,7 +85,7 @@ namespace ni.game.gameresources.events
 	using ni.events;
 
 	/// <summary>A button or trigger action, e.g. "GOTO_MAP" or "PLAY_LEVEL_1".</summary>
-	public class ActionEvent : AbstractEvent
+	public partial class ActionEvent : AbstractEvent
 	{
 		public readonly string ACTION;
 		public readonly object myParameter;
@@ -103,7 +103,7 @@ namespace ni.game.logic
 	using ni.events;
 
 	/// <summary>A named trigger of the game logic has fired, with its parameter.</summary>
-	public class TriggerCompletedEvent : AbstractEvent
+	public partial class TriggerCompletedEvent : AbstractEvent
 	{
 		public readonly string TRIGGER_ACTION;
 		public readonly object myParameter;

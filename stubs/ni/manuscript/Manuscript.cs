@@ -17,7 +17,7 @@ namespace ni.manuscript.expressions
 namespace ni.manuscript.expressions.functions
 {
 	/// <summary>Script command "&lt;name&gt; text": opens a tutorial message box with the text.</summary>
-	public class OpenTutorialBox : IManuscriptExpression
+	public partial class OpenTutorialBox : IManuscriptExpression
 	{
 		private readonly string myName;
 		protected BaseTutorialWindow myMessageWindow;
@@ -53,7 +53,7 @@ namespace ni.manuscript.expressions.functions
 
 namespace ni.manuscript
 {
-	public static class Manuscript
+	public static partial class Manuscript
 	{
 		private static readonly Dictionary<string, IManuscriptExpression> myFactories = new Dictionary<string, IManuscriptExpression>();
 
@@ -69,7 +69,7 @@ namespace ni.manuscript
 		}
 	}
 
-	public static class ManuscriptEngine
+	public static partial class ManuscriptEngine
 	{
 		private static bool myIsExecutionAllowed = true;
 		private static readonly Queue<System.Action> myPending = new Queue<System.Action>();

@@ -10,9 +10,9 @@ using UnityEngine;
 
 namespace ni.serialization
 {
-	public class JsonSerializer
+	public partial class JsonSerializer
 	{
-		public class Array
+		public partial class Array
 		{
 			private readonly JsonArray myArray;
 
@@ -176,7 +176,7 @@ namespace ni.serialization
 		}
 	}
 
-	public static class SerializerHelper
+	public static partial class SerializerHelper
 	{
 		/// <summary>"r,g,b,a" with invariant decimals.</summary>
 		public static string stringFromColor(Color color)
@@ -199,7 +199,7 @@ namespace ni.serialization
 
 namespace ni.utils.json
 {
-	public class JSONNode
+	public partial class JSONNode
 	{
 		public readonly string Value;
 

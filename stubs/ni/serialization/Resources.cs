@@ -4,7 +4,7 @@ using System.IO;
 
 namespace ni.serialization
 {
-	public static class Resources
+	public static partial class Resources
 	{
 		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 

@@ -84,7 +84,7 @@ namespace Gameplay
 		}
 	}
 
-	public class LeadsToEndlessLoop : System.Exception
+	public partial class LeadsToEndlessLoop : System.Exception
 	{
 		public LeadsToEndlessLoop(string message) : base(message)
 		{

@@ -8,7 +8,7 @@ namespace b
 
 	public delegate void JobCallback();
 
-	public class JobHandle
+	public partial class JobHandle
 	{
 		public readonly string name;
 		public bool isFinished;
@@ -24,7 +24,7 @@ namespace b
 		}
 	}
 
-	public class JobManager
+	public partial class JobManager
 	{
 		private readonly List<JobHandle> myJobs = new List<JobHandle>();
 		private readonly bool myIsGameplay;

@@ -12,7 +12,7 @@ namespace Gameplay
 	public delegate float FloatGetter();
 
 	/// <summary>A curve that maps progress to eased progress; a FloatTween made with one follows it.</summary>
-	public class EaseCurve
+	public partial class EaseCurve
 	{
 		private readonly EaseFunction myFunction;
 
@@ -27,7 +27,7 @@ namespace Gameplay
 		}
 	}
 
-	public static class Ease
+	public static partial class Ease
 	{
 		public static readonly EaseFunction Linear = t => t;
 		public static readonly EaseFunction InQuad = t => t * t;
@@ -36,14 +36,14 @@ namespace Gameplay
 		public static readonly EaseFunction setSmoothInside = t => t * t * (3 - 2 * t);
 	}
 
-	public static class EaseIn
+	public static partial class EaseIn
 	{
 		public static readonly EaseFunction Back = t => { float s = 1.70158f; return t * t * ((s + 1) * t - s); };
 		public static readonly EaseFunction sine = t => 1 - (float)Math.Cos(t * Math.PI / 2);
 		public static readonly EaseFunction ease = t => t * t * t;
 	}
 
-	public class Tween
+	public partial class Tween
 	{
 		protected float myDuration;
 		protected float myTime;
@@ -221,7 +221,7 @@ namespace Gameplay
 		}
 	}
 
-	public class FloatTween : Tween
+	public partial class FloatTween : Tween
 	{
 		private readonly float myFrom;
 		private readonly float myTo;
@@ -256,7 +256,7 @@ namespace Gameplay
 	}
 
 	/// <summary>Runs its tweens one after another.</summary>
-	public class TweenSequence : Tween
+	public partial class TweenSequence : Tween
 	{
 		private readonly Tween[] myTweens;
 		private int myIndex;
@@ -314,7 +314,7 @@ namespace Gameplay
 		}
 	}
 
-	public static class TweenManager
+	public static partial class TweenManager
 	{
 		private static readonly List<Tween> myTweens = new List<Tween>();
 

@@ -16,20 +16,20 @@ using UnityEngine;
 namespace ni.events
 {
 	/// <summary>The current player profile has changed.</summary>
-	public class UserChangedEvent : AbstractEvent
+	public partial class UserChangedEvent : AbstractEvent
 	{
 	}
 }
 
 namespace ni.game.based
 {
-	public abstract class BaseObjectFabric
+	public abstract partial class BaseObjectFabric
 	{
 		public abstract BaseObject create(Str path);
 	}
 
 	/// <summary>Opens windows of type T: with or without fog, shown at once or left hidden.</summary>
-	public class BaseObjectFabric<T> : BaseObjectFabric where T : UIWindowBaseObject
+	public partial class BaseObjectFabric<T> : BaseObjectFabric where T : UIWindowBaseObject
 	{
 		private readonly bool myWithFog;
 		private readonly bool myIsShown;
@@ -66,7 +66,7 @@ namespace ni.ui
 	public delegate void WindowTweenDelegate(BaseObject window);
 
 	/// <summary>Creates controls and windows from their layout files and keeps the open windows.</summary>
-	public class WindowsManager
+	public partial class WindowsManager
 	{
 		private readonly List<UIWindowBaseObject> myWindows = new List<UIWindowBaseObject>();
 		private readonly List<BaseObject> myFogs = new List<BaseObject>();
@@ -128,7 +128,7 @@ namespace ni.ui
 		}
 	}
 
-	public class UIWindowBaseObject : BaseObject, IAlphable
+	public partial class UIWindowBaseObject : BaseObject, IAlphable
 	{
 		public WindowType windowType;
 		private float myAlpha = 1f;
@@ -186,7 +186,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A window: its CloseButton closes it, its Logo is placed by setLogoPosition.</summary>
-	public class UIWindowBase : UIWindowBaseObject
+	public partial class UIWindowBase : UIWindowBaseObject
 	{
 		public MeshAnimatorObject myLogo;
 
@@ -228,7 +228,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A back made of parts; its size is the sum of the parts' widths and heights.</summary>
-	public class Multiline : MeshAnimatorObject
+	public partial class Multiline : MeshAnimatorObject
 	{
 		public float[] myWidths = { 0.5f, 0.5f, 0f, 0.5f };
 		public float[] myHeights = { 0.5f, 0.5f, 0f, 0.5f };
@@ -275,7 +275,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A text with its line height.</summary>
-	public class NITextContainer : BaseObject
+	public partial class NITextContainer : BaseObject
 	{
 		public float HeightStep = 0.3f;
 		private TextObjectTMP myText;
@@ -310,7 +310,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A popup's content: children placed by constraints.</summary>
-	public class PopupContent : BaseObject
+	public partial class PopupContent : BaseObject
 	{
 		private readonly List<ConstraintBinding> myLayouts = new List<ConstraintBinding>();
 
@@ -330,7 +330,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A popup with a title text on a multiline back; it shows (fading in) after its show timeout and hides after its hide timeout.</summary>
-	public class InfoPopupBase : UIWindowBase
+	public partial class InfoPopupBase : UIWindowBase
 	{
 		protected NITextContainer myTitleHolder;
 		protected PopupContent myContent;
@@ -454,7 +454,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A question with an action button (runs the action delegate) and a cancel button; both close it.</summary>
-	public class ConfirmationWindowMesh : UIWindowBase
+	public partial class ConfirmationWindowMesh : UIWindowBase
 	{
 		private ActionCallback myActionDelegate;
 
@@ -491,7 +491,7 @@ namespace ni.ui
 	}
 
 	/// <summary>A message with an OK button that closes it.</summary>
-	public class InfoWindow : UIWindowBase
+	public partial class InfoWindow : UIWindowBase
 	{
 		protected override void onCreated()
 		{
@@ -506,7 +506,7 @@ namespace ni.ui
 	}
 
 	/// <summary>Options: the checkboxes in the layout store their state in the player's profile under their names.</summary>
-	public class OptionsWindow : UIWindowBase
+	public partial class OptionsWindow : UIWindowBase
 	{
 		protected override void onCreated()
 		{
@@ -521,7 +521,7 @@ namespace ni.ui
 		}
 	}
 
-	public class AuthorsWindow : UIWindowBase
+	public partial class AuthorsWindow : UIWindowBase
 	{
 		protected override void onCreated()
 		{
@@ -542,7 +542,7 @@ namespace ni.ui
 	}
 
 	/// <summary>Lists the player profiles; a name selects it, Select makes it current, Delete removes it (after confirmation), Create adds one.</summary>
-	public class ChangePlayerWindow : UIWindowBase
+	public partial class ChangePlayerWindow : UIWindowBase
 	{
 		protected string mySlideAreaName;
 		protected string mySelectPlayerButtonName;
@@ -637,7 +637,7 @@ namespace ni.ui.alignment
 	}
 
 	/// <summary>Keeps an object under (TOP) or above (BOTTOM) another one, with offsets.</summary>
-	public class ConstraintBinding
+	public partial class ConstraintBinding
 	{
 		private readonly BaseObject myTarget;
 		private readonly BaseObject myAnchorObject;

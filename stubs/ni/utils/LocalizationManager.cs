@@ -7,7 +7,7 @@ using ni.serialization;
 
 namespace ni.utils.str
 {
-	public class LocalizationManager
+	public partial class LocalizationManager
 	{
 		private Dictionary<string, string> myStrings;
 		private static readonly Regex myKeyPattern = new Regex("%[A-Za-z0-9_.?!:\\-]+%");

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace ni.utils.math
 {
-	public static class NIMathUtils
+	public static partial class NIMathUtils
 	{
 		private static readonly Random myRandom = new Random();
 

@@ -1,7 +1,7 @@
 // Stand-in for the ni framework's pair of values.
 namespace ni.utils
 {
-	public class Pair<A, B>
+	public partial class Pair<A, B>
 	{
 		private readonly A myFirst;
 		private readonly B mySecond;

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 
 namespace ni.utils.str
 {
-	public sealed class Str
+	public sealed partial class Str
 	{
 		private static readonly ConcurrentDictionary<string, Str> myPool = new ConcurrentDictionary<string, Str>();
 

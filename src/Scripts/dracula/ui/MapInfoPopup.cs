@@ -32,16 +32,16 @@ namespace dracula.ui
 			myBestTime.Text.setText(string.Empty);
 
 			//Lock level if a player does not pass it
-			var value = GameContext.TranslationManager.translate(LEVEL_NOT_AVAILABLE);
+			var value = GameContext.TranslationManager.getLocalizedString(LEVEL_NOT_AVAILABLE);
 			if (levelNumber <= LogicHelper.getFirstNotPassedLevel() ||
 				(GameRules.DebugShowLockedLevels() && GameRules.ShowLockedLevelsInfo()))
 			{
-				var playTimes = GameContext.UserAccount.getIntVariable(gameplayMode + "_PLAY_TIMES_LEVEL_" + levelNumber);
-				value = string.Format(GameContext.TranslationManager.translate(LEVEL_PLAYED_TIMES), StringUtils.formatInt(playTimes));
+				var playTimes = GameContext.userProfiles.getValue(gameplayMode + "_PLAY_TIMES_LEVEL_" + levelNumber);
+				value = string.Format(GameContext.TranslationManager.getLocalizedString(LEVEL_PLAYED_TIMES), StringUtils.formatInt(playTimes));
 				myPlayedTime.Text.setText(value);
 				if (GameContext.isSurvivalMode())
 				{
-					value = string.Format(GameContext.TranslationManager.translate(best_time_with_value), StringUtils.millisecondsToTimeString(GameContext.UserAccount.getIntVariable(gameplayMode + "_BEST_TIME_LEVEL_" + levelNumber)));
+					value = string.Format(GameContext.TranslationManager.getLocalizedString(best_time_with_value), StringUtils.millisecondsToTimeString(GameContext.userProfiles.getValue(gameplayMode + "_BEST_TIME_LEVEL_" + levelNumber)));
 					myBestTime.Text.setText(value);
 				}
 			} 
@@ -87,13 +87,13 @@ namespace dracula.ui
 
 			myContent.addChild(myBestTime);
 
-			myContent.addLayout( new CB(myPlayedTime, myTitleHolder, Anchor.TOP, 0, 0));
-			myContent.addLayout(new CB(myBestTime, myPlayedTime, Anchor.TOP, 0, 0));
+			myContent.addLayout( new ConstraintBinding(myPlayedTime, myTitleHolder, Anchor.TOP, 0, 0));
+			myContent.addLayout(new ConstraintBinding(myBestTime, myPlayedTime, Anchor.TOP, 0, 0));
 		}
 
 		protected override void onCreated()
 		{
-			var tutorialVar = GameContext.UserVariables.getVariable(SystemStrings.str_IsTutorialActive);
+			var tutorialVar = GameContext.gameVariableRegistry.getVariable(SystemStrings.str_IsTutorialActive);
 			var tutorialVarListenerId = tutorialVar.addValueListener(delegate (CalcVarBase calcVar, float oldValue, float newValue) {
 				myIsShowEnabled = TypeConvert.asFloat(newValue) <= 0;
 			});

@@ -9,7 +9,7 @@ using ni.utils.str;
 
 namespace ni.game.achievements
 {
-	public class Achieve
+	public partial class Achieve
 	{
 		private readonly int myId;
 		private readonly string myNameKey;
@@ -55,7 +55,7 @@ namespace ni.game.achievements
 		}
 	}
 
-	public static class AchieveManager
+	public static partial class AchieveManager
 	{
 		private static readonly List<Achieve> myAchieves = new List<Achieve>();
 		private static readonly Queue<Achieve> myShowQueue = new Queue<Achieve>();

@@ -15,7 +15,7 @@ using UnityEngine;
 namespace ni.game.based
 {
 	/// <summary>Where an object is heading (its lerp targets).</summary>
-	public class TransformData
+	public partial class TransformData
 	{
 		public bool isLerpEnabled;
 		public float lerpSpeed;
@@ -197,7 +197,7 @@ namespace ni.game.based
 		}
 	}
 
-	public static class PositionHelper
+	public static partial class PositionHelper
 	{
 		public static Vector3 setLocalPositionY(Vector3 position, float y)
 		{
@@ -212,6 +212,48 @@ namespace ni.game.based
 		public static Vector3 changePositionX(Vector3 position, float x)
 		{
 			return new Vector3(x, position.y, position.z);
+		}
+	}
+}
+
+namespace ni.game.based
+{
+	public static partial class PositionHelper
+	{
+		public static Vector3 setPosX(Vector3 position, float x)
+		{
+			return new Vector3(x, position.y, position.z);
+		}
+
+		public static Vector3 changeX(Vector3 position, float x)
+		{
+			return new Vector3(x, position.y, position.z);
+		}
+
+		public static Vector3 offsetX(Vector3 position, float dx)
+		{
+			return new Vector3(position.x + dx, position.y, position.z);
+		}
+
+		public static Vector3 withZ(Vector3 position, float z)
+		{
+			return new Vector3(position.x, position.y, z);
+		}
+
+		public static void setPosZ(Transform transform, float z)
+		{
+			transform.localPosition = withZ(transform.localPosition, z);
+		}
+
+		public static void setLocalPositionX(Transform transform, float x)
+		{
+			transform.localPosition = setPosX(transform.localPosition, x);
+		}
+
+		public static void offsetLocalY(Transform transform, float dy)
+		{
+			var p = transform.localPosition;
+			transform.localPosition = new Vector3(p.x, p.y + dy, p.z);
 		}
 	}
 }

@@ -5,7 +5,7 @@ using ni.utils.str;
 
 namespace ni.game.briefings
 {
-	public class DialogFrame
+	public partial class DialogFrame
 	{
 		public Str myBackgroundRes;
 		public Str myLeftRes;
@@ -14,7 +14,7 @@ namespace ni.game.briefings
 		public string myRightText;
 	}
 
-	public class Dialog
+	public partial class Dialog
 	{
 		private readonly List<DialogFrame> myFrames;
 		private int myCurrentFrame;
@@ -57,7 +57,7 @@ namespace ni.game.briefings
 namespace ni.ui
 {
 	/// <summary>Shows a dialog's frames; a click shows the next one, after the last it closes.</summary>
-	public class BaseDialogWindow : UIWindowBase
+	public partial class BaseDialogWindow : UIWindowBase
 	{
 		protected Dialog currentDialog;
 

@@ -11,13 +11,19 @@ namespace Gameplay
 
 		public static ObjectsRegistry objectsManager = new ObjectsRegistry();
 
-		/// <summary>The gameplay mode whose level keys the profile holds (the first of newbie/expert/relax until modes are chosen).</summary>
-		private static Str myLevelsKeyPrefix = Str.create("newbie");
+		/// <summary>The prefix used before the game has defined its gameplay modes.</summary>
+		private static readonly Str str_defaultLevelsKeyPrefix = Str.create("newbie");
 
 		/// <summary>Prefix of the current gameplay mode's level keys in the profile, e.g. "newbie" in "newbie_SHOP_POINTS".</summary>
 		public static Str getLevelsKeyPrefix()
 		{
-			return myLevelsKeyPrefix;
+			return getGameplayModeCount() == 0 ? str_defaultLevelsKeyPrefix : getGameplayMode();
+		}
+
+		/// <summary>The prefix of the gameplay mode at index.</summary>
+		public static Str getLevelsKeyPrefix(int index)
+		{
+			return getGameplayModeAt(index);
 		}
 	}
 }

@@ -12,7 +12,7 @@ using ni.utils.str;
 
 namespace ni.game.logic.actions
 {
-	public class ActionBase
+	public partial class ActionBase
 	{
 		private Str myType;
 		protected Str myObjName;
@@ -88,7 +88,7 @@ namespace ni.game.logic.actions
 		}
 	}
 
-	public static class ActionFabric
+	public static partial class ActionFabric
 	{
 		private static readonly LookupTable<Str, ActionBase> myActions = new LookupTable<Str, ActionBase>();
 
@@ -117,7 +117,7 @@ namespace ni.game.logic.actions
 	}
 
 	/// <summary>"variables": [{"name", "value"}]: adds each value to the game variable of that name.</summary>
-	public class ChangeVariablesAction : ActionBase
+	public partial class ChangeVariablesAction : ActionBase
 	{
 		public readonly List<CalcVarBase> myVariables = new List<CalcVarBase>();
 

@@ -5,7 +5,7 @@ using ni.utils.str;
 
 namespace ni.game.logic
 {
-	public class ResourceInfo
+	public partial class ResourceInfo
 	{
 		private readonly Str myName;
 		private readonly Str myIcon;
@@ -35,7 +35,7 @@ namespace ni.game.logic
 		}
 	}
 
-	public class DataModel
+	public partial class DataModel
 	{
 		private readonly Dictionary<Str, ResourceInfo> myResources = new Dictionary<Str, ResourceInfo>();
 
@@ -64,7 +64,7 @@ namespace ni.game.logic
 	}
 
 	/// <summary>The running game: its data model.</summary>
-	public class GameInstance
+	public partial class GameInstance
 	{
 		private readonly DataModel myDataModel;
 

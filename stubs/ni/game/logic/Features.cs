@@ -13,7 +13,7 @@ namespace ni.game.logic.features
 {
 	public delegate bool ClickConditionHook(Entity entity, FeatureBase feature, bool allConditionsCheckState);
 
-	public class FeatureBase
+	public partial class FeatureBase
 	{
 		/// <summary>The game's last word on whether a click may run a feature's actions.</summary>
 		public static ClickConditionHook myClickConditionHook;
@@ -140,7 +140,7 @@ namespace ni.game.logic.features
 	}
 
 	/// <summary>A worker's job; its "returnedToBase" feature runs when the worker is back.</summary>
-	public class ActorWorkFeature : FeatureBase
+	public partial class ActorWorkFeature : FeatureBase
 	{
 		private FeatureBase myReturnedToBaseFeature;
 
@@ -157,31 +157,31 @@ namespace ni.game.logic.features
 		}
 	}
 
-	public class BuyObjectFeature : FeatureBase
+	public partial class BuyObjectFeature : FeatureBase
 	{
 	}
 
-	public class ProductionFeature : FeatureBase
+	public partial class ProductionFeature : FeatureBase
 	{
 	}
 
-	public class WorkerBaseFeature : FeatureBase
+	public partial class WorkerBaseFeature : FeatureBase
 	{
 	}
 
-	public class AutoCheckCostFeature : FeatureBase
+	public partial class AutoCheckCostFeature : FeatureBase
 	{
 	}
 
-	public class CheckDistanceFeature : FeatureBase
+	public partial class CheckDistanceFeature : FeatureBase
 	{
 	}
 
-	public class PatrolFeature : FeatureBase
+	public partial class PatrolFeature : FeatureBase
 	{
 	}
 
-	public class ReturnToBaseFeature : FeatureBase
+	public partial class ReturnToBaseFeature : FeatureBase
 	{
 	}
 }

@@ -15,7 +15,7 @@ namespace ni.game.logic
 	public delegate Entity RoleFabric();
 
 	/// <summary>What an object of a role is: its name, role, role type, art, dots and features.</summary>
-	public class GameObjectDescriptor
+	public partial class GameObjectDescriptor
 	{
 		private Str myName;
 		private Str myRole;
@@ -80,7 +80,7 @@ namespace ni.game.logic
 		}
 	}
 
-	public class ObjectsRegistry
+	public partial class ObjectsRegistry
 	{
 		private readonly Dictionary<Str, GameObjectDescriptor> myDescriptors = new Dictionary<Str, GameObjectDescriptor>();
 		private readonly Dictionary<Str, RoleFabric> myRoleFabrics = new Dictionary<Str, RoleFabric>();

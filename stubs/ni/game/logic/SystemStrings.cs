@@ -3,7 +3,7 @@ using ni.utils.str;
 
 namespace ni.game.logic
 {
-	public static class SystemStrings
+	public static partial class SystemStrings
 	{
 		public static readonly Str str_EntityUnderConstruction = Str.create("EntityUnderConstruction");
 		public static readonly Str str_IsTutorialActive = Str.create("IsTutorialActive");

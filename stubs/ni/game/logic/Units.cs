@@ -10,7 +10,7 @@ using UnityEngine;
 namespace C
 {
 	/// <summary>A named task of a unit's brain.</summary>
-	public class BrainTask
+	public partial class BrainTask
 	{
 		public readonly Str name;
 
@@ -20,7 +20,7 @@ namespace C
 		}
 	}
 
-	public static class BrainFactory
+	public static partial class BrainFactory
 	{
 		private static readonly Dictionary<Str, BrainTask> myTasks = new Dictionary<Str, BrainTask>();
 
@@ -39,7 +39,7 @@ namespace C
 
 namespace ni.game.units
 {
-	public static class UnitsManager
+	public static partial class UnitsManager
 	{
 		/// <summary>Blackboard key of the task the unit's brain runs.</summary>
 		public static readonly Str str_brainTask = Str.create("brainTask");
@@ -69,7 +69,7 @@ namespace ni.game.units
 
 namespace ni.game.logic.workqueue
 {
-	public static class UnitWorkQueue
+	public static partial class UnitWorkQueue
 	{
 		private static readonly Dictionary<Str, int> myTotal = new Dictionary<Str, int>();
 		private static readonly Dictionary<Str, int> myAtBase = new Dictionary<Str, int>();
@@ -101,7 +101,7 @@ namespace ni.game.logic.workqueue
 
 namespace ni.game.gameresources.events
 {
-	public class WorkersAmountAtBaseChangedEvent : AbstractEvent
+	public partial class WorkersAmountAtBaseChangedEvent : AbstractEvent
 	{
 		public readonly Str myRole;
 		public readonly int myAmount;
@@ -116,7 +116,7 @@ namespace ni.game.gameresources.events
 
 namespace ni.game.logic
 {
-	public static class EntityUtils
+	public static partial class EntityUtils
 	{
 		/// <summary>Turns the entity's art to face the point (mirrored when the point is to its left).</summary>
 		public static void rotateEntityToPoint(Entity entity, Vector3 point)

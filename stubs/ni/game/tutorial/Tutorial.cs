@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace ni.game.tutorial
 {
-	public static class TutorialManager
+	public static partial class TutorialManager
 	{
 		private static readonly List<BaseTutorialWindow> myOpenWindows = new List<BaseTutorialWindow>();
 		private static bool myTutorialsAllowed = true;
@@ -37,7 +37,7 @@ namespace ni.game.tutorial
 	}
 
 	/// <summary>A tutorial message box near its owner: content from Data/Windows/TutorialBox, text sized box.</summary>
-	public class BaseTutorialWindow : UIWindowBase
+	public partial class BaseTutorialWindow : UIWindowBase
 	{
 		private static readonly Str str_tutorialBoxPath = Str.create("Data/Windows/TutorialBox");
 
@@ -112,7 +112,7 @@ namespace ni.game.tutorial
 namespace ni.ui.tooltip
 {
 	/// <summary>A tooltip whose content (a back "Back" and a text "Text") is sized to its text.</summary>
-	public class TextTooltip : UIWindowBase
+	public partial class TextTooltip : UIWindowBase
 	{
 		protected string myText;
 		protected TextObjectTMP myTextObject;

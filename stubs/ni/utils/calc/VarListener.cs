@@ -4,7 +4,7 @@ using ni.events;
 
 namespace ni.utils.calc
 {
-	public class VarListener
+	public partial class VarListener
 	{
 		private readonly List<HookHandler> myHandlers = new List<HookHandler>();
 

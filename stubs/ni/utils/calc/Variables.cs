@@ -7,7 +7,7 @@ namespace ni.utils.calc
 {
 	public delegate void ValueListener(CalcVarBase calcVar, float oldValue, float newValue);
 
-	public class CalcVarBase
+	public partial class CalcVarBase
 	{
 		private readonly Str myName;
 		private readonly Str myGroup;
@@ -106,7 +106,7 @@ namespace ni.utils.calc
 		}
 	}
 
-	public class VariablesManager
+	public partial class VariablesManager
 	{
 		private readonly Dictionary<Str, CalcVarBase> myVariables = new Dictionary<Str, CalcVarBase>();
 		private readonly List<CalcVarBase> myOrder = new List<CalcVarBase>();

@@ -17,7 +17,7 @@ namespace ni.game.based.ui
 		hover
 	}
 
-	public class NIButtonBaseMesh : MeshAnimatorObject
+	public partial class NIButtonBaseMesh : MeshAnimatorObject
 	{
 		public delegate void onButtonPressed(NIButtonBaseMesh button);
 
@@ -99,11 +99,11 @@ namespace ni.game.based.ui
 		}
 	}
 
-	public class NIButtonMesh : NIButtonBaseMesh
+	public partial class NIButtonMesh : NIButtonBaseMesh
 	{
 	}
 
-	public class NICheckboxMesh : NIButtonBaseMesh
+	public partial class NICheckboxMesh : NIButtonBaseMesh
 	{
 		private bool myIsChecked;
 
@@ -130,7 +130,7 @@ namespace ni.game.based.ui
 	public delegate void GridItemSetup(int index, object item);
 
 	/// <summary>A grid of items made from one layout template, laid out in rows of myColumns.</summary>
-	public class GridTable : BaseObject
+	public partial class GridTable : BaseObject
 	{
 		private Str myTemplatePath;
 		private int myColumns = 1;
@@ -174,7 +174,7 @@ namespace ni.game.based.ui
 		}
 	}
 
-	public class NISlideAreaNew : UIWindowBase
+	public partial class NISlideAreaNew : UIWindowBase
 	{
 		private GridTable myContent;
 		private float myContentPosition;
@@ -206,7 +206,7 @@ namespace ni.game.based.text
 	}
 
 	/// <summary>A text; %key% parts are translated; its size comes from its characters and lines.</summary>
-	public class TextObjectTMP : BaseObject, IAlphable
+	public partial class TextObjectTMP : BaseObject, IAlphable
 	{
 		public const float CHAR_WIDTH = 0.12f;
 		public const float LINE_HEIGHT = 0.3f;

@@ -8,7 +8,7 @@ using ni.utils.str;
 
 namespace ni.game.logic.craft
 {
-	public class CraftRecipe
+	public partial class CraftRecipe
 	{
 		private Str myName;
 		private Str myType;
@@ -107,7 +107,7 @@ namespace ni.game.logic.craft
 		}
 	}
 
-	public class CraftCompleteEvent : AbstractEvent
+	public partial class CraftCompleteEvent : AbstractEvent
 	{
 		public readonly CraftRecipe myCraftRecipe;
 
@@ -117,7 +117,7 @@ namespace ni.game.logic.craft
 		}
 	}
 
-	public class CraftRecipeOpenEvent : AbstractEvent
+	public partial class CraftRecipeOpenEvent : AbstractEvent
 	{
 		public readonly string myCraftRecipeName;
 
@@ -127,7 +127,7 @@ namespace ni.game.logic.craft
 		}
 	}
 
-	public class CraftRecipeTimeToUseEvent : AbstractEvent
+	public partial class CraftRecipeTimeToUseEvent : AbstractEvent
 	{
 		public readonly CraftRecipe myCraftRecipe;
 

@@ -1,0 +1,13 @@
+// Stand-in for the framework's hover feedback (namespace a): the hover sound a menu button plays.
+using Gameplay;
+
+namespace a
+{
+	public static partial class HoverFeedback
+	{
+		public static void play()
+		{
+			GameContext.soundManager.playSound("button_hover", false, 8, false);
+		}
+	}
+}
