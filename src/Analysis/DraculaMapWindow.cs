@@ -62,18 +62,18 @@ namespace dracula.ui
 			if (myMapInfoPopup == null)
 			{
 				myMapInfoPopup = createObject<MapInfoPopup>();
-				myMapInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(),
+				myMapInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout, GameConfig.MapInfoPopupHideTimeout,
 					0.25f);
-				GameContext.addToWorld(myMapInfoPopup);
+				GameContext.addObject(myMapInfoPopup);
 			}
 			myMapInfoPopup.hidePopup(true);
 			
 			if (myBonusButtonInfoPopup == null)
 			{
 				myBonusButtonInfoPopup = createObject<BonusButtonInfoPopup>();
-				myBonusButtonInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(),
+				myBonusButtonInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout, GameConfig.MapInfoPopupHideTimeout,
 					0.25f);
-				GameContext.addToWorld(myBonusButtonInfoPopup);
+				GameContext.addObject(myBonusButtonInfoPopup);
 			}
 			myBonusButtonInfoPopup.hidePopup(true);
 			
@@ -81,16 +81,16 @@ namespace dracula.ui
 			
 			initBack();
 			
-			string key = GameContext.LocaleManager.getLocaleValue(PASSED_LEVELS);
+			string key = GameContext.TranslationManager.getLocalizedString(PASSED_LEVELS);
 			string passedLevelsCountStr;
-			if (!GameRules.useDigitGrouping())
+			if (!GameRules.isNumberFormattingEnabled())
 			{
 				passedLevelsCountStr = LogicHelper.getPassedLevelsCount().ToString();
 			}
 			else
 			{
 				passedLevelsCountStr = StringUtils.formatNumber(LogicHelper.getPassedLevelsCount(),
-					GameContext.LocaleManager.getLocaleValue(DraculaStrings.str_digitGroupingSymbolKey));
+					GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_digitGroupingSymbolKey));
 			}
 			int maxLevelsCount = LogicHelper.isExtraMode()
 				? GameRules.getTotalExtraLevelsCount()
@@ -220,7 +220,7 @@ namespace dracula.ui
 				disabledLevelNum++;
 			}
 			
-			CalcVarBase tutorialVar = GameContext.VariablesContainer.getVariable(SystemStrings.str_IsTutorialActive);
+			CalcVarBase tutorialVar = GameContext.gameVariableRegistry.getVariable(SystemStrings.str_IsTutorialActive);
 			ulong tutorialVarListenerId = tutorialVar.addValueListener((calcVar, oldValue, newValue) =>
 			{
 				if (TypeConvert.asFloat(newValue) > 0)
@@ -241,9 +241,9 @@ namespace dracula.ui
 				tutorialVar.removeValueListener(tutorialVarListenerId);
 			});
 			
-			if (GameContext.SaveDataStorage.getValueAsString("LAST_MAP_ENTER_ACTION") != "GOTO_MAP_FROM_LOBBY")
+			if (GameContext.userProfiles.getStringValue("LAST_MAP_ENTER_ACTION") != "GOTO_MAP_FROM_LOBBY")
 			{
-				GameContext.MusicManager.fadeToMusic("map_play", false);
+				GameContext.soundManager.fadeToMusic("map_play", false);
 			}
 		}
 		
@@ -282,7 +282,7 @@ namespace dracula.ui
 		
 		protected override void setStars(NIButtonBaseMesh button, int levelNum)
 		{
-			int stars = GameContext.SaveDataStorage.getValueAsInteger(GameContext.getControllerId() + "_STARS_LEVEL_" + levelNum);
+			int stars = GameContext.userProfiles.getValue(GameContext.getLevelsKeyPrefix() + "_STARS_LEVEL_" + levelNum);
 			var starsIcon = button.getChildByName<MeshAnimatorObject>("starsIcon");
 			starsIcon.setFrame(stars);
 		}

@@ -34,8 +34,8 @@ namespace dracula
 {
 	public class DraculaLevel : EELevelObject
 	{
-		private readonly List<Str>[] myBoosterNamesByGroup = new List<Str>[GameConfig.BoostersCount() + 1];
-		private readonly JobHandle[] myBoosterEndJobs      = new JobHandle[GameConfig.BoostersCount() + 1];
+		private readonly List<Str>[] myBoosterNamesByGroup = new List<Str>[GameConfig.BoostersCount + 1];
+		private readonly JobHandle[] myBoosterEndJobs      = new JobHandle[GameConfig.BoostersCount + 1];
 		private static   bool   myStartGameplay            = false;
 
 		private static IListenerHolder myGameplayPauseEventListenerHolder;
@@ -89,16 +89,16 @@ namespace dracula
 		private static       uint   currentCountCompletedTasks            = 0;
 		private static readonly Str[] str_boosterWoodAmuletVariables =
 		{
-			Str.create(GameConfig.BoosterWoodAmuletVariable() + "0"),
-			Str.create(GameConfig.BoosterWoodAmuletVariable() + "1"),
-			Str.create(GameConfig.BoosterWoodAmuletVariable() + "2")
+			Str.create(GameConfig.BoosterWoodAmuletVariable + "0"),
+			Str.create(GameConfig.BoosterWoodAmuletVariable + "1"),
+			Str.create(GameConfig.BoosterWoodAmuletVariable + "2")
 		};
 
 		private static readonly Str[] str_boosterStoneAmuletVariables =
 		{
-			Str.create(GameConfig.BoosterStoneAmuletVariable() + "0"),
-			Str.create(GameConfig.BoosterStoneAmuletVariable() + "1"),
-			Str.create(GameConfig.BoosterStoneAmuletVariable() + "2")
+			Str.create(GameConfig.BoosterStoneAmuletVariable + "0"),
+			Str.create(GameConfig.BoosterStoneAmuletVariable + "1"),
+			Str.create(GameConfig.BoosterStoneAmuletVariable + "2")
 		};
 
 		public static readonly Str str_tutorial_ = Str.create("tutorial_");
@@ -189,9 +189,9 @@ namespace dracula
 
 		public override float getLevel3StarsTime()
 		{
-			if (GameContext.getCurrentLanguage() == DraculaStrings.str_newbie)
+			if (GameContext.getGameplayMode() == DraculaStrings.str_newbie)
 			{
-				return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime();
+				return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime;
 			}
 
 			return base.getLevel3StarsTime();
@@ -214,7 +214,7 @@ namespace dracula
 					removeEntityRequiredCraft(recipe, entity);
 				}
 
-				CalcVarBase calcVarBase = GameContext.variables.getVariable(recipe.getCraftProduct()[0].getName());
+				CalcVarBase calcVarBase = GameContext.gameVariableRegistry.getVariable(recipe.getCraftProduct()[0].getName());
 				var isCanCraft = TypeConvert.asFloat(calcVarBase.getValue()) == 0f;
 				isCanCraft = isCanCraft && recipe.isAvailable(getLevelNum());
 				isCanCraft = isCanCraft && recipe.canBeCompletedCraft();
@@ -235,7 +235,7 @@ namespace dracula
 		{ 
 			if (fogScreen == null) 
 			{ 
-				fogScreen = GameContext.levelScreenController.createFogScreen(ni.ui.WindowType.System); fogScreen.name = "fog: levelLoaded"; 
+				fogScreen = GameContext.windowManager.createFogScreen(ni.ui.WindowType.System); fogScreen.name = "fog: levelLoaded"; 
 			} 
 		}
 
@@ -261,7 +261,7 @@ namespace dracula
 				return;
 			}
 
-			GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).setValue(0);
+			GameContext.gameVariableRegistry.getVariable(SystemStrings.str_IsTutorialActive).setValue(0);
 
 			GameContext.getBriefingManager().processForeword(this, () =>
 			{
@@ -291,12 +291,12 @@ namespace dracula
 				if (!isCompleted())
 				{
 					AchieveManager.save("achieve");
-                    GameContext.appUserSettings.save(false);
+                    GameContext.userProfiles.save(false);
 				}
 			}));
 
 			LookupTable<Str, CraftRecipe> recipesMap      = new LookupTable<Str, CraftRecipe>();
-			List<CraftRecipe>            craftRecipeList = GameContext.descriptorManager.getCraftRecipes();
+			List<CraftRecipe>            craftRecipeList = GameContext.objectsManager.getCraftRecipes();
 			for (int i = 0; i < craftRecipeList.Count; i++)
 			{
 				CraftRecipe recipe = craftRecipeList[i];
@@ -391,7 +391,7 @@ namespace dracula
 			listenEvents<ResourceProducedEvent>((evt) =>
 				{
 					CalcVarBase variable =
-						GameContext.variables.tryGetVariable(evt.RESOURCE_NAME);
+						GameContext.gameVariableRegistry.tryGetVariable(evt.RESOURCE_NAME);
 					if (variable != null)
 					{
 						variable.inc(evt.AMOUNT);
@@ -436,17 +436,17 @@ namespace dracula
 				}
 			}));
 
-			GameContext.descriptorManager.registerRoleFabric(SystemStrings.str_worker, (() =>
+			GameContext.objectsManager.registerRoleFabric(SystemStrings.str_worker, (() =>
 			{
 				Entity workerEntity =
-					createEntityForAnimator(GameConfig.WorkerMAName(), SystemStrings.str_run0, null, SequenceSwitchType.Normal);
-				UnitsManager.insertBrain(workerEntity, BrainFactory.getBrainPattern(SystemStrings.str_runToWork));
+					createEntityForAnimator(GameConfig.WorkerMAName, SystemStrings.str_run0, null, SequenceSwitchType.Normal);
+				UnitsManager.insertBrain(workerEntity, BrainFactory.getBrainTaskByTaskName(SystemStrings.str_runToWork));
 				workerEntity.get<EntityView>(EntityView.typeId).getAnimator()
 				      .setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
 				return workerEntity;
 			}));
 
-			CalcVarBase worker = GameContext.variables.getVariable(SystemStrings.str_worker);
+			CalcVarBase worker = GameContext.gameVariableRegistry.getVariable(SystemStrings.str_worker);
 			UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker,(int)worker.getValue());
 			UnitWorkQueue.registerWorkersAmount(str_grafinya,0);
 			UnitWorkQueue.registerWorkersAmount(str_dog,0);
@@ -514,7 +514,7 @@ namespace dracula
 					{
 						if (craftProduct[i].getName() == DraculaStrings.str_potionfly)
 						{
-							GameContext.variables
+							GameContext.gameVariableRegistry
 							         .getVariable(
 								         Str.create("global.craftPotionFlyAtLevel33.incremented.counter"))
 							         .inc(1);
@@ -535,7 +535,7 @@ namespace dracula
 					List<CalcVarBase> variables = evt.action.getVariables();  
 					if (variables != null && variables.Count > 0 && variables[0].getName() == DraculaStrings.str_chestOpened)
 					{
-						GameContext.variables.getVariable(Str.create("global.chestOpenedAtLevel37.incremented.counter")).inc(1);
+						GameContext.gameVariableRegistry.getVariable(Str.create("global.chestOpenedAtLevel37.incremented.counter")).inc(1);
 						listenerHolder.unlisten();
 					}
 				});
@@ -554,7 +554,7 @@ namespace dracula
 					{
 						if (++mirrorsDestroyedAtLevel27 >= 3)
 						{
-							GameContext.variables.getVariable(Str.create("global.allMagicMirrorsDestroyedAtLevel27.incremented.counter")).inc(1);
+							GameContext.gameVariableRegistry.getVariable(Str.create("global.allMagicMirrorsDestroyedAtLevel27.incremented.counter")).inc(1);
 							listenerHolder.unlisten();
 						}
 					}
@@ -571,7 +571,7 @@ namespace dracula
 					List<CalcVarBase> variables = evt.action.getVariables();  
 					if (variables != null && variables.Count > 0 && variables[0].getName() == DraculaStrings.str_searched_magictower)
 					{
-						GameContext.variables.getVariable(Str.create("global.magictowerSearchedAtLevel28.incremented.counter")).inc(1);
+						GameContext.gameVariableRegistry.getVariable(Str.create("global.magictowerSearchedAtLevel28.incremented.counter")).inc(1);
 						listenerHolder.unlisten();
 					}
 				});
@@ -656,14 +656,14 @@ namespace dracula
 
 		private void addSoundOnLvl(Str role, Str calcVarName, string soundName, int repeatTime, int specialCount = 0)
 		{
-			List<Entity> roleList = GameContext.descriptorManager.getEntitiesWithRole(role);
+			List<Entity> roleList = GameContext.objectsManager.getEntitiesWithRole(role);
 			if (roleList.Count > 0)
 			{
 				JobHandle soundJob = GameContext.gameplayJobManager.addDelayed(repeatTime, () => 
 				{
 					GameContext.soundManager.play(soundName, false, 0);
 				}, "soundOnLvl", true);
-				CalcVarBase calcVarBase = GameContext.variables.getVariable(calcVarName);
+				CalcVarBase calcVarBase = GameContext.gameVariableRegistry.getVariable(calcVarName);
 				int objectsCount = (specialCount > 0) ? specialCount : roleList.Count;
 				ulong calcVarBaseListenerId = calcVarBase.addValueListener((calcVar, oldValue, newValue) =>
 				{
@@ -679,7 +679,7 @@ namespace dracula
 
 		private void addBooster(Str name, long group)
 		{
-			if (group >= 1 && group <= GameConfig.BoostersCount())
+			if (group >= 1 && group <= GameConfig.BoostersCount)
 			{
 				if (myBoosterNamesByGroup[group] == null)
 				{
@@ -792,7 +792,7 @@ namespace dracula
 
 				myStartLevelText.setText("%click_to_continue%", "");
 
-				GameContext.addSystemObject(myStartLevelText);
+				GameContext.addObject(myStartLevelText);
 				myStartLevelText.transform.localPosition = new Vector3(0, -3.14f, 310f);
 				myStartLevelText.addDestroyHandler(new HookHandler(() => 
 				{ if (myStartLevelTextTween != null) { myStartLevelTextTween.destroy(false); } }));
@@ -836,7 +836,7 @@ namespace dracula
 		private void afterTutorialCommandExecuteHolder(Manuscript manuscript,
 			IManuscriptExpression manuscriptExpression)
 		{
-			if (!GameContext.appUserSettings.get("CURRENT_HINT_CHECKBOX_STATE", true))
+			if (!GameContext.userProfiles.getValue("CURRENT_HINT_CHECKBOX_STATE", true))
 			{
 				manuscript.setType(str_tutorial_);
 				ManuscriptEngine.enableScriptsForType(SystemStrings.str_tutorial, false);
@@ -853,7 +853,7 @@ namespace dracula
 
 				manuscript.addCompletedListener(() => {
 					manuscript.setType(SystemStrings.str_tutorial);
-					GameContext.variables.getVariable(SystemStrings.str_IsTutorialActive).setValue(0);
+					GameContext.gameVariableRegistry.getVariable(SystemStrings.str_IsTutorialActive).setValue(0);
 					});
 			}
 		}
@@ -866,10 +866,10 @@ namespace dracula
 				{
 					for (int i = 0; i < str_boosterWoodAmuletVariables.Length; i++)
 					{
-						CalcVarBase var = GameContext.variables.getVariable(str_boosterWoodAmuletVariables[i]);
+						CalcVarBase var = GameContext.gameVariableRegistry.getVariable(str_boosterWoodAmuletVariables[i]);
 						if (var != null)
 						{
-							var.inc(GameConfig.BoosterWoodAmuletIncValue());
+							var.inc(GameConfig.BoosterWoodAmuletIncValue);
 						}
 					}
 				}
@@ -878,22 +878,22 @@ namespace dracula
 				{
 					for (int i = 0; i < str_boosterStoneAmuletVariables.Length; i++)
 					{
-						CalcVarBase var = GameContext.variables.getVariable(str_boosterStoneAmuletVariables[i]);
+						CalcVarBase var = GameContext.gameVariableRegistry.getVariable(str_boosterStoneAmuletVariables[i]);
 						if (var != null)
 						{
-							var.inc(GameConfig.BoosterStoneAmuletIncValue());
+							var.inc(GameConfig.BoosterStoneAmuletIncValue);
 						}
 					}
 				}
 					break;
 				case "booster.runspeed.amulet":
 				{
-					myCharacterRunSpeedCoeff = GameConfig.BoosterRunspeedAmulet();
+					myCharacterRunSpeedCoeff = GameConfig.BoosterRunspeedAmulet;
 				}
 					break;
 				case "booster.jobspeed.amulet":
 				{
-					myCharacterJobSpeedCoeff = GameConfig.BoosterJobspeedAmulet();
+					myCharacterJobSpeedCoeff = GameConfig.BoosterJobspeedAmulet;
 				}
 					break;
 				case "booster.levelup.amulet":
@@ -925,22 +925,22 @@ namespace dracula
 					break;
 				case "booster.productionspeed.amulet":
 				{
-					applyProductionSpeedBooster(GameConfig.BoosterProductionspeedAmulet(), SystemStrings.str_itemProduction);
+					applyProductionSpeedBooster(GameConfig.BoosterProductionspeedAmulet, SystemStrings.str_itemProduction);
 				}
 					break;
 				case "booster.worker.runspeed.amulet":
 				{
-					myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeedAmulet();
+					myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeedAmulet;
 				}
 					break;
 				case "booster.worker.jobspeed.amulet":
 				{
-					myWorkerJobSpeedCoeff =  GameConfig.BoosterWorkerJobspeedAmulet();
+					myWorkerJobSpeedCoeff =  GameConfig.BoosterWorkerJobspeedAmulet;
 				}
 					break;
 				case "booster.worker.add.amulet":
 				{
-					UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAddAmulet());
+					UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAddAmulet);
 					GameContext.eventsManager.fireEvent(
 						new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker,
 							UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
@@ -982,7 +982,7 @@ namespace dracula
 				{
 					for (int i = 0; i < str_boosterWoodAmuletVariables.Length; i++)
 					{
-						CalcVarBase var = GameContext.variables.getVariable(str_boosterWoodAmuletVariables[i]);
+						CalcVarBase var = GameContext.gameVariableRegistry.getVariable(str_boosterWoodAmuletVariables[i]);
 						if (var != null)
 						{
 							var.setDefaultValue();
@@ -994,7 +994,7 @@ namespace dracula
 				{
 					for (int i = 0; i < str_boosterStoneAmuletVariables.Length; i++)
 					{
-						CalcVarBase var = GameContext.variables.getVariable(str_boosterStoneAmuletVariables[i]);
+						CalcVarBase var = GameContext.gameVariableRegistry.getVariable(str_boosterStoneAmuletVariables[i]);
 						if (var != null)
 						{
 							var.setDefaultValue();
@@ -1097,7 +1097,7 @@ namespace dracula
 		private bool checkTarget(Entity entity)
 		{
 			DescriptorComponent mgod = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
-			if (mgod != null && mgod.descriptor != null && GameContext.descriptorManager.isEntityBindedToRole(mgod.descriptor.getRole(), entity))
+			if (mgod != null && mgod.descriptor != null && GameContext.objectsManager.isEntityBindedToRole(mgod.descriptor.getRole(), entity))
 			{
 				BlackboardComponent toggle = entity.get<BlackboardComponent>(BlackboardComponent.typeId);
 				if (toggle != null && toggle.activeFlags.get(SystemStrings.str_EntityUnderConstruction) == null)
@@ -1180,7 +1180,7 @@ namespace dracula
 
 		public void removeBooster(Str boosterName)
 		{
-			for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+			for (int i = 1; i <= GameConfig.BoostersCount; i++)
 			{
 				if (myBoosterNamesByGroup[i] != null && myBoosterNamesByGroup[i].Contains(boosterName))
 				{
@@ -1192,7 +1192,7 @@ namespace dracula
 
 		public int getBoosterGroup(Str boosterName)
 		{
-			for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+			for (int i = 1; i <= GameConfig.BoostersCount; i++)
 			{
 				if (myBoosterNamesByGroup[i] != null && myBoosterNamesByGroup[i].Contains(boosterName))
 				{
@@ -1209,47 +1209,47 @@ namespace dracula
 			{
 				case "booster.wood.amulet":
 				{
-					return GameConfig.BoosterWoodAmuletTime();
+					return GameConfig.BoosterWoodAmuletTime;
 				}
 				case "booster.stone.amulet":
 				{
-					return GameConfig.BoosterStoneAmuletTime();
+					return GameConfig.BoosterStoneAmuletTime;
 				}
 				case "booster.runspeed.amulet":
 				{
-					return GameConfig.BoosterRunspeedAmuletTime();
+					return GameConfig.BoosterRunspeedAmuletTime;
 				}
 				case "booster.jobspeed.amulet":
 				{
-					return GameConfig.BoosterJobspeedAmuletTime();
+					return GameConfig.BoosterJobspeedAmuletTime;
 				}
 				case "booster.worker.runspeed.amulet":
 				{
-					return GameConfig.BoosterWorkerRunspeedAmuletTime();
+					return GameConfig.BoosterWorkerRunspeedAmuletTime;
 				}
 				case "booster.worker.jobspeed.amulet":
 				{
-					return GameConfig.BoosterWorkerJobspeedAmuletTime();
+					return GameConfig.BoosterWorkerJobspeedAmuletTime;
 				}
 				case "booster.worker.add.amulet":
 				{
-					return GameConfig.BoosterWorkerAddAmuletTime();
+					return GameConfig.BoosterWorkerAddAmuletTime;
 				}
 				case "booster.levelup.amulet":
 				{
-					return GameConfig.BoosterLevelupAmuletTime();
+					return GameConfig.BoosterLevelupAmuletTime;
 				}
 				case "booster.gather.amulet":
 				{
-					return GameConfig.BoosterGatherAmuletTime();
+					return GameConfig.BoosterGatherAmuletTime;
 				}
 				case "booster.produce.amulet":
 				{
-					return GameConfig.BoosterProduceAmuletTime();
+					return GameConfig.BoosterProduceAmuletTime;
 				}
 				case "booster.productionspeed.amulet":
 				{
-					return GameConfig.BoosterProductionspeedAmuletTime();
+					return GameConfig.BoosterProductionspeedAmuletTime;
 				}
 				default:
 				{

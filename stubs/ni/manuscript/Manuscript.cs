@@ -53,7 +53,7 @@ namespace ni.manuscript.expressions.functions
 
 namespace ni.manuscript
 {
-	public static partial class Manuscript
+	public partial class Manuscript
 	{
 		private static readonly Dictionary<string, IManuscriptExpression> myFactories = new Dictionary<string, IManuscriptExpression>();
 

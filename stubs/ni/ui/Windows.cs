@@ -134,7 +134,7 @@ namespace ni.ui
 		private float myAlpha = 1f;
 		private bool myHasHoverCollider = true;
 
-		public void showNow()
+		public virtual void showNow()
 		{
 			setActive(true);
 			onShow();

@@ -124,13 +124,13 @@ namespace dracula
 				{
 					if (!allConditionsCheckState)
 					{
-						var workers = GameContext.gameRegistry.getEntitiesWithRole(DraculaStrings.str_workerbase);
+						var workers = GameContext.objectsManager.getEntitiesWithRole(DraculaStrings.str_workerbase);
 						if (workers != null && workers.Count > 0)
 						{
 							WorkerBaseFeature workerBaseFeature;
 							var path = WorkerBaseFeature.findPathTo(entity, out workerBaseFeature, SystemStrings.str_worker, true, true);
 							WorkerBaseFeature.showImpassablePath(path, workerBaseFeature);
-							GameContext.eventHub.fireEvent(new CantDoActionsEvent(null));
+							GameContext.eventsManager.fireEvent(new CantDoActionsEvent(null));
 						}
 					}
 
@@ -210,7 +210,7 @@ namespace dracula
 				}
 			);
 
-			GameContext.eventHub.registerListener<UIWindowLoadedEvent>((evt) =>
+			GameContext.eventsManager.registerListener<UIWindowLoadedEvent>((evt) =>
 			{
 				GameContext.levelTransitionsController.createUnshadingTween(0.5f);
 				if (evt.windowPath == str_DataWindows_mainMenuStandard || evt.windowPath == str_DataWindows_mainMenuCollector)
@@ -219,12 +219,12 @@ namespace dracula
 					GameContext.levelTransitionsController.fadingOn();
 					if (GameRules.AutoPlay() && GameRules.LevelStartAt() >= 0)
 					{
-						GameContext.eventHub.fireEvent(new ActionEvent("PLAY_LEVEL_" + GameRules.LevelStartAt(), null));
+						GameContext.eventsManager.fireEvent(new ActionEvent("PLAY_LEVEL_" + GameRules.LevelStartAt(), null));
 					}
 				}
 			});
 			
-			GameContext.eventHub.registerListener<ScreenSizeEvent>((evt) =>
+			GameContext.eventsManager.registerListener<ScreenSizeEvent>((evt) =>
 			{
 				onChangeScreenSize();
 			});
@@ -245,7 +245,7 @@ namespace dracula
 			registerWindowFabrics();
 			registerManuscriptFabrics();
 			
-			GameContext.eventHub.registerListener<ActionEvent>(evt =>
+			GameContext.eventsManager.registerListener<ActionEvent>(evt =>
 			{
 				switch (evt.ACTION)
 				{
@@ -272,7 +272,7 @@ namespace dracula
 						confirmationToMapWindow.setCancelButtonText("%NO_BTN%");
 						confirmationToMapWindow.setActionDelegate(() =>
 						{
-							GameContext.soundsPlayer.stopAllSounds();
+							GameContext.soundManager.stopAllSounds();
 							var lastMapStr = GameContext.userProfiles.getStringValue("LAST_MAP_ENTER_ACTION");
 							switch (lastMapStr)
 							{
@@ -375,12 +375,12 @@ namespace dracula
 			}
 
 			myAchieveFoundTooltip = GameContext.windowManager.openWindow<AchieveFoundWindow>(str_DataWindows_AchieveFound, WindowType.SystemTopNoModal, null, false);
-			myAchieveFoundTooltip.myPositionOffset = new Vector3(0.29f, GameConfig.AchieveTooltipOffsetY(), -1);
+			myAchieveFoundTooltip.myPositionOffset = new Vector3(0.29f, GameConfig.AchieveTooltipOffsetY, -1);
 			myAchieveFoundTooltip.hideNow();
 			GameContext.addObject(myAchieveFoundTooltip);
 
 			createOuterBorders();
-			GameContext.eventHub.registerListener<PauseChangedEvent>((evt) =>
+			GameContext.eventsManager.registerListener<PauseChangedEvent>((evt) =>
 			{
 				setOuterBordersVisible(!GameContext.isMap());
 			});
@@ -397,19 +397,19 @@ namespace dracula
 
 			BaseObject fogScreen = null;
 			CalcVarBase mouseClickVar = GameContext.gameVariableRegistry.getVariable(Str.create("mouseclick"));
-			GameContext.eventHub.registerListener<MouseClickEvent>(action =>
+			GameContext.eventsManager.registerListener<MouseClickEvent>(action =>
 			{
 				mouseClickVar.inc(1);
 				myLastMouseClickTime = Clock.GetTime(true);
 			});
-			GameContext.eventHub.registerListener<TriggerCompletedEvent>(action =>
+			GameContext.eventsManager.registerListener<TriggerCompletedEvent>(action =>
 			{
 				switch (action.TRIGGER_ACTION)
 				{
 					case "craft.open":
-						GameContext.gameRegistry.getCraftRecipeByName(Str.create((string)action.myParameter)).setIsOpenByUser(true);
-						GameContext.eventHub.fireEvent(new CraftRecipeOpenEvent((string)action.myParameter));
-						GameContext.soundsPlayer.playSound("craft_add", false, 8, false);
+						GameContext.objectsManager.getCraftRecipeByName(Str.create((string)action.myParameter)).setIsOpenByUser(true);
+						GameContext.eventsManager.fireEvent(new CraftRecipeOpenEvent((string)action.myParameter));
+						GameContext.soundManager.playSound("craft_add", false, 8, false);
 						break;
 					case "achieveCompleted":
 						AchieveManager.setAchieveCompleted((int) action.myParameter, true);
@@ -429,7 +429,7 @@ namespace dracula
 								levelTime = (int)GameContext.getTimeLimitTime();
 							}
 
-							var numLevelsTotal = GameRules.NumLevels();
+							var numLevelsTotal = GameRules.getTotalLevelsCount();
 							var strLevelsPrefix = GameContext.getLevelsKeyPrefix();
 							while (numLevelsTotal > 0)
 							{
@@ -451,8 +451,8 @@ namespace dracula
 								GameContext.gameVariableRegistry.getVariable(strMaxstarAllLevels).inc(1);
 							}
 						}
-						GameContext.eventHub.fireEvent(new ActionEvent("levelCompleted", null));
-						GameContext.timersController.addTimer(0, () =>
+						GameContext.eventsManager.fireEvent(new ActionEvent("levelCompleted", null));
+						GameContext.jobManager.addDelayed(0, () =>
 						{
 							if (levelNum >= 0)
 							{
@@ -505,7 +505,7 @@ namespace dracula
 						
 						showUI(true);
 						
-						var waitTime = GameConfig.LevelCompletedEventDelay();
+						var waitTime = GameConfig.LevelCompletedEventDelay;
 						var startTime = Time.realtimeSinceStartup;
 						var allMilliseconds = (int)((Time.realtimeSinceStartup - startTime) * 1000);
 						var remainingTime = waitTime - allMilliseconds;
@@ -513,7 +513,7 @@ namespace dracula
 						{
 							remainingTime = 0;
 						}
-						var jobLevelCompleted = GameContext.jobManager.createJob(remainingTime, () =>
+						var jobLevelCompleted = GameContext.jobManager.addDelayed(remainingTime, () =>
 						{
 							Clock.AutoUpdate(true);
 							if (fogScreen != null)
@@ -530,20 +530,20 @@ namespace dracula
 								myLevelWinPopup.initialize();
 								myLevelWinPopup.show();
 
-								GameContext.soundsPlayer.stopMusic(false);
-								GameContext.soundsPlayer.stopAllSounds();
-								GameContext.soundsPlayer.playSound("win_window", false, 8, false);
+								GameContext.soundManager.stopMusic(false);
+								GameContext.soundManager.stopAllSounds();
+								GameContext.soundManager.playSound("win_window", false, 8, false);
 							});
 						}, "LevelCompletedJob", false, 0);
 						levelObject.addDestroyHandler(() =>
 						{
-							GameContext.jobManager.stopJob(jobLevelCompleted);
+							GameContext.jobManager.removeJob(jobLevelCompleted);
 						}, null);
 						break;
 				}
 			});
 
-			GameContext.eventHub.registerListener<ResourceSetEvent>((evt) =>
+			GameContext.eventsManager.registerListener<ResourceSetEvent>((evt) =>
 			{
 				var variable = GameContext.gameVariableRegistry.tryGetVariable(evt.RESOURCE_NAME);
 				if (variable != null)
@@ -552,25 +552,25 @@ namespace dracula
 				}
 			});
 			
-			GameContext.gameRegistry.registerRoleTypeHandler(SystemStrings.str_character, (character, role) =>
+			GameContext.objectsManager.registerRoleTypeHandler(SystemStrings.str_character, (character, role) =>
 			{
 				var characterMoveFeature = character.getFeature<CharacterMoveFeature>(CharacterMoveFeature.FEATURE_NAME);
 				if (characterMoveFeature == null)
 				{
-					characterMoveFeature = character.addFeature(GameContext.featureFabric.create<CharacterMoveFeature>());
+					characterMoveFeature = character.addFeature(GameContext.componentsManager.create<CharacterMoveFeature>());
 				}
 
 				var characterRunSpeedFeature0 = character.getFeature<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.FEATURE_NAME);
 				if (characterRunSpeedFeature0 == null)
 				{
-					characterRunSpeedFeature0 = character.addFeature(GameContext.featureFabric.create<CharacterRunSpeedFeature>());
+					characterRunSpeedFeature0 = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
 				}
 
 				if (role == SystemStrings.str_worker)
 				{
 					characterRunSpeedFeature0.runSpeedProvider = () =>
 					{
-						return GameConfig.WorkerSpeed()*EELevelObject.myCharacterRunSpeedCoeff*EELevelObject.myWorkerRunSpeedCoeff;
+						return GameConfig.WorkerSpeed*EELevelObject.myCharacterRunSpeedCoeff*EELevelObject.myWorkerRunSpeedCoeff;
 					};
 
 					characterMoveFeature.jobSpeedProvider = () =>
@@ -588,23 +588,23 @@ namespace dracula
 				};
 			});
 			
-			GameContext.gameRegistry.registerRoleTypeHandler(Str.create("people"), (character, role) =>
+			GameContext.objectsManager.registerRoleTypeHandler(Str.create("people"), (character, role) =>
 			{
 				var characterMoveFeature = character.getFeature<CharacterMoveFeature>(CharacterMoveFeature.FEATURE_NAME);
 				if (characterMoveFeature == null)
 				{
-					characterMoveFeature = character.addFeature(GameContext.featureFabric.create<CharacterMoveFeature>());
+					characterMoveFeature = character.addFeature(GameContext.componentsManager.create<CharacterMoveFeature>());
 				}
 
 				var characterRunSpeedFeature0 = character.getFeature<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.FEATURE_NAME);
 				if (characterRunSpeedFeature0 == null)
 				{
-					characterRunSpeedFeature0 = character.addFeature(GameContext.featureFabric.create<CharacterRunSpeedFeature>());
+					characterRunSpeedFeature0 = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
 				}
 				
 				characterRunSpeedFeature0.runSpeedProvider = () =>
 				{
-					return GameConfig.CharacterSpeed()*EELevelObject.myCharacterRunSpeedCoeff;
+					return GameConfig.CharacterSpeed*EELevelObject.myCharacterRunSpeedCoeff;
 				};
 
 				characterMoveFeature.jobSpeedProvider = () =>
@@ -643,7 +643,7 @@ namespace dracula
 		
 		private float getRunSpeedByRole(Str role)
 		{
-			return GameConfig.CharacterSpeed();
+			return GameConfig.CharacterSpeed;
 		}
 
 		public static void startFireworks(bool loop = false)
@@ -662,10 +662,10 @@ namespace dracula
 
 		public void playFireworksSound(int delay)
 		{
-			GameContext.timersController.addTimer(delay, () => { GameContext.soundsPlayer.playSound("Fireworks 1", false, 8, false); }, "FireLaunch", false, 0);
-			GameContext.timersController.addTimer(delay + 1500, () => { GameContext.soundsPlayer.playSound("Fireworks 2", false, 8, false); }, "FireBoom1", false, 0);
-			GameContext.timersController.addTimer(delay + 2250, () => { GameContext.soundsPlayer.playSound("Fireworks 2", false, 8, false); }, "FireBoom2", false, 0);
-			GameContext.timersController.addTimer(delay + 2500, () => { GameContext.soundsPlayer.playSound("Fireworks 3", false, 8, false); }, "FireAfter", false, 0);
+			GameContext.jobManager.addDelayed(delay, () => { GameContext.soundManager.playSound("Fireworks 1", false, 8, false); }, "FireLaunch", false, 0);
+			GameContext.jobManager.addDelayed(delay + 1500, () => { GameContext.soundManager.playSound("Fireworks 2", false, 8, false); }, "FireBoom1", false, 0);
+			GameContext.jobManager.addDelayed(delay + 2250, () => { GameContext.soundManager.playSound("Fireworks 2", false, 8, false); }, "FireBoom2", false, 0);
+			GameContext.jobManager.addDelayed(delay + 2500, () => { GameContext.soundManager.playSound("Fireworks 3", false, 8, false); }, "FireAfter", false, 0);
 		}
 
 		private void createOuterBorders()
@@ -868,7 +868,7 @@ namespace dracula
 					windowInfo.setInfoText("%USER_PROFILES_INFO_FILE_ERROR%");
 					windowInfo.setClosedDelegate(() =>
 					{
-						GameContext.timersController.addTimer(0, () =>
+						GameContext.jobManager.addDelayed(0, () =>
 						{
 							tryToChangePlayer(GameContext.userProfiles.getCurrentProfileId(), null);
 							((MainMenuWindow)windowObject).setUserName(GameContext.userProfiles.getCurrentProfileName());

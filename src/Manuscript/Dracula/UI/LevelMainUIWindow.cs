@@ -63,7 +63,7 @@ namespace dracula.ui
                 myLevelStatusPanel.initialize();
             }
 
-            myGameplayListeners.Add(GameContext.afo.registerListener<ActionEvent>(delegate (ActionEvent evt)
+            myGameplayListeners.Add(GameContext.eventsManager.registerListener<ActionEvent>(delegate (ActionEvent evt)
             {
                 if (evt.ACTION == "gameplay:started")
                 {
@@ -92,31 +92,31 @@ namespace dracula.ui
 		{
 			base.onCreated();
 
-			this.myLevelStatusPanel = GameContext.aga.createAsControl<LevelStatusPanel>("LevelStatusPanel");
+			this.myLevelStatusPanel = GameContext.windowManager.createAsControl<LevelStatusPanel>("LevelStatusPanel");
 			this.myLevelStatusPanel.loadFromFile(str_LevelStatusPanelPath);
 			this.addChild(this.myLevelStatusPanel, this.panelsPosition);
 				
-			this.myLevelTasksPanel = GameContext.aga.createAsControl<LevelTasksPanel>("LevelTasksPanel");
+			this.myLevelTasksPanel = GameContext.windowManager.createAsControl<LevelTasksPanel>("LevelTasksPanel");
 			this.myLevelTasksPanel.loadFromFile(str_LevelTasksPanelPath);
 			this.addChild(this.myLevelTasksPanel, this.panelsPosition);
 
-			this.myLevelCraftPanel = GameContext.aga.createAsControl<LevelCraftPanel>("LevelCraftPanel");
+			this.myLevelCraftPanel = GameContext.windowManager.createAsControl<LevelCraftPanel>("LevelCraftPanel");
 			this.myLevelCraftPanel.loadFromFile(str_LevelCraftPanelPath);
 			this.myLevelCraftPanel.isHoverableIcons = true;
 			this.addChild(this.myLevelCraftPanel, this.panelsPosition);
 			this.myLevelCraftPanel.initialize();
 			
-			myLevelCraftPopup = GameContext.aga.openWindow<LevelCraftPopup>(Str.create("Data/Windows/LevelCraftPopup"), WindowType.Popup, null, false);
+			myLevelCraftPopup = GameContext.windowManager.openWindow<LevelCraftPopup>(Str.create("Data/Windows/LevelCraftPopup"), WindowType.Popup, null, false);
 			myLevelCraftPopup.hideNow();
-			GameContext.A(myLevelCraftPopup);
+			GameContext.addObject(myLevelCraftPopup);
 
-			DraculaLevelInfoPopup = GameContext.E().createLevelInfoPopup();
+			DraculaLevelInfoPopup = GameContext.getBootManager().createLevelInfoPopup();
             DraculaLevelInfoPopup.hideNow();
-            GameContext.A(DraculaLevelInfoPopup);
+            GameContext.addObject(DraculaLevelInfoPopup);
 
             myGameplayListeners = new List<IListenerHolder>();
 			
-			listenEvents<LevelUnLoadedEvent> (eer);
+			listenEvents<LevelUnLoadedEvent> (onLevelUnloaded);
 
 		}
 

@@ -59,34 +59,34 @@ namespace dracula.ui
                 if (evt.myEntity != null)
                 {
                     myTargetEntity = evt.myEntity;
-                    var transformComponent = myTargetEntity.a<EntityView>(EntityView.cdr);
+                    var transformComponent = myTargetEntity.getComponent<EntityView>(EntityView.typeId);
                     
-                    var posFeature = myTargetEntity.a<BaseObjectComponent>(BaseObjectComponent.cfo).h();
+                    var posFeature = myTargetEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
                     UnityEngine.Vector3 scale = posFeature;
-                    UnityEngine.Bounds bounds = transformComponent.C().calculateFrameAABB();
+                    UnityEngine.Bounds bounds = transformComponent.getAnimator().calculateFrameAABB();
                     
-                    if (transformComponent != null && transformComponent.C() != null)
+                    if (transformComponent != null && transformComponent.getAnimator() != null)
                     {
                         this.transform.position = new UnityEngine.Vector3(
                             scale.x, 
                             scale.y + bounds.max.y,
                             scale.z);
                         
-                        transformComponent.C().removeCollider();
+                        transformComponent.getAnimator().removeCollider();
                     }
                 }
                 
                 this.showNow();
-                Tween tween = TweenFactory.A(transform, false, 0.5f);
-                tween.a();
-                TweenManager.A(tween);
+                Tween tween = TweenFactory.scale(transform, false, 0.5f);
+                tween.restart();
+                TweenManager.startTween(tween);
             });
             
             this.listenEvents<MouseClickEvent> (delegate (MouseClickEvent evt)
             {
                 if (evt.isLeftButtonClick && myCloseJob == null && isActiveDeeply())
                 {
-                    myCloseJob = GameContext.afq.A(400, delegate 
+                    myCloseJob = GameContext.jobManager.addDelayed(400, delegate 
                     { 
                         _hide();
                         freeTargetEntity();
@@ -100,17 +100,17 @@ namespace dracula.ui
         {
             cancelHideMenuPopupJob();
             hideNow();
-            GameContext.afo.fireEvent(new FeaturesMenuEvent(null, myTargetEntity, false));
+            GameContext.eventsManager.fireEvent(new FeaturesMenuEvent(null, myTargetEntity, false));
         }
 
         private void freeTargetEntity()
         {
             if (myTargetEntity != null)
             {
-                var transformComponent = myTargetEntity.a<EntityView>(EntityView.cdr);
-                if (transformComponent != null && transformComponent.C() != null)
+                var transformComponent = myTargetEntity.getComponent<EntityView>(EntityView.typeId);
+                if (transformComponent != null && transformComponent.getAnimator() != null)
                 {
-                    transformComponent.C().addCollider();
+                    transformComponent.getAnimator().addCollider();
                 }
                 myTargetEntity = null;
             }
@@ -129,7 +129,7 @@ namespace dracula.ui
         {
             if(myCloseJob != null) 
             {
-                GameContext.afq.A(myCloseJob);
+                GameContext.jobManager.removeJob(myCloseJob);
                 myCloseJob = null;
             }
         }
@@ -137,9 +137,9 @@ namespace dracula.ui
         private bool loadButtons(FeaturesMenuEvent showFeaturesMenuEvent)
 		{
 			ItemList<FeatureBase> features = showFeaturesMenuEvent.myFeaturesMenuFeature.getFeaturesInMenu();
-			for(int i = features.A() - 1; i >= 0; i--)
+			for(int i = features.size() - 1; i >= 0; i--)
 			{
-			    var feature = features.b(i);
+			    var feature = features.get(i);
 
 			    if (feature.getMinLevel() > LevelObject.getLevelObject().getLevelNum() ||
 			        !feature.checkSwitchVar())
@@ -157,7 +157,7 @@ namespace dracula.ui
                     if (DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.myType ==
                         LevelInfoPopup.LevelInfoPopupType.NotEnoughResourcesAndWorkers)
                     {
-                        DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup(false, GameRules.r());
+                        DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup(false, GameRules.LevelInfoPopupHideTimeout());
                     }
                     else
                     {

@@ -56,7 +56,7 @@ namespace dracula.ui
 			
 			clearHoverCollider();
 			
-			GameContext.afo.registerListener<TriggerCompletedEvent>(delegate(TriggerCompletedEvent action)
+			GameContext.eventsManager.registerListener<TriggerCompletedEvent>(delegate(TriggerCompletedEvent action)
 			{
 				if (action.TRIGGER_ACTION == "levelCompleted")
 				{
@@ -67,7 +67,7 @@ namespace dracula.ui
 			myPauseButton = getChildByName<NIButtonMesh>("PauseButton");
 			myPauseButton.addListener(btn =>
 			{
-				if (GameContext.E().openPauseMenu())
+				if (GameContext.getBootManager().openPauseMenu())
 				{
 					myPauseButton.setEnabled(false);
 					LevelManager.InLevel = false;
@@ -89,7 +89,7 @@ namespace dracula.ui
 			{
 				if (myTimeProgressBarBlinkingTween != null)
 				{
-					TweenManager.a(myTimeProgressBarBlinkingTween);
+					TweenManager.killTween(myTimeProgressBarBlinkingTween);
 				}
 				
 				if (myTimeProgressBar != null)
@@ -115,7 +115,7 @@ namespace dracula.ui
 		{
 			if (myTimeProgressbarUpdateJob != null)
 			{
-				GameContext.afr.A(myTimeProgressbarUpdateJob);
+				GameContext.jobManager.removeJob(myTimeProgressbarUpdateJob);
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace dracula.ui
 		{
 			myTimeProgressBar.myMeshAnimator.rendererHolder.setHSBA(new UnityEngine.Vector4(0f, 0f, 0f, 1f));
 			
-			myVariables = GameContext.afy.getVariables(strResource);
+			myVariables = GameContext.gameVariableRegistry.getVariables(strResource);
 			for (int i = 0; i < myVariables.Count; i++)
 			{
 				this.myListeners.Add(new ResourceAmountUpdater(this, myVariables[i],
@@ -142,23 +142,23 @@ namespace dracula.ui
 			}
 
 			cancelTimeProgressbarUpdateJob();
-			if (GameContext.f())
+			if (GameContext.isTimeLimitStarted())
 			{
-				myTimeProgressbarUpdateJob = GameContext.afr.A(250, delegate
+				myTimeProgressbarUpdateJob = GameContext.jobManager.addDelayed(250, delegate
 				{
 					if (myLevel != null && myTimeProgressBar != null)
 					{
-						float time = myTimeProgressBar.getMaxValue() - TypeConvert.asFloat(GameContext.afy.getVariable(strLevelTime).getValue());
+						float time = myTimeProgressBar.getMaxValue() - TypeConvert.asFloat(GameContext.gameVariableRegistry.getVariable(strLevelTime).getValue());
 						if (time <= 0.066666f * myTimeProgressBar.getMaxValue())
 						{
 							cancelTimeProgressbarUpdateJob();
                             if (myTimeProgressBarBlinkingTween == null)
 							{
-								myTimeProgressBarBlinkingTween = new TweenSequence(TweenFactory.A((IAlphable)myTimeProgressBar.myMeshAnimator, false, 1f, 0f, 1f, (EaseFunction)null), false).a(true);
+								myTimeProgressBarBlinkingTween = new TweenSequence(TweenFactory.alphaTween((IAlphable)myTimeProgressBar.myMeshAnimator, false, 1f, 0f, 1f, (EaseFunction)null), false).setLooped(true);
 							}
 							
-							myTimeProgressBarBlinkingTween.a();
-							TweenManager.A(myTimeProgressBarBlinkingTween);
+							myTimeProgressBarBlinkingTween.restart();
+							TweenManager.startTween(myTimeProgressBarBlinkingTween);
 						}
 						
 						myTimeProgressBar.setValue(time, false);
@@ -175,11 +175,11 @@ namespace dracula.ui
 			{
 				if (isGrayscaled)
 				{
-					setTextAsIs("LevelNumberText", string.Format(GameContext.afx.a(str_levelNumberKey), "<color=#CFCFCF>" + myLevel.getLevelName()));
+					setTextAsIs("LevelNumberText", string.Format(GameContext.TranslationManager.getLocalizedString(str_levelNumberKey), "<color=#CFCFCF>" + myLevel.getLevelName()));
 				}
 				else
 				{
-                    setTextAsIs("LevelNumberText", string.Format(GameContext.afx.a(str_levelNumberKey), "<color=#C1E056>" + myLevel.getLevelName()));
+                    setTextAsIs("LevelNumberText", string.Format(GameContext.TranslationManager.getLocalizedString(str_levelNumberKey), "<color=#C1E056>" + myLevel.getLevelName()));
                 }
 			}
 		}
@@ -211,7 +211,7 @@ namespace dracula.ui
 				
 				calcVar.addValueListener(varListenerHolder);
 				
-				string str = GameRules.aD() ? StringUtils.formatNumber(TypeConvert.asInt(calcVar.getValue()), GameContext.afx.a(DraculaStrings.str_digitGroupingSymbolKey)) : calcVar.getValue().ToString();
+				string str = GameRules.isNumberFormattingEnabled() ? StringUtils.formatNumber(TypeConvert.asInt(calcVar.getValue()), GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_digitGroupingSymbolKey)) : calcVar.getValue().ToString();
                 if (varName == Str.create("workers"))
 				{
 					myPanel.myWorkersTextObject = this.myTextObject;
@@ -240,7 +240,7 @@ namespace dracula.ui
 					Tween tween;
 					if (!this.myPanel.myResourceTweens.ContainsKey(this.varName))
 					{
-						tween = TweenFactory.A(this.myIcon.transform, false);
+						tween = TweenFactory.scale(this.myIcon.transform, false);
 						this.myPanel.myResourceTweens.Add(this.varName, tween);
 					}
 					else
@@ -248,8 +248,8 @@ namespace dracula.ui
 						this.myPanel.myResourceTweens.TryGetValue(varName, out tween);
 					}
 					
-					tween.a();
-					TweenManager.A(tween);
+					tween.restart();
+					TweenManager.startTween(tween);
 				}
 			}
 		}

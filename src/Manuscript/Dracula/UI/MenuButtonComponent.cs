@@ -78,13 +78,13 @@ namespace dracula.ui
 				this.myResCounts[i] = this.getChildByName<TextObjectTMP>("ResCount" + i);
 			}
 			
-			var TC = getEntity().a<EntityView>((ComponentType)GameContext.afp.B<EntityView>());
-			TC.A(this.myButtonIcon.myMeshAnimator);
-			getEntity().a<RendererComponent>(RendererComponent.cer).ces = TC.C().rendererHolder;
-			getEntity().a<DescriptorComponent>((ComponentType)GameContext.afp.B<DescriptorComponent>()).cdi = new GameObjectDescriptor();
+			var TC = getEntity().getComponent<EntityView>((ComponentType)GameContext.componentsManager.getType<EntityView>());
+			TC.setAnimator(this.myButtonIcon.myMeshAnimator);
+			getEntity().getComponent<RendererComponent>(RendererComponent.typeId).rendererHolder = TC.getAnimator().rendererHolder;
+			getEntity().getComponent<DescriptorComponent>((ComponentType)GameContext.componentsManager.getType<DescriptorComponent>()).descriptor = new GameObjectDescriptor();
 			
-			var pf = getEntity().a<BaseObjectComponent>(BaseObjectComponent.cfo);
-			pf.A((BaseObject)this.myButtonIcon.myMeshAnimator);
+			var pf = getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+			pf.setBaseObject((BaseObject)this.myButtonIcon.myMeshAnimator);
 			
 			if (myButtonMesh != null)
 			{
@@ -104,12 +104,12 @@ namespace dracula.ui
 				});
 				myButtonMesh.addOnHoverEnterDelegate(delegate            
 				{
-					DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.showPopup(getEntity(), this.myButtonMesh.transform.position, GameRules.c());                    
-					HoverFeedback.A();
+					DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.showPopup(getEntity(), this.myButtonMesh.transform.position, GameRules.LevelInfoPopupShowTimeout());                    
+					HoverFeedback.play();
 				});
 				myButtonMesh.addOnHoverLeaveDelegate(delegate
 				{
-					DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup(false, GameRules.r());
+					DraculaBootManager.myLevelMainUIWindow.DraculaLevelInfoPopup.hidePopup(false, GameRules.LevelInfoPopupHideTimeout());
 				});
 			}
 		}
@@ -129,7 +129,7 @@ namespace dracula.ui
 			}
 			else
 			{
-				menuButtonComponent = GameContext.aga.createAsControl<MenuButtonComponent>("MenuButtonComponent");
+				menuButtonComponent = GameContext.windowManager.createAsControl<MenuButtonComponent>("MenuButtonComponent");
 				menuButtonComponent.loadFromFile(str_MenuButtonComponentPath);
 				if (iconName == str_gmico5)
 				{
@@ -152,7 +152,7 @@ namespace dracula.ui
 				{
 					myMenuButtonComponentsHolder = BaseObject.createObject<BaseObject>();
 					((UnityEngine.Object)myMenuButtonComponentsHolder).name = "MenuButtonComponentsHolder";
-					GameContext.A(myMenuButtonComponentsHolder);
+					GameContext.addObject(myMenuButtonComponentsHolder);
 				}
 
 				myMenuButtonComponentsHolder.addChild(menuButtonComponent);
@@ -163,7 +163,7 @@ namespace dracula.ui
 
 		public void free()
 		{
-            GameContext.afr.A(this.myButtonResUpdater);
+            GameContext.jobManager.removeJob(this.myButtonResUpdater);
 			myMenuButtonComponentsHolder.addChild(this);
             this.myButtonMesh.setState(NIButtonStates.up);
 			setActive(false);
@@ -174,19 +174,19 @@ namespace dracula.ui
 			this.myFeature = feature;
 			
 			Entity menuButtonEntity = getEntity();
-            BaseObjectComponent eePf = menuButtonEntity.a<BaseObjectComponent>(BaseObjectComponent.cfo);
-            eePf.A(this.transform.position);
+            BaseObjectComponent eePf = menuButtonEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+            eePf.setPosition(this.transform.position);
 			
-			GameObjectDescriptor gameObjectDescriptor = menuButtonEntity.a<DescriptorComponent>(DescriptorComponent.cdh).cdi;
+			GameObjectDescriptor gameObjectDescriptor = menuButtonEntity.getComponent<DescriptorComponent>(DescriptorComponent.typeId).descriptor;
 			gameObjectDescriptor.addFeature(feature);
 
-            eePf = menuButtonEntity.a<BaseObjectComponent>(BaseObjectComponent.cfo);
-            eePf.A(this.transform.position);
+            eePf = menuButtonEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+            eePf.setPosition(this.transform.position);
             
-			EntityView targetTransformComponent = targetEntity.a<EntityView>(EntityView.cdr);
+			EntityView targetTransformComponent = targetEntity.getComponent<EntityView>(EntityView.typeId);
 			if (targetTransformComponent != null)
 			{
-				gameObjectDescriptor.setName(targetTransformComponent.C().getName());
+				gameObjectDescriptor.setName(targetTransformComponent.getAnimator().getName());
 			}
 			
 			gameObjectDescriptor.setLocalizedName(feature.getPresentationName());
@@ -195,7 +195,7 @@ namespace dracula.ui
 			if (myIsNeedButtonResUpdate)
 			{
 				updateButtonRes();
-				myButtonResUpdater = GameContext.afr.A(1000, delegate { updateButtonRes(); }, "ButtonResUpdaterJob", true);
+				myButtonResUpdater = GameContext.jobManager.addDelayed(1000, delegate { updateButtonRes(); }, "ButtonResUpdaterJob", true);
 			}
 		}
 

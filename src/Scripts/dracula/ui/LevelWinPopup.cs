@@ -51,9 +51,9 @@ namespace dracula.ui
 			else
 			{
 				myYourTimeLabel.setActive(true);
-				totalLevelStars = TypeConvert.asInt(GameContext.UserVariables.getVariable(Str.create("lastLevelStars")).getValue());
-				setTextAsIs("YourTimeValue", StringUtils.millisecondsToTimeString(TypeConvert.asInt(GameContext.UserVariables.getVariable(Str.create("lastLevelTime")).getValue())));
-				setTextAsIs("BestTimeValue", StringUtils.millisecondsToTimeString(TypeConvert.asInt(GameContext.UserVariables.getVariable(Str.create("lastLevelBestTime")).getValue())));
+				totalLevelStars = TypeConvert.asInt(GameContext.gameVariableRegistry.getVariable(Str.create("lastLevelStars")).getValue());
+				setTextAsIs("YourTimeValue", StringUtils.millisecondsToTimeString(TypeConvert.asInt(GameContext.gameVariableRegistry.getVariable(Str.create("lastLevelTime")).getValue())));
+				setTextAsIs("BestTimeValue", StringUtils.millisecondsToTimeString(TypeConvert.asInt(GameContext.gameVariableRegistry.getVariable(Str.create("lastLevelBestTime")).getValue())));
 			}
 
 			myNextButton.setEnabled(true);
@@ -98,8 +98,8 @@ namespace dracula.ui
 							star.TransformDataComponent.setLocalPosition(new Vector3(star.TransformDataComponent.localX, floatValue, star.TransformDataComponent.localZ));
 						}, false)
 					}, false);
-					starTweenY.setCallback(delegate() {
-						GameContext.SoundManager.play("win_star", false, 8, false);
+					starTweenY.setCompleteHandler(delegate() {
+						GameContext.soundManager.play("win_star", false, 8, false);
 					});
 					myTweens.Add(starTweenY);
 
@@ -128,7 +128,7 @@ namespace dracula.ui
 					var rotateTween = TweenFactory.rotate(star.transform, 1f, 2.3f);
 					myTweens.Add(rotateTween);
 
-					myJobs.Add(GameContext.GlobalJobManager.execute((int)(expressiveness * i * 200f), delegate()
+					myJobs.Add(GameContext.jobManager.addDelayed((int)(expressiveness * i * 200f), delegate()
 					{
 						TweenManager.runTween(rotateTween);
 						TweenManager.runTween(starTweenX);
@@ -146,7 +146,7 @@ namespace dracula.ui
 			if (lfo != null)
 			{
 				myNextButton.removeAllListeners();
-				if (lfo.getLevelNum() >= GameRules.LevelCount())
+				if (lfo.getLevelNum() >= GameRules.getTotalLevelsCount())
 				{
 					myNextButton.BUTTON_ACTION = string.Empty;
 					myNextButton.addListener(delegate(NIButtonBaseMesh btn) {
@@ -166,11 +166,11 @@ namespace dracula.ui
 
 		public override void showNow()
 		{
-			GameContext.WindowsManager
+			GameContext.windowManager
 				.openWithFog(this,
 					delegate
 					{
-						GameContext.WindowsManager.addWindow(this, WindowType.System);
+						GameContext.windowManager.addWindow(this, WindowType.System);
 					},
 					null);
 		}
@@ -182,7 +182,7 @@ namespace dracula.ui
 
 		private void cancelJobsAndTweens()
 		{
-			for (var i = 0; i < myJobs.Count; ++i) GameContext.GlobalJobManager.kill(myJobs[i]);
+			for (var i = 0; i < myJobs.Count; ++i) GameContext.jobManager.removeJob(myJobs[i]);
 			myJobs.Clear();
 
 			for (var i = 0; i < myTweens.Count; ++i)

@@ -31,10 +31,10 @@ namespace dracula.logic.features
 					{
 						myTime0 = myTime1;
 						myTime1 = myTime2;
-						myTime2 = Clock.getTimeFromStart(true);
+						myTime2 = Clock.GetTime(true);
 						if (myTime2 - myTime0 <= 60f)
 						{
-							GameContext.statLogic.getVariable(strBuild3in1minute).inc(1);
+							GameContext.gameVariableRegistry.getVariable(strBuild3in1minute).inc(1);
 						}
 					}
 				}

@@ -57,9 +57,9 @@ namespace dracula.ui
 
             listenEvents<BoosterAddEvent>((BoosterAddEvent evt) =>
            {
-               GameContext.Scheduler.planJob(0, () =>
+               GameContext.jobManager.addDelayed(0, () =>
                 {
-                    GameContext.Sounds.playSound("booster_add", false, 8, false);
+                    GameContext.soundManager.playSound("booster_add", false, 8, false);
                     myBoosterManager.resetBoosterGroup(evt.group);
                     myBoosterManager.initBoosterGroup(evt.group);
 
@@ -328,23 +328,23 @@ namespace dracula.ui
             public void initialize(LevelTasksPanel levelTasksPanel)
             {
                 myLevelTasksPanel = levelTasksPanel;
-                myBonuses = new MeshAnimatorObject[GameConfig.BoostersCount() + 1];
-                myChangeBonusButtons = new NIButtonMesh[GameConfig.BoostersCount() + 1];
-                myChangeBonusButtonBacks = new MeshAnimatorObject[GameConfig.BoostersCount() + 1];
-                myBonusIcons = new MeshAnimatorObject[GameConfig.BoostersCount() + 1];
-                myBonusActives = new MeshAnimatorObject[GameConfig.BoostersCount() + 1];
-                myBonusActivesRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount() + 1];
-                myBonusButtons = new NIButtonMesh[GameConfig.BoostersCount() + 1];
-                myBonusButtonsRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount() + 1];
-                myBonusButtonsDark = new NIButtonMesh[GameConfig.BoostersCount() + 1];
-                myBonusButtonsDarkRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount() + 1];
-                myBonusProgressbars = new NIProgressbarMesh[GameConfig.BoostersCount() + 1];
-                myBonusProgressJobs = new b.JobHandle[GameConfig.BoostersCount() + 1];
-                myBonusMultilineProgressbars = new Multiline[GameConfig.BoostersCount() + 1];
-                myBonusMultilineProgressJobs = new b.JobHandle[GameConfig.BoostersCount() + 1];               
-                myBonusTimerBacks = new MeshAnimatorObject[GameConfig.BoostersCount() + 1];
-                myBonusTimers = new TextObjectTMP[GameConfig.BoostersCount() + 1];
-                myBonusTimerJobs = new b.JobHandle[GameConfig.BoostersCount() + 1];
+                myBonuses = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
+                myChangeBonusButtons = new NIButtonMesh[GameConfig.BoostersCount + 1];
+                myChangeBonusButtonBacks = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
+                myBonusIcons = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
+                myBonusActives = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
+                myBonusActivesRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount + 1];
+                myBonusButtons = new NIButtonMesh[GameConfig.BoostersCount + 1];
+                myBonusButtonsRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount + 1];
+                myBonusButtonsDark = new NIButtonMesh[GameConfig.BoostersCount + 1];
+                myBonusButtonsDarkRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount + 1];
+                myBonusProgressbars = new NIProgressbarMesh[GameConfig.BoostersCount + 1];
+                myBonusProgressJobs = new b.JobHandle[GameConfig.BoostersCount + 1];
+                myBonusMultilineProgressbars = new Multiline[GameConfig.BoostersCount + 1];
+                myBonusMultilineProgressJobs = new b.JobHandle[GameConfig.BoostersCount + 1];               
+                myBonusTimerBacks = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
+                myBonusTimers = new TextObjectTMP[GameConfig.BoostersCount + 1];
+                myBonusTimerJobs = new b.JobHandle[GameConfig.BoostersCount + 1];
                 
                 b.ActionCallback onHoverEnterDelegate = () =>
                 {
@@ -354,7 +354,7 @@ namespace dracula.ui
                     }
                 };
 
-                for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+                for (int i = 1; i <= GameConfig.BoostersCount; i++)
                 {
                     myChangeBonusButtons[i] = myLevelTasksPanel.getChildByName<NIButtonMesh>("ChangeBonusButton" + i);
                     myChangeBonusButtonBacks[i] = myLevelTasksPanel.getChildByName<MeshAnimatorObject>("ChangeBonusButtonBack" + i);
@@ -386,7 +386,7 @@ namespace dracula.ui
                 if (myBonusInfoTooltip == null)
                 {
                     myBonusInfoTooltip = createObject<BonusButtonInfoPopup>();
-                    myBonusInfoTooltip.initialize(200, GameConfig.MapInfoPopupHideTimeout(), 0.25f);
+                    myBonusInfoTooltip.initialize(200, GameConfig.MapInfoPopupHideTimeout, 0.25f);
                     GameContext.addObject(myBonusInfoTooltip);
                 }
 
@@ -406,7 +406,7 @@ namespace dracula.ui
             {
                 if (myShowBonusInfoTooltipJob != null)
                 {
-                    GameContext.Jobs.cancelJob(myShowBonusInfoTooltipJob);
+                    GameContext.jobManager.removeJob(myShowBonusInfoTooltipJob);
                     myShowBonusInfoTooltipJob = null;
                 }
             }
@@ -423,7 +423,7 @@ namespace dracula.ui
                 if (myBonusProgressbars[group] != null)
                 {
                     myBonusProgressbars[group].setValue(0);
-                    myBonusProgressbars[group].setMaxValue(GameConfig.BoosterVerticalProgressbarTime());
+                    myBonusProgressbars[group].setMaxValue(GameConfig.BoosterVerticalProgressbarTime);
                 }
 
                 if (myChangeBonusButtons[group] != null)
@@ -438,7 +438,7 @@ namespace dracula.ui
 
                 if (myBonusProgressJobs[group] != null)
                 {
-                    GameContext.Jobs.cancelJob(myBonusProgressJobs[group]);
+                    GameContext.jobManager.removeJob(myBonusProgressJobs[group]);
                     myBonusProgressJobs[group] = null;
                 }
             }
@@ -475,9 +475,9 @@ namespace dracula.ui
                     if (group == 1 || group == 2)
                     {
                         Str boosterName = boosters[0];
-                        GameContext.Jobs.planJob(0, () =>
+                        GameContext.jobManager.addDelayed(0, () =>
                         {
-                            GameContext.Game.fireEvent<BoosterEvent>(new BoosterEvent(boosterName, true, true));
+                            GameContext.eventsManager.fireEvent<BoosterEvent>(new BoosterEvent(boosterName, true, true));
                         }, "init booster mechanics");
                     }
 
@@ -521,7 +521,7 @@ namespace dracula.ui
                             if (delay != -1)
                             {
                                 cancelBonusInfoTooltipJobs();
-                                myShowBonusInfoTooltipJob = GameContext.Jobs.planJob(delay, () =>
+                                myShowBonusInfoTooltipJob = GameContext.jobManager.addDelayed(delay, () =>
                                 {
                                     if (!myLevelTasksPanel.isAlive())
                                     {
@@ -580,21 +580,21 @@ namespace dracula.ui
                         {
                             if (isBonusButtonAvailable(b))
                             {
-                                GameContext.Game.fireEvent<BoosterEvent>(new BoosterEvent(boosterName, true, true));
+                                GameContext.eventsManager.fireEvent<BoosterEvent>(new BoosterEvent(boosterName, true, true));
 
                                 if (index > 2)
                                 {
-                                    CalcVarBase var = GameContext.CalcVars.getVariable(str_used_activebooster);
+                                    CalcVarBase var = GameContext.gameVariableRegistry.getVariable(str_used_activebooster);
                                     var.inc(1);                                    
                                     
                                     if (TypeConvert.asInt(var.getValue()) >= 10)
                                     {
-                                        GameContext.CalcVars.getVariable(str_used_activebooster10_onlevel).inc(1);
+                                        GameContext.gameVariableRegistry.getVariable(str_used_activebooster10_onlevel).inc(1);
                                     }
 
                                     if (!Str.isNullOrEmpty(myLastUsedActiveBooster) && myLastUsedActiveBooster != boosterName)
                                     {
-                                        GameContext.CalcVars.getVariable(str_used_activeboosterspair_onlevel).inc(1);
+                                        GameContext.gameVariableRegistry.getVariable(str_used_activeboosterspair_onlevel).inc(1);
                                     }
 
                                     myLastUsedActiveBooster = boosterName;
@@ -619,8 +619,8 @@ namespace dracula.ui
 
                                 if (myDraculaLevel.getBoosterTimeInMilliseconds(nextValue) == 0)
                                 {
-                                    GameContext.Game.fireEvent<BoosterEvent>(new BoosterEvent(boosterName, false, true));
-                                    GameContext.Game.fireEvent<BoosterEvent>(new BoosterEvent(nextValue, true, true));
+                                    GameContext.eventsManager.fireEvent<BoosterEvent>(new BoosterEvent(boosterName, false, true));
+                                    GameContext.eventsManager.fireEvent<BoosterEvent>(new BoosterEvent(nextValue, true, true));
                                 }
                             });
                         }                        
@@ -644,7 +644,7 @@ namespace dracula.ui
             {
                 if (myBonusTimerJobs[group] != null)
                 {
-                    GameContext.Jobs.cancelJob(myBonusTimerJobs[group]);
+                    GameContext.jobManager.removeJob(myBonusTimerJobs[group]);
                 }
 
                 if (myBonusTimerBacks[group] != null)
@@ -656,7 +656,7 @@ namespace dracula.ui
                 {                    
                     int time = timeInMilliseconds / 1000;
                     myBonusTimers[group].setText(time.ToString(), "");
-                    myBonusTimerJobs[group] = GameContext.Jobs.planJob(1000, () =>
+                    myBonusTimerJobs[group] = GameContext.jobManager.addDelayed(1000, () =>
                     {
                         if (--time >= 0)
                         {
@@ -671,22 +671,22 @@ namespace dracula.ui
                 if (myBonusProgressbars[group] != null)
                 {
                     myBonusProgressbars[group].setValue(0);
-                    myBonusProgressbars[group].setMaxValue(GameConfig.BoosterVerticalProgressbarTime());
+                    myBonusProgressbars[group].setMaxValue(GameConfig.BoosterVerticalProgressbarTime);
 
                     if (myBonusProgressJobs[group] != null)
                     {
-                        GameContext.Jobs.cancelJob(myBonusProgressJobs[group]);
+                        GameContext.jobManager.removeJob(myBonusProgressJobs[group]);
                     }
 
-                    int deltaTime = GameConfig.BoosterVerticalProgressbarTime() / 20;
+                    int deltaTime = GameConfig.BoosterVerticalProgressbarTime / 20;
 
-                    myBonusProgressJobs[group] = GameContext.Jobs.planJob(deltaTime, () =>
+                    myBonusProgressJobs[group] = GameContext.jobManager.addDelayed(deltaTime, () =>
                     {
                         float value = myBonusProgressbars[group].getValue() + deltaTime;
                         myBonusProgressbars[group].setValue(value);
                         if (value >= myBonusProgressbars[group].getMaxValue())
                         {
-                            GameContext.Jobs.cancelJob(myBonusProgressJobs[group]);
+                            GameContext.jobManager.removeJob(myBonusProgressJobs[group]);
                             myBonusProgressJobs[group] = null;
                             if (myDraculaLevel != null && !myDraculaLevel.isBoosterInProgress(group))
                             {
@@ -700,7 +700,7 @@ namespace dracula.ui
             public void restartHorizontalProgressbar()
             {
                 myActiveBonusMultilineProgressbarIndex = 0;
-                for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+                for (int i = 1; i <= GameConfig.BoostersCount; i++)
                 {
                     restartBonusMultilineProgressbar(i);
                 }
@@ -715,7 +715,7 @@ namespace dracula.ui
                         myBonusMultilineProgressbars[index].setActive(false);
                         if (myBonusMultilineProgressJobs[index] != null)
                         {
-                            GameContext.Jobs.cancelJob(myBonusMultilineProgressJobs[index]);
+                            GameContext.jobManager.removeJob(myBonusMultilineProgressJobs[index]);
                             myBonusMultilineProgressJobs[index] = null;
                         }
                         
@@ -728,16 +728,16 @@ namespace dracula.ui
                         myBonusMultilineProgressbars[index].applyModifications();
                         if (myBonusMultilineProgressJobs[index] != null)
                         {
-                            GameContext.Jobs.cancelJob(myBonusMultilineProgressJobs[index]);
+                            GameContext.jobManager.removeJob(myBonusMultilineProgressJobs[index]);
                         }
 
                         float deltaTime = 100;
                         float maxWidth = getBonusMultilineProgressbarWidth(index);
-                        float complexProcent = (GameConfig.BoosterHorizontalProgressbarTime() * maxWidth) / getBonusMultilineProgressbarFullWidth();
+                        float complexProcent = (GameConfig.BoosterHorizontalProgressbarTime * maxWidth) / getBonusMultilineProgressbarFullWidth();
                         float numTicks = complexProcent / deltaTime;
                         float deltaWidth = getBonusMultilineProgressbarWidth(index) / numTicks;
 
-                        myBonusMultilineProgressJobs[index] = GameContext.Jobs.planJob((int)deltaTime, () =>
+                        myBonusMultilineProgressJobs[index] = GameContext.jobManager.addDelayed((int)deltaTime, () =>
                         {
                             if (!myIsHorizontalProgressbarEnabled)
                             {
@@ -751,11 +751,11 @@ namespace dracula.ui
                                 myBonusMultilineProgressbars[index].applyModifications();
                                 if (value >= maxWidth)
                                 {
-                                    GameContext.Jobs.cancelJob(myBonusMultilineProgressJobs[index]);
+                                    GameContext.jobManager.removeJob(myBonusMultilineProgressJobs[index]);
                                     myBonusMultilineProgressJobs[index] = null;
                                     setBonusButtonAvailable(index, true);
 
-                                    if (index <= GameConfig.BoostersCount() - 1)
+                                    if (index <= GameConfig.BoostersCount - 1)
                                     {
                                         myActiveBonusMultilineProgressbarIndex = 0;
                                         restartBonusMultilineProgressbar(index + 1);
@@ -775,13 +775,13 @@ namespace dracula.ui
             public void resetBoosters()
             {
                 hideBonusInfoTooltip();
-                for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+                for (int i = 1; i <= GameConfig.BoostersCount; i++)
                 {
                     resetBoosterGroup(i);
                 }
 
 
-                for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+                for (int i = 1; i <= GameConfig.BoostersCount; i++)
                 {
                     initBoosterGroup(i);
                 }
@@ -861,7 +861,7 @@ namespace dracula.ui
                         }
                         if (myBonusTimerJobs[index] != null)
                         {
-                            GameContext.Jobs.cancelJob(myBonusTimerJobs[index]);
+                            GameContext.jobManager.removeJob(myBonusTimerJobs[index]);
                         }
 
                         restartBonusProgressbar(index);
@@ -980,7 +980,7 @@ namespace dracula.ui
             private float getBonusMultilineProgressbarFullWidth()
             {
                 float result = 0;
-                for (int i = 1; i <= GameConfig.BoostersCount(); i++)
+                for (int i = 1; i <= GameConfig.BoostersCount; i++)
                 {
                     result += getBonusMultilineProgressbarWidth(i);
                 }
@@ -1076,13 +1076,13 @@ namespace dracula.ui
 
                 myTask = task;
 
-                string localizedTaskText = GameContext.Localization.getLocalizedText(myTask.getLocalizedName());
+                string localizedTaskText = GameContext.TranslationManager.getLocalizedString(myTask.getLocalizedName());
                 myTaskText.setFontStyle(str_TaskTextFontStyle);
                 if (localizedTaskText.Contains("{0}"))
                 {
                     string finishVal = StringUtils.formatAsInt(myTask.getSubCondition(0).getValue());
                     string curVal = StringUtils.formatAsInt((IComparable)(object)myTask.getSubCondition(0).getCalcVar().getValue());
-                    string val = string.Format(GameContext.Localization.getLocalizedString(DraculaStrings.str_taskTemplateKey), curVal, finishVal);
+                    string val = string.Format(GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_taskTemplateKey), curVal, finishVal);
                     string resultString = string.Format(localizedTaskText, val);
                     myTaskText.setTextAsIs(resultString);
                     setTaskCompleteLinePosition();
@@ -1093,7 +1093,7 @@ namespace dracula.ui
                         {
                             int finishVall = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getValue());
                             int curVall = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getCalcVar().getValue());
-                            string vall = string.Format(GameContext.Localization.getLocalizedString(DraculaStrings.str_taskTemplateKey), StringUtils.formatInt(curVall), StringUtils.formatInt(finishVall));
+                            string vall = string.Format(GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_taskTemplateKey), StringUtils.formatInt(curVall), StringUtils.formatInt(finishVall));
                             myTaskText.setTextAsIs(string.Format(localizedTaskText, vall));
                             setTaskCompleteLinePosition();
                         }
@@ -1128,9 +1128,9 @@ namespace dracula.ui
                         {
                             showEffect = zoomEffect();
                             effect.addEffect(SystemStrings.str_show, showEffect);
-                            showEffect.addFinalHandler(() =>
+                            showEffect.setCompleteHandler(() =>
                             {
-                                GameContext.Game.fireEvent<ActionEvent>(new ActionEvent("updateTasksPanel"));
+                                GameContext.eventsManager.fireEvent<ActionEvent>(new ActionEvent("updateTasksPanel"));
                             });
                         }
                         showEffect.start();

@@ -1,0 +1,72 @@
+// Stand-in for the ni framework's GameContext, start part: the boot manager, level transitions, briefings, the level's time limit and the entity filter.
+using System;
+using d;
+using ni.core;
+using ni.game.based;
+using ni.game.briefings;
+using ni.utils.debug;
+using UnityEngine;
+
+namespace Gameplay
+{
+	public static partial class GameContext
+	{
+		private static BaseBootManager myBootManager;
+		private static readonly BriefingManager myBriefingManager = new BriefingManager();
+		public static LevelTransitionsController levelTransitionsController = new LevelTransitionsController();
+		public static EntityManager entityManager = new EntityManager();
+		public static CursorsManager cursorsManager = new CursorsManager();
+		public static ErrorReporter errorReporter = new ErrorReporter();
+
+		public static void setBootManager(BaseBootManager bootManager)
+		{
+			myBootManager = bootManager;
+		}
+
+		public static BaseBootManager getBootManager()
+		{
+			return myBootManager;
+		}
+
+		public static BriefingManager getBriefingManager()
+		{
+			return myBriefingManager;
+		}
+
+		/// <summary>True while a map or menu window is the screen (no level loaded).</summary>
+		public static bool isMap()
+		{
+			return levelTransitionsController.getLevel() == null;
+		}
+
+		public static object getCamera()
+		{
+			return null;
+		}
+
+		public static int getDifficultiesCount()
+		{
+			return getGameplayModeCount();
+		}
+
+		/// <summary>The level's clock counts only in survival modes, once the gameplay started.</summary>
+		public static bool isTimeLimitStarted()
+		{
+			var level = levelTransitionsController.getLevel();
+			return level != null && isSurvivalMode() && level.isStarted();
+		}
+
+		/// <summary>Seconds of gameplay since the level's gameplay started.</summary>
+		public static float getTimeLimitTime()
+		{
+			var level = levelTransitionsController.getLevel();
+			return level == null ? 0f : level.getPlayTime();
+		}
+
+		/// <summary>A level is completed directly (debug jump) only when the rules ask for it.</summary>
+		public static bool isLevelCompletedDirectly()
+		{
+			return false;
+		}
+	}
+}
