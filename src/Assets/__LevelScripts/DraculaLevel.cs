@@ -103,7 +103,7 @@ namespace dracula
 
 		public static readonly Str str_tutorial_ = Str.create("tutorial_");
 
-		static void mapAdd(LookupTable<Str, Str> map, string key, string value) { map.add(Str.create(key), Str.create(value)); }
+		static void mapAdd(LookupTable<Str, Str> map, string key, string value) { map.set(Str.create(key), Str.create(value)); }
 
 		static LookupTable<Str, Str> initUpCorrectors()
 		{
@@ -143,13 +143,13 @@ namespace dracula
 
 		private FeatureBase getQueueForWorkFeature(EntityObject entity)
 		{
-			BlackboardComponent toggle = entity.get<BlackboardComponent>(BlackboardComponent.typeId);
-			if (toggle != null && toggle.activeFlags.containsKey(str_queueForWork_unbinded))
+			BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+			if (toggle != null && toggle.blackboard.containsKey(str_queueForWork_unbinded))
 			{
 				return null;
 			}
 
-			DescriptorComponent descriptor = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
+			DescriptorComponent descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 			if (descriptor != null)
 			{
 				return descriptor.descriptor.getFeature(SystemStrings.str_queueForWork);
@@ -219,8 +219,8 @@ namespace dracula
 				isCanCraft = isCanCraft && recipe.isAvailable(getLevelNum());
 				isCanCraft = isCanCraft && recipe.canBeCompletedCraft();
 				isCanCraft = isCanCraft && (getQueueForWorkFeature(entity) != null);
-				BlackboardComponent productionEntityToggle = entity.get<BlackboardComponent>(BlackboardComponent.typeId);
-				isCanCraft = isCanCraft && (productionEntityToggle.activeFlags.get(SystemStrings.str_acceptedForWork) == null);
+				BlackboardComponent productionEntityToggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+				isCanCraft = isCanCraft && (productionEntityToggle.blackboard.get(SystemStrings.str_acceptedForWork) == null);
 				if (isCanCraft)
 				{
 					GameContext.eventsManager.fireEvent(new CraftRecipeTimeToUseEvent(recipe));
@@ -308,8 +308,8 @@ namespace dracula
 			for (int i = 0; i < units.getCount(); i++)
 			{
 				EntityObject unit = units.get(i);
-				NameComponent nameComponent = unit.get<NameComponent>(NameComponent.typeId);
-				EntityView view = unit.get<EntityView>(EntityView.typeId);
+				NameComponent nameComponent = unit.getComponent<NameComponent>(NameComponent.typeId);
+				EntityView view = unit.getComponent<EntityView>(EntityView.typeId);
 				if (view != null)
 				{
 					Str upCorrectorPart = myUpCorrectors.get(nameComponent.getRole());
@@ -441,7 +441,7 @@ namespace dracula
 				Entity workerEntity =
 					createEntityForAnimator(GameConfig.WorkerMAName, SystemStrings.str_run0, null, SequenceSwitchType.Normal);
 				UnitsManager.insertBrain(workerEntity, BrainFactory.getBrainTaskByTaskName(SystemStrings.str_runToWork));
-				workerEntity.get<EntityView>(EntityView.typeId).getAnimator()
+				workerEntity.getComponent<EntityView>(EntityView.typeId).getAnimator()
 				      .setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
 				return workerEntity;
 			}));
@@ -469,7 +469,7 @@ namespace dracula
 			{
 				GameContext.gameplayJobManager.addDelayed(0, () =>
 				{
-					ClickableComponent trigger = evt.myEntity.get<ClickableComponent>(ClickableComponent.typeId);
+					ClickableComponent trigger = evt.myEntity.getComponent<ClickableComponent>(ClickableComponent.typeId);
 					if (trigger != null)
 					{
 						Tween clickTween = trigger.getTween(SystemStrings.str_click);
@@ -589,7 +589,7 @@ namespace dracula
 
 				if (currentCountCompletedTasks > previousCountCompletedTasks)
 				{
-					GameContext.soundManager.play("task_completed", false, 8, false);
+					GameContext.soundManager.playSound("task_completed", false, 8, false);
 				}
 
 				previousCountCompletedTasks = currentCountCompletedTasks;
@@ -599,7 +599,7 @@ namespace dracula
 			{
 				if (evt.isStarted && getBoosterGroup(evt.boosterName) > 0)
 				{
-					GameContext.soundManager.play("booster_activated", false, 8, false);
+					GameContext.soundManager.playSound("booster_activated", false, 8, false);
 				}
 			});
 
@@ -609,17 +609,17 @@ namespace dracula
 				
 				switch (soundName)
 				{
-					case "dog": { GameContext.soundManager.play("dog_happily_barking", false, 3); } break;
+					case "dog": { GameContext.soundManager.playSound("dog_happily_barking", false, 3); } break;
 	
-					case "worker": {  GameContext.soundManager.play("worker", false, 3); } break;
+					case "worker": {  GameContext.soundManager.playSound("worker", false, 3); } break;
 
-					case "master": {  GameContext.soundManager.play("master", false, 3); } break;
+					case "master": {  GameContext.soundManager.playSound("master", false, 3); } break;
 					
-					case "botanist": {  GameContext.soundManager.play("botanist", false, 3); } break;
+					case "botanist": {  GameContext.soundManager.playSound("botanist", false, 3); } break;
 
-					case "franky": {  GameContext.soundManager.play("frenky", false, 3); } break;
+					case "franky": {  GameContext.soundManager.playSound("frenky", false, 3); } break;
 		
-					case "dracula2": {  GameContext.soundManager.play("dracula", false, 3); } break;
+					case "dracula2": {  GameContext.soundManager.playSound("dracula", false, 3); } break;
 				}
 			});
 
@@ -627,16 +627,16 @@ namespace dracula
 			{
 				if (evt.isAdded)
 				{
-					GameContext.soundManager.play("queue_add", false, 8, false);
+					GameContext.soundManager.playSound("queue_add", false, 8, false);
 				}
 
 				if (evt.isCanceled)
 				{
-					GameContext.soundManager.play("queue_remove", false, 8, false);
+					GameContext.soundManager.playSound("queue_remove", false, 8, false);
 				}
 			});
 
-			listenEvents<CantDoActionsEvent>((evt) => { GameContext.soundManager.play("path_blocked", false, 8, false); });
+			listenEvents<CantDoActionsEvent>((evt) => { GameContext.soundManager.playSound("path_blocked", false, 8, false); });
 
 			addSoundOnLvl(kikimora,   kikimoraVar,   kikimora.ToString(),   25000, 0);
 			addSoundOnLvl(bigwitche,  bigwitcheVar,  bigwitche.ToString(),  27000, 0);
@@ -661,7 +661,7 @@ namespace dracula
 			{
 				JobHandle soundJob = GameContext.gameplayJobManager.addDelayed(repeatTime, () => 
 				{
-					GameContext.soundManager.play(soundName, false, 0);
+					GameContext.soundManager.playSound(soundName, false, 0);
 				}, "soundOnLvl", true);
 				CalcVarBase calcVarBase = GameContext.gameVariableRegistry.getVariable(calcVarName);
 				int objectsCount = (specialCount > 0) ? specialCount : roleList.Count;
@@ -732,13 +732,13 @@ namespace dracula
 		private int getRequiredCraftRecipesAmount(EntityObject entity, Str recipeName) 
 		{
 
-			DescriptorComponent descriptor = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
+			DescriptorComponent descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 			if (descriptor != null && descriptor.descriptor.getRole().String.StartsWith("trader"))
 			{
 				return 3;
 			}
 
-			ConfigComponent ac = entity.get<ConfigComponent>(ConfigComponent.typeId);
+			ConfigComponent ac = entity.getComponent<ConfigComponent>(ConfigComponent.typeId);
 			if (ac != null)
 			{
 				string[] parts = ac.conditions.Split(';');
@@ -1053,7 +1053,7 @@ namespace dracula
 			for (var i = res.Count - 1; i >= 0; i--)
 			{
 				var entity = res[i];
-				var mgod = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
+				var mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 				if (mgod != null && mgod.descriptor.getFeature(SystemStrings.str_actorWork) is ActorWorkFeature feature)
 				{
 					FeatureBase workCompletedFeature = feature.getWorkCompletedFeature();
@@ -1071,8 +1071,8 @@ namespace dracula
 			for (int i = res.Count - 1; i >= 0; i--)
 			{
 				Entity entity = res[i];
-				BlackboardComponent toggle = entity.get<BlackboardComponent>(BlackboardComponent.typeId);
-				DescriptorComponent mgod = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
+				BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+				DescriptorComponent mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 				if (mgod != null && mgod.descriptor.getFeature(SystemStrings.str_propductionFeature) is ProductionFeature productionFeature)
 				{
 					TimerTween tween = FeatureBase.getTimerTweenForFeature(toggle, productionFeature.myItemProductionId);
@@ -1096,11 +1096,11 @@ namespace dracula
 
 		private bool checkTarget(Entity entity)
 		{
-			DescriptorComponent mgod = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
+			DescriptorComponent mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 			if (mgod != null && mgod.descriptor != null && GameContext.objectsManager.isEntityBindedToRole(mgod.descriptor.getRole(), entity))
 			{
-				BlackboardComponent toggle = entity.get<BlackboardComponent>(BlackboardComponent.typeId);
-				if (toggle != null && toggle.activeFlags.get(SystemStrings.str_EntityUnderConstruction) == null)
+				BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+				if (toggle != null && toggle.blackboard.get(SystemStrings.str_EntityUnderConstruction) == null)
 				{
 					return true;
 				}
@@ -1113,7 +1113,7 @@ namespace dracula
 		{
 			if (checkTarget(entity))
 			{
-				DescriptorComponent mgod = entity.get<DescriptorComponent>(DescriptorComponent.typeId);
+				DescriptorComponent mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 				if (mgod != null)
 				{
 					FeatureBase feature = mgod.descriptor.getFeature(SystemStrings.str_actorWork);
@@ -1146,7 +1146,7 @@ namespace dracula
 								if (bases != null && bases.Count > 0)
 								{
 									Vector3 pos =
-										bases[0].myWorkerBaseEntity.get<BaseObjectComponent>(BaseObjectComponent.typeId).getBaseObject().transform
+										bases[0].myWorkerBaseEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getBaseObject().transform
 											.position;
 									GameContext.eventsManager.fireEvent(new ResourcesAddedEvent(vars, pos));
 								}

@@ -554,13 +554,13 @@ namespace dracula
 			
 			GameContext.objectsManager.registerRoleTypeHandler(SystemStrings.str_character, (character, role) =>
 			{
-				var characterMoveFeature = character.getFeature<CharacterMoveFeature>(CharacterMoveFeature.FEATURE_NAME);
+				var characterMoveFeature = character.getComponent<CharacterMoveFeature>(CharacterMoveFeature.typeId);
 				if (characterMoveFeature == null)
 				{
 					characterMoveFeature = character.addFeature(GameContext.componentsManager.create<CharacterMoveFeature>());
 				}
 
-				var characterRunSpeedFeature0 = character.getFeature<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.FEATURE_NAME);
+				var characterRunSpeedFeature0 = character.getComponent<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.typeId);
 				if (characterRunSpeedFeature0 == null)
 				{
 					characterRunSpeedFeature0 = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
@@ -590,13 +590,13 @@ namespace dracula
 			
 			GameContext.objectsManager.registerRoleTypeHandler(Str.create("people"), (character, role) =>
 			{
-				var characterMoveFeature = character.getFeature<CharacterMoveFeature>(CharacterMoveFeature.FEATURE_NAME);
+				var characterMoveFeature = character.getComponent<CharacterMoveFeature>(CharacterMoveFeature.typeId);
 				if (characterMoveFeature == null)
 				{
 					characterMoveFeature = character.addFeature(GameContext.componentsManager.create<CharacterMoveFeature>());
 				}
 
-				var characterRunSpeedFeature0 = character.getFeature<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.FEATURE_NAME);
+				var characterRunSpeedFeature0 = character.getComponent<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.typeId);
 				if (characterRunSpeedFeature0 == null)
 				{
 					characterRunSpeedFeature0 = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
@@ -699,7 +699,7 @@ namespace dracula
 			myScreenBorderObjectLeft.registerForUpdates();
 			myScreenBorderObjectLeft.name = "screenBorderObjectLeft";
 
-			var animatorFeature = myScreenBorderObjectLeft.getEntity().getFeature<BaseObjectComponent>(BaseObjectComponent.FEATURE_NAME);
+			var animatorFeature = myScreenBorderObjectLeft.getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 
 			myScreenBorderObjectOriginalWidth = myScreenBorderObjectLeft.getBoundsMaxX(animatorFeature) -
 			                                    myScreenBorderObjectLeft.getBoundsMinX(animatorFeature);
@@ -714,7 +714,7 @@ namespace dracula
 			myScreenBorderObjectRight.registerForUpdates();
 			myScreenBorderObjectRight.name = "screenBorderObjectRight";
 
-			animatorFeature = myScreenBorderObjectRight.getEntity().getFeature<BaseObjectComponent>(BaseObjectComponent.FEATURE_NAME);
+			animatorFeature = myScreenBorderObjectRight.getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 			animatorFeature.setScaleX(-1);
 			animatorFeature.updateTransformMatrix();
 
@@ -730,7 +730,7 @@ namespace dracula
 
 			if (myScreenBorderObjectLeft != null)
 			{
-				var animatorFeature = myScreenBorderObjectLeft.getEntity().getFeature<BaseObjectComponent>(BaseObjectComponent.FEATURE_NAME);
+				var animatorFeature = myScreenBorderObjectLeft.getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 				if (deltaX > myScreenBorderObjectOriginalWidth)
 				{
 					animatorFeature.setScaleX(deltaX / myScreenBorderObjectOriginalWidth);
@@ -745,7 +745,7 @@ namespace dracula
 
 			if (myScreenBorderObjectRight != null)
 			{
-				var animatorFeature = myScreenBorderObjectRight.getEntity().getFeature<BaseObjectComponent>(BaseObjectComponent.FEATURE_NAME);
+				var animatorFeature = myScreenBorderObjectRight.getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 				if (deltaX > myScreenBorderObjectOriginalWidth)
 				{
 					animatorFeature.setScaleX(-deltaX / myScreenBorderObjectOriginalWidth);

@@ -99,7 +99,7 @@ namespace dracula.ui
 						}, false)
 					}, false);
 					starTweenY.setCompleteHandler(delegate() {
-						GameContext.soundManager.play("win_star", false, 8, false);
+						GameContext.soundManager.playSound("win_star", false, 8, false);
 					});
 					myTweens.Add(starTweenY);
 
@@ -130,10 +130,10 @@ namespace dracula.ui
 
 					myJobs.Add(GameContext.jobManager.addDelayed((int)(expressiveness * i * 200f), delegate()
 					{
-						TweenManager.runTween(rotateTween);
-						TweenManager.runTween(starTweenX);
-						TweenManager.runTween(starTweenY);
-						TweenManager.runTween(scaleTween);
+						TweenManager.startTween(rotateTween);
+						TweenManager.startTween(starTweenX);
+						TweenManager.startTween(starTweenY);
+						TweenManager.startTween(scaleTween);
 					}, "startStarTweenJob" + i, false, 0));
 				}
 				else

@@ -795,7 +795,7 @@ namespace dracula.ui
                 if (myBonusActives[index] != null)
                 {
                     myBonusActives[index].setActive(isActive);
-                    e.AnimationController animComp = myBonusActives[index].getEntity().getComponent<e.AnimationController>(e.AnimationController.cname);
+                    e.AnimationController animComp = myBonusActives[index].getEntity().getComponent<e.AnimationController>(e.AnimationController.typeId);
 
                     if (playAnimation)
                     {
@@ -1122,7 +1122,7 @@ namespace dracula.ui
                 {
                     if (isTaskCompleted)
                     {
-                        ClickableComponent effect = myTaskCompleteLine.getEntity().getComponent<ClickableComponent>(ClickableComponent.cname);
+                        ClickableComponent effect = myTaskCompleteLine.getEntity().getComponent<ClickableComponent>(ClickableComponent.typeId);
                         Tween showEffect = effect.getEffect(SystemStrings.str_show);
                         if (showEffect == null)
                         {
@@ -1134,7 +1134,7 @@ namespace dracula.ui
                             });
                         }
                         showEffect.start();
-                        TweenManager.runEffect(showEffect);
+                        TweenManager.startTween(showEffect);
                     }
 
                     myTaskCompleteLine.setActive(isTaskCompleted);
@@ -1151,7 +1151,7 @@ namespace dracula.ui
 
             private Tween zoomEffect()
             {
-                return new FloatTween(0.5f, 0.01f, 1, Ease.linear, (value) => {
+                return new FloatTween(0.5f, 0.01f, 1, Ease.Linear, (value) => {
                     if(myTaskCompleteLine != null)
                     {
                         float floatValue = (float)value;
