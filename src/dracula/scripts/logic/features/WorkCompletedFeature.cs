@@ -26,7 +26,7 @@ namespace dracula.logic.features
 				completed();
                 if (AchieveManager.getAchieve(9) != null && !AchieveManager.getAchieve(9).getCompleted())
 				{
-					e.DescriptorComponent descriptorComponent = entity.get<e.DescriptorComponent>(e.DescriptorComponent.typeId);
+					e.DescriptorComponent descriptorComponent = entity.getComponent<e.DescriptorComponent>(e.DescriptorComponent.typeId);
 					if (descriptorComponent != null && DraculaLevel.isBuildingForRepairOrUpgrade(descriptorComponent.descriptor.getName()))
 					{
 						myTime0 = myTime1;

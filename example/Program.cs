@@ -1,0 +1,108 @@
+// The host's stand-in: does Unity's part for the game. Creates the boot manager as Unity would, steps frames,
+// delivers input read from standard input and prints the screen.
+// Commands: click NAME | hover NAME | leave NAME | wait MS | screen | quit
+using System;
+using System.Text;
+using dracula;
+using ni.core;
+using ni.game.based;
+using ni.game.based.text;
+using ni.game.based.ui;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main()
+	{
+		new GameObject("BootManager").AddComponent<DraculaBootManager>();
+		wait(1000);
+		string line;
+		while (!BaseBootManager.isQuitRequested && (line = Console.ReadLine()) != null)
+		{
+			var parts = line.Trim().Split(' ', 2);
+			var arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "click": withObject(arg, obj => obj.click()); break;
+				case "hover": withObject(arg, obj => obj.hoverEnter()); break;
+				case "leave": withObject(arg, obj => obj.hoverLeave()); break;
+				case "wait": wait(int.Parse(arg)); break;
+				case "screen": Console.Write(screen()); break;
+				case "quit": return;
+				case "": break;
+				default: Console.WriteLine("? " + line); break;
+			}
+			wait(100);
+		}
+		Console.Write(screen());
+	}
+
+	/// <summary>Frames for that many milliseconds of the game's time.</summary>
+	private static void wait(int ms)
+	{
+		for (int i = 0; i < Math.Max(1, ms * 30 / 1000); i++)
+		{
+			PlayerLoop.step();
+		}
+	}
+
+	/// <summary>The input goes to the last active object of that name (the one on top).</summary>
+	private static void withObject(string name, Action<BaseObject> input)
+	{
+		BaseObject target = null;
+		foreach (var obj in UnityEngine.Object.FindObjectsOfType<BaseObject>())
+		{
+			if (obj.name == name && obj.isActiveDeeply())
+			{
+				target = obj;
+			}
+		}
+		if (target == null)
+		{
+			Console.WriteLine("no active object " + name);
+			return;
+		}
+		input(target);
+	}
+
+	/// <summary>The active objects as a tree by indentation: type, name, text, mesh, and disabled buttons.</summary>
+	private static string screen()
+	{
+		var text = new StringBuilder("--- screen\n");
+		foreach (var root in GameObject.roots)
+		{
+			print(root.transform, 0, text);
+		}
+		return text.ToString();
+	}
+
+	private static void print(Transform transform, int depth, StringBuilder text)
+	{
+		if (!transform.gameObject.activeSelf)
+		{
+			return;
+		}
+		var obj = transform.gameObject.GetComponent<BaseObject>();
+		if (obj != null)
+		{
+			text.Append(new string(' ', depth * 2)).Append(obj.GetType().Name).Append(' ').Append(obj.name);
+			if (obj is TextObjectTMP label)
+			{
+				text.Append(" \"").Append(label.getText()).Append('"');
+			}
+			if (obj is MeshAnimatorObject art && art.getResName() != null)
+			{
+				text.Append(" mesh=").Append(art.getResName());
+			}
+			if (obj is NIButtonBaseMesh button && !button.isEnabled())
+			{
+				text.Append(" disabled");
+			}
+			text.Append('\n');
+		}
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			print(transform.GetChild(i), depth + 1, text);
+		}
+	}
+}
