@@ -1,9 +1,10 @@
 // The host's stand-in: does Unity's part for the game. Creates the boot manager as Unity would, steps frames,
 // delivers input read from standard input and prints the screen.
-// Commands: click NAME | hover NAME | leave NAME | wait MS | screen | quit
+// (The art of a shown object is printed as its mesh.) Commands: click NAME | hover NAME | leave NAME | wait MS | screen | quit
 using System;
 using System.Text;
 using dracula;
+using ni.animation.mesh;
 using ni.core;
 using ni.game.based;
 using ni.game.based.text;
@@ -83,6 +84,10 @@ public static class Program
 			return;
 		}
 		var obj = transform.gameObject.GetComponent<BaseObject>();
+		if (obj is MeshAnimator && transform.parent != null && transform.parent.gameObject.GetComponent<MeshAnimatorObject>() != null)
+		{
+			return;
+		}
 		if (obj != null)
 		{
 			text.Append(new string(' ', depth * 2)).Append(obj.GetType().Name).Append(' ').Append(obj.name);

@@ -220,7 +220,7 @@ namespace dracula
 				isCanCraft = isCanCraft && recipe.canBeCompletedCraft();
 				isCanCraft = isCanCraft && (getQueueForWorkFeature(entity) != null);
 				BlackboardComponent productionEntityToggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-				isCanCraft = isCanCraft && (productionEntityToggle.blackboard.get(SystemStrings.str_acceptedForWork) == null);
+				isCanCraft = isCanCraft && (productionEntityToggle.blackboard.getParameter(SystemStrings.str_acceptedForWork) == null);
 				if (isCanCraft)
 				{
 					GameContext.eventsManager.fireEvent(new CraftRecipeTimeToUseEvent(recipe));
@@ -1100,7 +1100,7 @@ namespace dracula
 			if (mgod != null && mgod.descriptor != null && GameContext.objectsManager.isEntityBindedToRole(mgod.descriptor.getRole(), entity))
 			{
 				BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-				if (toggle != null && toggle.blackboard.get(SystemStrings.str_EntityUnderConstruction) == null)
+				if (toggle != null && toggle.blackboard.getParameter(SystemStrings.str_EntityUnderConstruction) == null)
 				{
 					return true;
 				}

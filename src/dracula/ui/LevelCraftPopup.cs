@@ -126,7 +126,7 @@ namespace dracula.ui
                 }
                 showNow();
 
-                Tween tween = TweenFactory.create(transform, false, 0.5f);
+                Tween tween = TweenFactory.scale(transform, false, 0.5f);
                 tween.restart();
                 TweenManager.startBlinkingTweenForever(tween);
 

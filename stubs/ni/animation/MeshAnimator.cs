@@ -93,7 +93,6 @@ namespace ni.animation.mesh
 		private float myFps = 10f;
 		private float myFrame;
 		private ni.events.HookHandler myEndHook;
-		public RendererHolder rendererHolder = new RendererHolder();
 
 		public void setResName(Str resName)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's level and map windows: level UI base (shown with the level), map window (scrollable layer, level buttons), pause window, level info popup, progress bars, containers, prefabs.
+// Stand-in for the ni framework's level and map windows: level UI base (shown with the level), map window (scrollable layer, level buttons), pause window, level info popup, containers, prefabs.
 using System.Collections.Generic;
 using D;
 using d;
@@ -199,42 +199,6 @@ namespace ni.ui
 	}
 }
 
-namespace ni.game.based.ui
-{
-	/// <summary>A bar showing a value between its min and max.</summary>
-	public partial class NIProgressbarMesh : MeshAnimatorObject
-	{
-		private float myMinValue;
-		private float myMaxValue = 1f;
-		private float myValue;
-
-		public void setMinValue(float value)
-		{
-			myMinValue = value;
-		}
-
-		public void setMaxValue(float value)
-		{
-			myMaxValue = value;
-		}
-
-		public float getMaxValue()
-		{
-			return myMaxValue;
-		}
-
-		public float getValue()
-		{
-			return myValue;
-		}
-
-		public void setValue(float value, bool isAnimated = false)
-		{
-			myValue = Mathf.Clamp(value, myMinValue, myMaxValue);
-		}
-	}
-}
-
 namespace ni.game.based
 {
 	public partial class DisplayObject : BaseObject
@@ -256,6 +220,29 @@ namespace ni.game.based
 		public GameObject getPrefabInstance()
 		{
 			return myInstance;
+		}
+	}
+}
+
+namespace ni.game.based
+{
+	public partial class BaseObject
+	{
+		private bool myIsCreationPending;
+
+		internal void setCreationPending()
+		{
+			myIsCreationPending = true;
+		}
+
+		/// <summary>A control made by name gets its onCreated once its layout is loaded.</summary>
+		private void finishPendingCreation()
+		{
+			if (myIsCreationPending)
+			{
+				myIsCreationPending = false;
+				onCreated();
+			}
 		}
 	}
 }

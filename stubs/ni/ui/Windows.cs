@@ -72,9 +72,17 @@ namespace ni.ui
 		private readonly List<BaseObject> myFogs = new List<BaseObject>();
 		private readonly Dictionary<Str, BaseObjectFabric> myFabrics = new Dictionary<Str, BaseObjectFabric>();
 
+		/// <summary>A control from its layout path; given a plain name, an object of that name that gets its onCreated once its layout is loaded.</summary>
 		public T createAsControl<T>(string path) where T : BaseObject
 		{
-			return (T)BaseObject.createFromLayout(typeof(T), Str.create(path));
+			if (ni.serialization.Resources.LoadText(path) != null)
+			{
+				return (T)BaseObject.createFromLayout(typeof(T), Str.create(path));
+			}
+			var control = (T)BaseObject.createObject(typeof(T), null, true, false);
+			control.name = path;
+			control.setCreationPending();
+			return control;
 		}
 
 		public T openWindow<T>(Str path, WindowType type, WindowTweenDelegate tween = null, bool isModal = false) where T : UIWindowBaseObject
@@ -149,6 +157,7 @@ namespace ni.ui
 		{
 			onHide();
 			setActive(false);
+			removeFog();
 		}
 
 		protected virtual void onShow()
@@ -339,7 +348,7 @@ namespace ni.ui
 		protected float myVerticalIndent = 0.3f;
 		protected bool myIsShowEnabled = true;
 		private int myShowTimeout;
-		private int myHideTimeout;
+		protected int myHideTimeout;
 		private float myShowTweenDuration;
 		private JobHandle myShowJob;
 		private JobHandle myHideJob;

@@ -96,6 +96,7 @@ namespace ni.game.based
 			}
 			myLoadedLayout = path;
 			loadChildren(JsonNode.Parse(text) as JsonObject);
+			finishPendingCreation();
 		}
 
 		private void loadChildren(JsonObject node)

@@ -23,14 +23,6 @@ namespace ni.game.based
 		{
 		}
 
-		public virtual void prepareForEditor(int xSize, int ySize)
-		{
-		}
-
-		public void prepareStructure(object editorData)
-		{
-		}
-
 		public bool isCompleted()
 		{
 			return myIsCompleted;
@@ -288,6 +280,8 @@ namespace ni.game.logic
 				var entity = GameContext.objectsManager.createAndBindEntity(descriptor.getRole());
 				var art = entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator();
 				art.name = descriptor.getName().String;
+				art.setEntity((EntityObject)entity);
+				GameContext.objectsManager.applyRoleTypeHandler(entity);
 				GridgroundLayer.addChild(art);
 				entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId).setPosition(
 					new Vector3(building.getFloat("x"), building.getFloat("y"), 0f));

@@ -22,15 +22,16 @@ namespace ni.game.logic.features
 		private string myPresentationName;
 		private int myMinLevel;
 		private Str mySwitchVar;
-		private readonly ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
+		protected readonly ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
 		private readonly List<CalcVarBase> myCost = new List<CalcVarBase>();
 		private readonly Dictionary<CalcVarBase, Str> myCostVars = new Dictionary<CalcVarBase, Str>();
 		private readonly ConditionBlock myConditions = new ConditionBlock();
 
-		/// <summary>Reads "name", "presentationName", "minLevel", "switchVar", "actions", "cost": [{"name", "value", "var"}] and "conditions".</summary>
+		/// <summary>Reads "name", "icon", "presentationName", "minLevel", "switchVar", "actions", "cost": [{"name", "value", "var"}] and "conditions".</summary>
 		public virtual void loadFromJson(JsonSerializer json)
 		{
 			myName = json.getStr("name");
+			myIconName = json.getStr("icon", myName);
 			myPresentationName = json.getString("presentationName");
 			myMinLevel = json.getInt("minLevel", 0);
 			mySwitchVar = json.getStr("switchVar");
@@ -143,12 +144,15 @@ namespace ni.game.logic.features
 	public partial class ActorWorkFeature : FeatureBase
 	{
 		private FeatureBase myReturnedToBaseFeature;
+		private FeatureBase myWorkCompletedFeature;
 
 		public override void loadFromJson(JsonSerializer json)
 		{
 			base.loadFromJson(json);
 			var returned = json.getObject("returnedToBase");
 			myReturnedToBaseFeature = returned == null ? null : FeatureFabric.loadFromJson(returned);
+			var completed = json.getObject("workCompleted");
+			myWorkCompletedFeature = completed == null ? null : FeatureFabric.loadFromJson(completed);
 		}
 
 		public FeatureBase getReturnedToBaseFeature()

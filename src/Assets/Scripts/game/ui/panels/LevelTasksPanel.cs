@@ -1123,17 +1123,17 @@ namespace dracula.ui
                     if (isTaskCompleted)
                     {
                         ClickableComponent effect = myTaskCompleteLine.getEntity().getComponent<ClickableComponent>(ClickableComponent.typeId);
-                        Tween showEffect = effect.getEffect(SystemStrings.str_show);
+                        Tween showEffect = effect.getTween(SystemStrings.str_show);
                         if (showEffect == null)
                         {
                             showEffect = zoomEffect();
-                            effect.addEffect(SystemStrings.str_show, showEffect);
+                            effect.setTween(SystemStrings.str_show, showEffect);
                             showEffect.setCompleteHandler(() =>
                             {
                                 GameContext.eventsManager.fireEvent<ActionEvent>(new ActionEvent("updateTasksPanel"));
                             });
                         }
-                        showEffect.start();
+                        showEffect.restart();
                         TweenManager.startTween(showEffect);
                     }
 
