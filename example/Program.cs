@@ -24,9 +24,9 @@ public static class Program
 			var arg = parts.Length > 1 ? parts[1].Trim() : "";
 			switch (parts[0])
 			{
-				case "click": withObject(arg, obj => obj.click()); break;
-				case "hover": withObject(arg, obj => obj.hoverEnter()); break;
-				case "leave": withObject(arg, obj => obj.hoverLeave()); break;
+				case "click": withObject(arg, HostInput.click); break;
+				case "hover": withObject(arg, HostInput.hover); break;
+				case "leave": withObject(arg, HostInput.leave); break;
 				case "wait": wait(int.Parse(arg)); break;
 				case "screen": Console.Write(screen()); break;
 				case "quit": return;
@@ -95,9 +95,10 @@ public static class Program
 			{
 				text.Append(" \"").Append(label.getText()).Append('"');
 			}
-			if (obj is MeshAnimatorObject art && art.getResName() != null)
+			var mesh = obj is MeshAnimatorObject art ? art.getResName() : obj is MeshAnimator animator ? animator.getName() : null;
+			if (mesh != null)
 			{
-				text.Append(" mesh=").Append(art.getResName());
+				text.Append(" mesh=").Append(mesh);
 			}
 			if (obj is NIButtonBaseMesh button && !button.isEnabled())
 			{

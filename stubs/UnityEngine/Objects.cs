@@ -6,7 +6,23 @@ namespace UnityEngine
 {
 	public partial class Object
 	{
-		public string name { get; set; }
+		private string myName;
+
+		/// <summary>A component's name is its game object's, as in Unity.</summary>
+		public string name
+		{
+			get { return this is Component c && c.gameObject != null ? c.gameObject.name : myName; }
+			set
+			{
+				if (this is Component c && c.gameObject != null)
+				{
+					c.gameObject.name = value;
+				} else
+				{
+					myName = value;
+				}
+			}
+		}
 
 		/// <summary>Every live component of type T, in creation order.</summary>
 		public static T[] FindObjectsOfType<T>() where T : class

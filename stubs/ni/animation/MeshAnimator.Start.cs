@@ -1,5 +1,8 @@
-// Stand-in for the ni framework's art, start part: every object may have a renderer holder; an animator's bounds follow its object's scale; a collider makes the art take clicks.
+// Stand-in for the ni framework's art, start part: every object may have a renderer holder; an animator's bounds follow its object's scale; a collider makes the art take clicks, which reach its entity.
 using CameraEffects;
+using e;
+using Gameplay;
+using ni.game.logic.features;
 using ni.animation;
 using UnityEngine;
 
@@ -59,6 +62,24 @@ namespace ni.animation.mesh
 		public bool hasCollider()
 		{
 			return myHasCollider;
+		}
+
+		/// <summary>A click on an entity's art (while it takes clicks): the entity's click event, then its click features run.</summary>
+		public override void click()
+		{
+			var descriptor = getEntity().getComponent<DescriptorComponent>(DescriptorComponent.typeId).descriptor;
+			if (!myHasCollider || descriptor == null)
+			{
+				return;
+			}
+			GameContext.eventsManager.fireEvent(new EntityClickEvent(getEntity()));
+			foreach (var feature in descriptor.getFeatures())
+			{
+				if (feature.isOnClick())
+				{
+					feature.doActions(getEntity());
+				}
+			}
 		}
 	}
 }

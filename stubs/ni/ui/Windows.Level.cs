@@ -19,22 +19,11 @@ namespace ni.ui
 		}
 	}
 
-	/// <summary>The level's UI: shown and initialized when a level loads, hidden when it goes.</summary>
+	/// <summary>The level's UI: the level shows it; it hides when the level goes.</summary>
 	public partial class LevelUIBase : UIWindowBase
 	{
 		protected List<IListenerHolder> myGameplayListeners = new List<IListenerHolder>();
 		private bool myIsUIShown = true;
-
-		protected override void onCreated()
-		{
-			base.onCreated();
-			listenEvents<LevelLoadedEvent>(evt =>
-			{
-				setActive(true);
-				initialize();
-				showUI(true);
-			});
-		}
 
 		public virtual void initialize()
 		{
@@ -50,9 +39,11 @@ namespace ni.ui
 			setActive(false);
 		}
 
+		/// <summary>The level's UI shows or hides as a whole.</summary>
 		public virtual void showUI(bool isShow)
 		{
 			myIsUIShown = isShow;
+			setActive(isShow);
 		}
 
 		public void toggleShowUI()

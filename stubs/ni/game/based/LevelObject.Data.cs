@@ -188,6 +188,7 @@ namespace ni.game.logic
 		public static float myWorkerJobSpeedCoeff = 1f;
 		public static float myWorkerRunSpeedCoeff = 1f;
 
+		private static readonly Str str_levelTime = Str.create("levelTime");
 		private Str myLevelName;
 		private float myMaxTime;
 		private float myStartTime = -1f;
@@ -281,6 +282,7 @@ namespace ni.game.logic
 				var art = entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator();
 				art.name = descriptor.getName().String;
 				art.setEntity((EntityObject)entity);
+				art.addCollider();
 				GameContext.objectsManager.applyRoleTypeHandler(entity);
 				GridgroundLayer.addChild(art);
 				entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId).setPosition(
@@ -307,6 +309,16 @@ namespace ni.game.logic
 		public bool isStarted()
 		{
 			return myStartTime >= 0f;
+		}
+
+		/// <summary>While the gameplay runs, the variable "levelTime" counts its seconds.</summary>
+		public override void Update()
+		{
+			base.Update();
+			if (isStarted() && !isCompleted())
+			{
+				GameContext.gameVariableRegistry.getVariable(str_levelTime).setValue((int)getPlayTime());
+			}
 		}
 
 		public float getPlayTime()

@@ -56,11 +56,11 @@ namespace Gameplay
 			return level != null && isSurvivalMode() && level.isStarted();
 		}
 
-		/// <summary>Seconds of gameplay since the level's gameplay started.</summary>
+		/// <summary>Milliseconds of gameplay since the level's gameplay started.</summary>
 		public static float getTimeLimitTime()
 		{
 			var level = levelTransitionsController.getLevel();
-			return level == null ? 0f : level.getPlayTime();
+			return level == null ? 0f : level.getPlayTime() * 1000f;
 		}
 
 		/// <summary>A level is completed directly (debug jump) only when the rules ask for it.</summary>

@@ -27,11 +27,12 @@ namespace ni.game.logic.features
 		private readonly Dictionary<CalcVarBase, Str> myCostVars = new Dictionary<CalcVarBase, Str>();
 		private readonly ConditionBlock myConditions = new ConditionBlock();
 
-		/// <summary>Reads "name", "icon", "presentationName", "minLevel", "switchVar", "actions", "cost": [{"name", "value", "var"}] and "conditions".</summary>
+		/// <summary>Reads "name", "icon", "onClick", "presentationName", "minLevel", "switchVar", "actions", "cost": [{"name", "value", "var"}] and "conditions".</summary>
 		public virtual void loadFromJson(JsonSerializer json)
 		{
 			myName = json.getStr("name");
 			myIconName = json.getStr("icon", myName);
+			myIsOnClick = json.getBool("onClick");
 			myPresentationName = json.getString("presentationName");
 			myMinLevel = json.getInt("minLevel", 0);
 			mySwitchVar = json.getStr("switchVar");

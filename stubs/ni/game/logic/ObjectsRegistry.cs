@@ -98,13 +98,13 @@ namespace ni.game.logic
 			myRoleFabrics[role] = fabric;
 		}
 
-		/// <summary>The live entities of the role, or null where there are none.</summary>
+		/// <summary>The live entities of the role (an empty list where there are none).</summary>
 		public List<Entity> getEntitiesWithRole(Str role)
 		{
 			List<Entity> entities;
 			if (role == null || !myEntitiesByRole.TryGetValue(role, out entities))
 			{
-				return null;
+				return new List<Entity>();
 			}
 			entities.RemoveAll(entity => !entity.getComponent<EntityView>(EntityView.typeId).getAnimator().isAlive());
 			return new List<Entity>(entities);

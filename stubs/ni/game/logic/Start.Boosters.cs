@@ -142,7 +142,7 @@ namespace ni.game.logic
 		/// <summary>The live entities of the role (an empty list where there are none).</summary>
 		public static List<Entity> getEntitiesWithRole(Str role)
 		{
-			return GameContext.objectsManager.getEntitiesWithRole(role) ?? new List<Entity>();
+			return GameContext.objectsManager.getEntitiesWithRole(role);
 		}
 	}
 

@@ -124,6 +124,13 @@ namespace ni.game.logic.features
 	public partial class FeatureBase
 	{
 		private Str myIconName;
+		private bool myIsOnClick;
+
+		/// <summary>A click on the entity's art runs this feature's actions.</summary>
+		public bool isOnClick()
+		{
+			return myIsOnClick;
+		}
 
 		/// <summary>The feature's menu icon (its "icon", else its name).</summary>
 		public Str getIconName()
