@@ -8,6 +8,7 @@ using ni.utils;
 using Gameplay;
 using Timing;
 using Scheduling;
+using b;
 
 namespace dracula.ui
 {
@@ -24,25 +25,25 @@ namespace dracula.ui
 
             addListener((btn) =>
             {
-                GameContext.Events.fireEvent(new ShowCraftPopupEvent(myCraftRecipeType, transform.position.y));
-                GameContext.Sounds.playSound("craft_show", false, 8, false);
+                GameContext.eventsManager.fireEvent(new ShowCraftPopupEvent(myCraftRecipeType, transform.position.y));
+                GameContext.soundManager.playSound("craft_show", false, 8, false);
                 stopBlinking();
             });
 
-            GameContext.Events.registerListener<ni.game.based.LevelUnLoadedEvent>((evn) =>
+            GameContext.eventsManager.registerListener<ni.game.based.LevelUnLoadedEvent>((evn) =>
             {
                 if (myStopCraftButtonsBlinkingJob != null)
                 {
-                    GameContext.Jobs.remove(myStopCraftButtonsBlinkingJob);
+                    GameContext.jobManager.removeJob(myStopCraftButtonsBlinkingJob);
                     myStopCraftButtonsBlinkingJob = null;
                 }
 
                 stopBlinking();
             });
 
-            GameContext.Events.registerListener<LevelLoadedEvent>((evn) =>
+            GameContext.eventsManager.registerListener<LevelLoadedEvent>((evn) =>
             {
-                if (!GameContext.CraftRecipes.isAnyCraftRecipeAvailable(myCraftRecipeType, evn.levelObject.getLevelNum()))
+                if (!GameContext.objectsManager.isAnyCraftRecipeAvailable(myCraftRecipeType, evn.levelObject.getLevelNum()))
                 {
                     setActive(false);
                     return;
@@ -51,15 +52,15 @@ namespace dracula.ui
                 setActive(true);
             });
 
-            GameContext.Events.registerListener<CraftRecipeOpenEvent>((evt) =>
+            GameContext.eventsManager.registerListener<CraftRecipeOpenEvent>((evt) =>
             {
-                if (GameContext.CraftRecipes.getCraftRecipeByName(Str.create(evt.myCraftRecipeName)).getType() == myCraftRecipeType)
+                if (GameContext.objectsManager.getCraftRecipeByName(Str.create(evt.myCraftRecipeName)).getType() == myCraftRecipeType)
                 {
                     setActive(true);
                 }
             });
 
-            GameContext.Events.registerListener<HideCraftPopupEvent>((evn) =>
+            GameContext.eventsManager.registerListener<HideCraftPopupEvent>((evn) =>
             {
                 setState(NIButtonStates.up);
             });
@@ -88,16 +89,16 @@ namespace dracula.ui
         {
             if (!myIsBlinkingInProgress && myTweenChain != null)
             {
-                TweenManager.start(myTweenChain);
+                TweenManager.startTween(myTweenChain);
                 myIsBlinkingInProgress = true;
 
                 if (myStopCraftButtonsBlinkingJob != null)
                 {
-                    GameContext.Jobs.remove(myStopCraftButtonsBlinkingJob);
+                    GameContext.jobManager.removeJob(myStopCraftButtonsBlinkingJob);
                 }
 
-                myStopCraftButtonsBlinkingJob = GameContext.Jobs.add(
-                         GameConfig.TimeToBlinkCraftButton()
+                myStopCraftButtonsBlinkingJob = GameContext.jobManager.addDelayed(
+                         GameConfig.TimeToBlinkCraftButton
                         , () => { stopBlinking(); }
                         , "StopCraftButtonsBlinkingJob",
                         true,
@@ -110,7 +111,7 @@ namespace dracula.ui
         {
             if (myTweenChain != null)
             {
-                TweenManager.stop(myTweenChain);
+                TweenManager.killTween(myTweenChain);
             }
 
             resetLightness();

@@ -62,16 +62,16 @@ namespace dracula.ui
                 });
             }
 
-            myActionEventListenerHolder = GameContext.Events.registerListener<ActionEvent>((evt) =>
+            myActionEventListenerHolder = GameContext.eventsManager.registerListener<ActionEvent>((evt) =>
             {
                 var action = evt.ACTION;
                 if (action == "levelCompleted")
                 {
-                    GameContext.DeferredJobs.add(0, () => { cancelShow(); }, "CancelShowCraftCompleteWindowJob", false, 0);
+                    GameContext.jobManager.addDelayed(0, () => { cancelShow(); }, "CancelShowCraftCompleteWindowJob", false, 0);
                 }
             });
 
-            myCheckCraftActionEventListenerHolder = GameContext.Events.registerListener<CheckCraftActionEvent>((evt) =>
+            myCheckCraftActionEventListenerHolder = GameContext.eventsManager.registerListener<CheckCraftActionEvent>((evt) =>
             {
                 if (
                     !isWindowShown &&
@@ -150,8 +150,8 @@ namespace dracula.ui
                 };
                 myTween1 = new TweenSequence(ar, false);
             }
-            myTween1.reset();
-            TweenManager.start(myTween1);
+            myTween1.restart();
+            TweenManager.startTween(myTween1);
 
             if (myTween2 == null)
             {
@@ -159,29 +159,29 @@ namespace dracula.ui
                     transform.localPosition = new Vector3(myPositionOffset.x, myPositionOffset.y + (float)val, myPositionOffset.z);
                 }, false);
             }
-            myTween2.reset();
-            TweenManager.start(myTween2);
+            myTween2.restart();
+            TweenManager.startTween(myTween2);
 
             if (myClickToContinueTextTween == null)
             {
-                myClickToContinueTextTween = new TweenSequence(TweenFactory.createAlpha(myClickToContinueText, false, 1, 0, 1, null), false).setLooped(true);
+                myClickToContinueTextTween = new TweenSequence(TweenFactory.alphaTween(myClickToContinueText, false, 1, 0, 1, null), false).setLooped(true);
             }
-            TweenManager.start(myClickToContinueTextTween);
+            TweenManager.startTween(myClickToContinueTextTween);
         }
 
         protected override void onHide()
         {
             if (myTween1 != null)
             {
-                TweenManager.stop(myTween1);
+                TweenManager.killTween(myTween1);
             }
             if (myTween2 != null)
             {
-                TweenManager.stop(myTween2);
+                TweenManager.killTween(myTween2);
             }
             if (myClickToContinueTextTween != null)
             {
-                TweenManager.stop(myClickToContinueTextTween);
+                TweenManager.killTween(myClickToContinueTextTween);
             }
             if (myOkButton != null)
             {

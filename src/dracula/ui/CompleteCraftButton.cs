@@ -14,16 +14,16 @@ namespace dracula.ui
         {
             base.onCreated();
 
-            Tween tweenBlinkIn = TweenFactory.create(myMeshAnimator.rendererHolder, false, 0.0f, 0.6f
+            Tween tweenBlinkIn = TweenFactory.createFloat(myMeshAnimator.rendererHolder, false, 0.0f, 0.6f
                 , 0.75f, Ease.setSmoothInside);
-            Tween tweenBlinkOut = TweenFactory.create(myMeshAnimator.rendererHolder, false, 0.6f, 0.0f
+            Tween tweenBlinkOut = TweenFactory.createFloat(myMeshAnimator.rendererHolder, false, 0.6f, 0.0f
                 , 0.5f, null);
-            myTweenChain = new TweenSequence(new Tween[] { tweenBlinkIn, tweenBlinkOut }, false).setup(true);
+            myTweenChain = new TweenSequence(new Tween[] { tweenBlinkIn, tweenBlinkOut }, false).setLooped(true);
         }
 
         public void startBlinking()
         {
-            if (getCurrentState() == State.Enabled)
+            if (getCurrentState() == NIButtonStates.up)
             {
                 TweenManager.startBlinkingTweenForever(myTweenChain);
             }

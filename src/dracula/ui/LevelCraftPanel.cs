@@ -44,11 +44,11 @@ namespace dracula.ui
 
         public void initialize()
         {
-            IListenerHolder levelLoadedEventListenerHolder = GameContext.Events.registerListener<LevelLoadedEvent>(evn => {
+            IListenerHolder levelLoadedEventListenerHolder = GameContext.eventsManager.registerListener<LevelLoadedEvent>(evn => {
                 createResourcesAmountUpdaters();
             });
 
-            IListenerHolder levelUnLoadedEventListenerHolder = GameContext.Events.registerListener<LevelUnLoadedEvent>(evn => {
+            IListenerHolder levelUnLoadedEventListenerHolder = GameContext.eventsManager.registerListener<LevelUnLoadedEvent>(evn => {
                 reset();
             });
 
@@ -70,14 +70,14 @@ namespace dracula.ui
             SpecialResourceComponent specialResourceComponent = mySpecialResourceComponentsMap.get(varName);
             if (specialResourceComponent == null)
             {
-                specialResourceComponent = GameContext.Controls.createAsControl<SpecialResourceComponent>("SpecialResourceComponent_" + specialResourceComponentID);
+                specialResourceComponent = GameContext.windowManager.createAsControl<SpecialResourceComponent>("SpecialResourceComponent_" + specialResourceComponentID);
                 specialResourceComponentID++;
                 specialResourceComponent.loadFromFile(str_SpecialResourceComponentPath);
 
                 specialResourceComponent.setIcon(LogicHelper.getIcon2Name(varName), isHoverableIcons);
                 specialResourceComponent.setVarName(varName);
 
-                mySpecialResourceComponentsMap.put(varName, specialResourceComponent);
+                mySpecialResourceComponentsMap.set(varName, specialResourceComponent);
                 mySpecialResourceList.Add(varName);
 
                 addChild(specialResourceComponent, new Vector3(LevelCraftPanel.topX, getY(currentlyDisplayed), 0.0f));
@@ -85,11 +85,11 @@ namespace dracula.ui
                 {
                     currentlyDisplayed += 1;
 
-                    Tween monoTweenBlink = TweenFactory.create(specialResourceComponent.transform, isUseGameplayTime, 0.5f);
-                    monoTweenBlink.setupSpawnValues();
+                    Tween monoTweenBlink = TweenFactory.scale(specialResourceComponent.transform, isUseGameplayTime, 0.5f);
+                    monoTweenBlink.restart();
                     monoTweenBlink.addStartHandler(() =>
                     {
-                        GameContext.Events.fireEvent(new ActionEvent("shown_specialResourceComponent:" + varName));
+                        GameContext.eventsManager.fireEvent(new ActionEvent("shown_specialResourceComponent:" + varName));
                     });
                     TweenManager.startBlinkingTweenForever(monoTweenBlink);
 
@@ -172,7 +172,7 @@ namespace dracula.ui
         private void createResourcesAmountUpdaters()
         {
             reset();
-            myVariables = GameContext.Variables.getVariables(strSpecialResources);
+            myVariables = GameContext.gameVariableRegistry.getVariables(strSpecialResources);
             for (int i = 0; i < myVariables.Count; ++i)
             {
                 myUpdaters.Add(new SpecialResourceAmountUpdater(this, myVariables[i]));
@@ -204,8 +204,8 @@ namespace dracula.ui
                 if (mySpecialResourceInfoPopup == null)
                 {
                     mySpecialResourceInfoPopup = BaseObject.createObject<MapInfoPopup>();
-                    mySpecialResourceInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(), 0.25f);
-                    GameContext.addToInstantiated(mySpecialResourceInfoPopup);
+                    mySpecialResourceInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout, GameConfig.MapInfoPopupHideTimeout, 0.25f);
+                    GameContext.addObject(mySpecialResourceInfoPopup);
                 }
                 mySpecialResourceInfoPopup.hidePopup(true);
 
@@ -239,7 +239,7 @@ namespace dracula.ui
             public void setIcon(Str resName, bool isHoverable = false)
             {
                 mySpecialResourceIcon.setMesh(resName);
-                mySpecialResourceIcon.myMeshAnimator.getEntity().getDataBridge<AnimationController>(AnimationController.dbName).isUseAllFrames();
+                mySpecialResourceIcon.myMeshAnimator.getEntity().getComponent<AnimationController>(AnimationController.typeId).isUseAllFrames();
 
                 BaseObject curShadow = mySpecialResourceIcon.myMeshAnimator.getShadow();
                 if (curShadow != null)
@@ -291,7 +291,7 @@ namespace dracula.ui
                     mySpecialResourceIcon.CheckMeshAnimationSystem = false;
 
                     mySpecialResourceIcon.setLBClickListener(new b.ActionCallback(() => {
-                        GameContext.Events.fireEvent(new SpecialResourceIconClickEvent(mySpecialResourceIcon, myVarName));
+                        GameContext.eventsManager.fireEvent(new SpecialResourceIconClickEvent(mySpecialResourceIcon, myVarName));
                     }));
                 }
                 else

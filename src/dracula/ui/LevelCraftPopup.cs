@@ -126,8 +126,8 @@ namespace dracula.ui
                 }
                 showNow();
 
-                Tween tween = TweenFactory.create(transform, false, 0.5f);
-                tween.setupSpawnValues();
+                Tween tween = TweenFactory.scale(transform, false, 0.5f);
+                tween.restart();
                 TweenManager.startBlinkingTweenForever(tween);
 
                 myLastCraftRecipeType = evt.craftRecipeType;
@@ -142,7 +142,7 @@ namespace dracula.ui
                     isActiveDeeply()
                 )
                 {
-                    myCloseJob = GameContext.Jobs.waitAndCall(300, () =>
+                    myCloseJob = GameContext.jobManager.addDelayed(300, () =>
                     {
                         _hide();
                     }, "HideLevelCraftPopupJob");
@@ -154,8 +154,8 @@ namespace dracula.ui
             if (myCraftButtonTooltip == null)
             {
                 myCraftButtonTooltip = BaseObject.createObject<BonusButtonInfoPopup>();
-                myCraftButtonTooltip.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(), 0.25f);
-                GameContext.addToInstantiated(myCraftButtonTooltip);
+                myCraftButtonTooltip.initialize(GameConfig.MapInfoPopupShowTimeout, GameConfig.MapInfoPopupHideTimeout, 0.25f);
+                GameContext.addObject(myCraftButtonTooltip);
             }
             myCraftButtonTooltip.hidePopup(true);
 
@@ -182,7 +182,7 @@ namespace dracula.ui
         {
             if (myCloseJob != null)
             {
-                GameContext.Jobs.cancelJob(myCloseJob);
+                GameContext.jobManager.removeJob(myCloseJob);
                 myCloseJob = null;
             }
         }
@@ -194,7 +194,7 @@ namespace dracula.ui
 
         protected override void onHide()
         {
-            if (TypeConvert.asInt(GameContext.Variables.getVariableValue(SystemStrings.str_IsTutorialActive)) <= 0)
+            if (TypeConvert.asInt(GameContext.gameVariableRegistry.getVariableValue(SystemStrings.str_IsTutorialActive)) <= 0)
             {
                 Clock.setPaused(false);
             }
@@ -208,7 +208,7 @@ namespace dracula.ui
             myCraftButtonTooltip.hidePopup(true);
 
             //fire event for tooltips
-            GameContext.Events.fireEvent(new HideCraftPopupEvent());
+            GameContext.eventsManager.fireEvent(new HideCraftPopupEvent());
         }
 
         protected override void onChangeScreenSize(ScreenSizeEvent evt)
@@ -224,7 +224,7 @@ namespace dracula.ui
 
         public void initialize(Str craftRecipeType)
         {
-            List<CraftRecipe> recipes = GameContext.Crafting.getCraftRecipesByType(craftRecipeType);
+            List<CraftRecipe> recipes = GameContext.objectsManager.getCraftRecipesByType(craftRecipeType);
             
             DraculaLevel dracula = LevelObject.getLevelObject() as DraculaLevel;
 
@@ -264,7 +264,7 @@ namespace dracula.ui
                 res = GameContext.getCurrent().getGameDataModel().getResource(costResourceName0).getIcon2();
                 myCostItemIcons0[k].setMesh(res);
 
-                if (TypeConvert.asFloat(GameContext.Variables.getVariable(costResourceName0).getValue()) < TypeConvert.asFloat(costs[0].getValue()))
+                if (TypeConvert.asFloat(GameContext.gameVariableRegistry.getVariable(costResourceName0).getValue()) < TypeConvert.asFloat(costs[0].getValue()))
                 {
                     myCostValues0[k].setFontStyle(Str.create(myNotEnoughResourceFontStyle));
                 }
@@ -275,7 +275,7 @@ namespace dracula.ui
                 myCostValues0[k].setTextAsIs(
                     (
                         GameRules.isNumberFormattingEnabled()
-                    ) ? StringUtils.formatNumber(TypeConvert.asInt(costs[0].getValue()), GameContext.Texts.getTextValueAsStr(DraculaStrings.str_digitGroupingSymbolKey)) :
+                    ) ? StringUtils.formatNumber(TypeConvert.asInt(costs[0].getValue()), GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_digitGroupingSymbolKey)) :
                     costs[0].getValue().ToString()
                 );
 
@@ -283,7 +283,7 @@ namespace dracula.ui
                 Str costResourceName1 = costs[1].getName();
                 res = GameContext.getCurrent().getGameDataModel().getResource(costResourceName1).getIcon2();
                 myCostItemIcons1[k].setMesh(res);
-                if (TypeConvert.asFloat(GameContext.Variables.getVariable(costResourceName1).getValue()) < TypeConvert.asFloat(costs[1].getValue()))
+                if (TypeConvert.asFloat(GameContext.gameVariableRegistry.getVariable(costResourceName1).getValue()) < TypeConvert.asFloat(costs[1].getValue()))
                 {
                     myCostValues1[k].setFontStyle(Str.create(myNotEnoughResourceFontStyle));
                 }
@@ -294,7 +294,7 @@ namespace dracula.ui
                 myCostValues1[k].setTextAsIs(
                     (
                         GameRules.isNumberFormattingEnabled()
-                    ) ? StringUtils.formatNumber(TypeConvert.asInt(costs[1].getValue()), GameContext.Texts.getTextValueAsStr(DraculaStrings.str_digitGroupingSymbolKey)) :
+                    ) ? StringUtils.formatNumber(TypeConvert.asInt(costs[1].getValue()), GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_digitGroupingSymbolKey)) :
                     costs[1].getValue().ToString()
                 );
 
@@ -338,7 +338,7 @@ namespace dracula.ui
                 myCraftBlock[k].setActive(false);
             }
 
-            GameContext.Events.fireEvent(new ActionEvent(craftRecipeType.ToString()));
+            GameContext.eventsManager.fireEvent(new ActionEvent(craftRecipeType.ToString()));
         }
 
 		private void lockAllCompleteCraftButtons()

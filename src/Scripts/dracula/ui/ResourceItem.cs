@@ -68,7 +68,7 @@ namespace dracula.ui
 			var resourceItemStack = getResourceItemStack(iconName);
 			if (resourceItemStack.Count == 0)
 			{
-				var resourceItem = GameContext.WindowsManager.createAsControl<ResourceItem>("ResourceItem");
+				var resourceItem = GameContext.windowManager.createAsControl<ResourceItem>("ResourceItem");
 				resourceItem.loadFromFile(str_ResourceItemPath);
 				resourceItem.myIcon.setMesh(iconName);
 				resourceItem.myVarName = varName;
@@ -82,11 +82,11 @@ namespace dracula.ui
 			getResourceItemStack(getIconName()).Push(this);
 			setActive(false);
 			myCrosshair.setActive(false);
-			TweenManager.kill(myCrosshairShowTween);
+			TweenManager.killTween(myCrosshairShowTween);
 			myBlueBalloon.setActive(false);
-			TweenManager.kill(myBlueBalloonShowTweenZoom);
+			TweenManager.killTween(myBlueBalloonShowTweenZoom);
 			myProgressCircle.setActive(false);
-			GameContext.UIJobManager.kill(myProgressJob);
+			GameContext.jobManager.removeJob(myProgressJob);
 		}
 
 		private static Stack<ResourceItem> getResourceItemStack(Str iconName)
@@ -95,7 +95,7 @@ namespace dracula.ui
 			if (resourceItemStack == null)
 			{
 				resourceItemStack = new Stack<ResourceItem>();
-				myResourceItemsPool.put(iconName, resourceItemStack);
+				myResourceItemsPool.set(iconName, resourceItemStack);
 			}
 			return resourceItemStack;
 		}
@@ -129,8 +129,8 @@ namespace dracula.ui
 		public void initializeProgressCircle(FloatGetter valueGetter)
 		{
 			if (valueGetter != null) {
-				GameContext.UIJobManager.kill(myProgressJob);
-				myProgressJob = GameContext.UIJobManager.execute(50, delegate() {
+				GameContext.jobManager.removeJob(myProgressJob);
+				myProgressJob = GameContext.jobManager.addDelayed(50, delegate() {
 					setProgressCircleValue(valueGetter());
 				}, "ProgressJob", true, 0);
 				showProgressCircle();
@@ -157,13 +157,13 @@ namespace dracula.ui
 			if (isVisible)
 			{
 				if (myCrosshairShowTween == null) myCrosshairShowTween = TweenFactory.scale(myCrosshair.transform, false, 0.5f);
-				myCrosshairShowTween.initialize();
+				myCrosshairShowTween.restart();
 				myCrosshair.transform.localScale = myCrosshairOriginalScale;
-				TweenManager.runTween(myCrosshairShowTween);
+				TweenManager.startTween(myCrosshairShowTween);
 			}
 			else
 			{
-				TweenManager.kill(myCrosshairShowTween);
+				TweenManager.killTween(myCrosshairShowTween);
 			}
 			myCrosshair.setActive(isVisible);
 		}
@@ -180,23 +180,23 @@ namespace dracula.ui
 			if (isVisible)
 			{
 				if (myBlueBalloonShowTweenZoom == null) myBlueBalloonShowTweenZoom = TweenFactory.scale(myBlueBalloon.transform, false, blueBalloonTweenDuration);
-				myBlueBalloonShowTweenZoom.initialize();
+				myBlueBalloonShowTweenZoom.restart();
 				myBlueBalloon.transform.localScale = myBlueBalloonOriginalScale;
-				TweenManager.runTween(myBlueBalloonShowTweenZoom);
+				TweenManager.startTween(myBlueBalloonShowTweenZoom);
 
 				if (myBlueBalloonShowTweenRotation == null)
 				{
 					Vector3 rotation = myBlueBalloon.transform.localRotation.eulerAngles;
 					myBlueBalloonShowTweenRotation = TweenFactory.rotate(myBlueBalloon, rotation.z + 10f, rotation.z, blueBalloonTweenDuration, null);
 				}
-				myBlueBalloonShowTweenRotation.initialize();
+				myBlueBalloonShowTweenRotation.restart();
 				myBlueBalloon.transform.localRotation = myBlueBalloonOriginalRotation;
-				TweenManager.runTween(myBlueBalloonShowTweenRotation);
+				TweenManager.startTween(myBlueBalloonShowTweenRotation);
 			}
 			else
 			{
-				TweenManager.kill(myBlueBalloonShowTweenZoom);
-				TweenManager.kill(myBlueBalloonShowTweenRotation);
+				TweenManager.killTween(myBlueBalloonShowTweenZoom);
+				TweenManager.killTween(myBlueBalloonShowTweenRotation);
 			}
 			myBlueBalloon.setActive(isVisible);
 		}

@@ -109,7 +109,7 @@ namespace ni.game.based
 			}
 		}
 
-		/// <summary>One child of a layout: its class by name, then name, position, mesh, size, part widths/heights, text, action, its own children; onCreated runs once its subtree exists.</summary>
+		/// <summary>One child of a layout: its class by name, then name, position, mesh, size, part widths/heights, text, action, its own children; then its own fields are read from its node (onCreated runs there, once its subtree exists).</summary>
 		private void createLayoutChild(JsonObject node)
 		{
 			var typeName = (string)node["type"] ?? "BaseObject";
@@ -141,7 +141,7 @@ namespace ni.game.based
 				button.BUTTON_ACTION = (string)node["action"];
 			}
 			child.loadChildren(node);
-			child.onCreated();
+			child._unSerializeImpl(new JsonSerializer(node), true);
 			if (node["text"] != null && child is TextObjectTMP textObject)
 			{
 				textObject.setText((string)node["text"]);

@@ -24,13 +24,14 @@ namespace ni.game.logic
 		private readonly List<FeatureBase> myFeatures = new List<FeatureBase>();
 		internal readonly List<Dot> myDots = new List<Dot>();
 
-		/// <summary>Reads "name", "role", "roleType", "mesh", "dots": [{"name", "x", "y"}] and "features" (through FeatureFabric).</summary>
+		/// <summary>Reads "name", "role", "roleType", "mesh", "icon", "dots": [{"name", "x", "y"}] and "features" (through FeatureFabric).</summary>
 		public void loadFromJson(JsonSerializer json)
 		{
 			myName = json.getStr("name");
 			myRole = json.getStr("role", myName);
 			myRoleType = json.getStr("roleType");
 			myMesh = json.getStr("mesh", myRole);
+			myIconName = json.getStr("icon");
 			var dots = json.getArray("dots");
 			for (int i = 0; dots != null && i < dots.size(); i++)
 			{

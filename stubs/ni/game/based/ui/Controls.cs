@@ -25,8 +25,6 @@ namespace ni.game.based.ui
 		private bool myIsEnabled = true;
 		private NIButtonStates myState = NIButtonStates.up;
 		private readonly List<onButtonPressed> myListeners = new List<onButtonPressed>();
-		private readonly List<ActionCallback> myHoverEnterDelegates = new List<ActionCallback>();
-		private readonly List<ActionCallback> myHoverLeaveDelegates = new List<ActionCallback>();
 
 		public void addListener(onButtonPressed listener)
 		{
@@ -43,24 +41,9 @@ namespace ni.game.based.ui
 			return myIsEnabled;
 		}
 
-		public NIButtonStates getState()
+		public NIButtonStates getCurrentState()
 		{
 			return myState;
-		}
-
-		public void addOnHoverEnterDelegate(ActionCallback callback)
-		{
-			myHoverEnterDelegates.Add(callback);
-		}
-
-		public void removeOnHoverEnterDelegate(ActionCallback callback)
-		{
-			myHoverEnterDelegates.Remove(callback);
-		}
-
-		public void addOnHoverLeaveDelegate(ActionCallback callback)
-		{
-			myHoverLeaveDelegates.Add(callback);
 		}
 
 		/// <summary>A press: the listeners run, then an ActionEvent with the button's action is fired; a disabled or hidden button ignores it.</summary>
@@ -83,19 +66,13 @@ namespace ni.game.based.ui
 		public override void hoverEnter()
 		{
 			myState = NIButtonStates.hover;
-			foreach (var callback in myHoverEnterDelegates.ToArray())
-			{
-				callback();
-			}
+			runHoverDelegates(true);
 		}
 
 		public override void hoverLeave()
 		{
 			myState = NIButtonStates.up;
-			foreach (var callback in myHoverLeaveDelegates.ToArray())
-			{
-				callback();
-			}
+			runHoverDelegates(false);
 		}
 	}
 

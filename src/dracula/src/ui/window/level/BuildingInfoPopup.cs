@@ -74,7 +74,7 @@ namespace dracula.ui
 
         private void destroyShowJob()
         {
-            GameContext.RepeatableJobManager.remove(myShowQueueJob);
+            GameContext.jobManager.removeJob(myShowQueueJob);
             myShowQueueJob = null;
         }
 
@@ -102,7 +102,7 @@ namespace dracula.ui
             {
                 Tween[] tweens =
                 {
-                    new FloatTween(0.5f, 0.6f, 1.06f, Ease.backOut, value =>
+                    new FloatTween(0.5f, 0.6f, 1.06f, Ease.BackOut, value =>
                     {
                         var scale = (float)value;
                         transform.localScale = new Vector3(scale, scale, transform.localScale.z);
@@ -115,8 +115,8 @@ namespace dracula.ui
                 };
                 myTween1 = new TweenSequence(tweens, false);
             }
-            myTween1.start();
-            TweenManager.run(myTween1);
+            myTween1.restart();
+            TweenManager.startTween(myTween1);
 
             if (myTween2 == null)
             {
@@ -125,12 +125,12 @@ namespace dracula.ui
                     transform.localPosition = new Vector3(myPositionOffset.x, myPositionOffset.y + (float)value, myPositionOffset.z);
                 }, false);
             }
-            myTween2.start();
-            TweenManager.run(myTween2);
+            myTween2.restart();
+            TweenManager.startTween(myTween2);
 
             if (myPauseWindowEventListenerHolder == null)
             {
-                myPauseWindowEventListenerHolder = GameContext.EventCenter.registerListener<PauseWindowEvent>((evt) =>
+                myPauseWindowEventListenerHolder = GameContext.eventsManager.registerListener<PauseWindowEvent>((evt) =>
                 {
                     if (evt.isOpen)
                     {
@@ -154,7 +154,7 @@ namespace dracula.ui
 
             setHeaderText(string.IsNullOrEmpty(presentationName) ? StringUtils.asLocalizationKey(objName) : presentationName);
             var productionTime = 0;
-            var productionTimeVar = GameContext.Variables.tryGetVariable(Str.create("itemProductionTime_" + objName));
+            var productionTimeVar = GameContext.gameVariableRegistry.tryGetVariable(Str.create("itemProductionTime_" + objName));
             if (productionTimeVar != null)
             {
                 productionTime = TypeConvert.asInt(productionTimeVar.getValue());
@@ -167,7 +167,7 @@ namespace dracula.ui
                 for (int i = 1; i <= 3; i++)
                 {
                     Str keyName = Str.create(objName + "_" + i);
-                    GameObjectDescriptor descriptor = GameContext.Logic.getDescriptor(keyName);
+                    GameObjectDescriptor descriptor = GameContext.objectsManager.getDescriptor(keyName);
                     myIconStars[i - 1].setActive(descriptor != null);
                     if (descriptor != null)
                     {
@@ -186,7 +186,7 @@ namespace dracula.ui
                             items.Add(getResourceItem(DraculaStrings.str_people, people.ToString()));
                         }
 
-                        CalcVarBase goldChange = GameContext.Variables.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
+                        CalcVarBase goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
                         if (goldChange != null)
                         {
                             var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
@@ -196,7 +196,7 @@ namespace dracula.ui
                             if (productionTime > 0)
                             {
                                 items.Add(getResourceItem(null, StringUtils.formatInt(productionTime / 1000) +
-                                    GameContext.Localization.getTemplatedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
+                                    GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
                             }
                         }
 
@@ -212,7 +212,7 @@ namespace dracula.ui
             }
             else
             {
-                GameObjectDescriptor descriptor = GameContext.Logic.getDescriptor(Str.create(objName + "_1"));
+                GameObjectDescriptor descriptor = GameContext.objectsManager.getDescriptor(Str.create(objName + "_1"));
                 myIconWorkers1.setActive(descriptor != null);
                 myIconWorkers2.setActive(descriptor != null);
 
@@ -226,7 +226,7 @@ namespace dracula.ui
                         myBuildingIconsByLevel[i].setActive(true);
                         List<ResourceItem> items = new List<ResourceItem>();
 
-                        CalcVarBase goldChange = GameContext.Variables.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
+                        CalcVarBase goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
                         if (goldChange != null)
                         {
                             var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
@@ -236,11 +236,11 @@ namespace dracula.ui
                             if (i > 0 && productionTime > 0)
                             {
                                 items.Add(getResourceItem(null, StringUtils.formatInt(productionTime / 1000) +
-                                    GameContext.Localization.getTemplatedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
+                                    GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
                             }
                         }
 
-                        goldChange = GameContext.Variables.tryGetVariable(Str.create("item_food_" + objName + "_" + i));
+                        goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_food_" + objName + "_" + i));
                         if (goldChange != null)
                         {
                             var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
@@ -250,11 +250,11 @@ namespace dracula.ui
                             if (i > 0 && productionTime > 0)
                             {
                                 items.Add(getResourceItem(null, StringUtils.formatInt(productionTime / 1000) +
-                                    GameContext.Localization.getTemplatedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
+                                    GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
                             }
                         }
 
-                        goldChange = GameContext.Variables.tryGetVariable(Str.create("item_stone_" + objName + "_" + i));
+                        goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_stone_" + objName + "_" + i));
                         if (goldChange != null)
                         {
                             var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
@@ -264,7 +264,7 @@ namespace dracula.ui
                             if (i > 0 && productionTime > 0)
                             {
                                 items.Add(getResourceItem(null, StringUtils.formatInt(productionTime / 1000) +
-                                    GameContext.Localization.getTemplatedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
+                                    GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_secondsKey), DraculaStrings.str_sourcesico4));
                             }
                         }
 
@@ -293,7 +293,7 @@ namespace dracula.ui
             int result = 0;
             for (int i = 1; i <= upgradeLevel; i++)
             {
-                CalcVarBase goldChange = GameContext.Variables.tryGetVariable(Str.create(
+                CalcVarBase goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create(
                     resourceName + "_" + objName + "_" + i + "_delta"));
                 if (goldChange != null)
                 {
