@@ -72,9 +72,17 @@ namespace ni.ui
 		private readonly List<BaseObject> myFogs = new List<BaseObject>();
 		private readonly Dictionary<Str, BaseObjectFabric> myFabrics = new Dictionary<Str, BaseObjectFabric>();
 
+		/// <summary>A control built from the layout at path; given a plain name instead, an empty control of that name, built (and created) by its loadFromFile.</summary>
 		public T createAsControl<T>(string path) where T : BaseObject
 		{
-			return (T)BaseObject.createFromLayout(typeof(T), Str.create(path));
+			if (ni.serialization.Resources.LoadText(path) != null)
+			{
+				return (T)BaseObject.createFromLayout(typeof(T), Str.create(path));
+			}
+			var control = (T)BaseObject.createObject(typeof(T), null, true, false);
+			control.name = path;
+			control.isCreationPending = true;
+			return control;
 		}
 
 		public T openWindow<T>(Str path, WindowType type, WindowTweenDelegate tween = null, bool isModal = false) where T : UIWindowBaseObject

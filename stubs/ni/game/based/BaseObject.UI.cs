@@ -35,6 +35,8 @@ namespace ni.game.based
 		private static readonly Dictionary<string, Type> myTypesByName = new Dictionary<string, Type>();
 		private Str myLoadedLayout;
 		private TransformData myTransformData;
+		/// <summary>Made as a control by name: onCreated waits for its layout.</summary>
+		internal bool isCreationPending;
 
 		public TransformData TransformDataComponent => myTransformData ?? (myTransformData = new TransformData());
 
@@ -96,6 +98,11 @@ namespace ni.game.based
 			}
 			myLoadedLayout = path;
 			loadChildren(JsonNode.Parse(text) as JsonObject);
+			if (isCreationPending)
+			{
+				isCreationPending = false;
+				onCreated();
+			}
 		}
 
 		private void loadChildren(JsonObject node)
@@ -109,7 +116,7 @@ namespace ni.game.based
 			}
 		}
 
-		/// <summary>One child of a layout: its class by name, then name, position, mesh, size, part widths/heights, text, action, its own children; then its own fields are read from its node (onCreated runs there, once its subtree exists).</summary>
+		/// <summary>One child of a layout: its class by name, then name, position, mesh, size, part widths/heights, text, font style, action, its own children; then its own fields are read from its node (onCreated runs there, once its subtree exists).</summary>
 		private void createLayoutChild(JsonObject node)
 		{
 			var typeName = (string)node["type"] ?? "BaseObject";
@@ -142,6 +149,10 @@ namespace ni.game.based
 			}
 			child.loadChildren(node);
 			child._unSerializeImpl(new JsonSerializer(node), true);
+			if (node["fontStyle"] != null && child is TextObjectTMP styledText)
+			{
+				styledText.setFontStyle(Str.create((string)node["fontStyle"]));
+			}
 			if (node["text"] != null && child is TextObjectTMP textObject)
 			{
 				textObject.setText((string)node["text"]);
