@@ -214,26 +214,3 @@ namespace ni.game.based
 		}
 	}
 }
-
-namespace ni.game.based
-{
-	public partial class BaseObject
-	{
-		private bool myIsCreationPending;
-
-		internal void setCreationPending()
-		{
-			myIsCreationPending = true;
-		}
-
-		/// <summary>A control made by name gets its onCreated once its layout is loaded.</summary>
-		private void finishPendingCreation()
-		{
-			if (myIsCreationPending)
-			{
-				myIsCreationPending = false;
-				onCreated();
-			}
-		}
-	}
-}

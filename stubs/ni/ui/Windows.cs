@@ -72,7 +72,7 @@ namespace ni.ui
 		private readonly List<BaseObject> myFogs = new List<BaseObject>();
 		private readonly Dictionary<Str, BaseObjectFabric> myFabrics = new Dictionary<Str, BaseObjectFabric>();
 
-		/// <summary>A control from its layout path; given a plain name, an object of that name that gets its onCreated once its layout is loaded.</summary>
+		/// <summary>A control built from the layout at path; given a plain name instead, an empty control of that name, built (and created) by its loadFromFile.</summary>
 		public T createAsControl<T>(string path) where T : BaseObject
 		{
 			if (ni.serialization.Resources.LoadText(path) != null)
@@ -81,7 +81,7 @@ namespace ni.ui
 			}
 			var control = (T)BaseObject.createObject(typeof(T), null, true, false);
 			control.name = path;
-			control.setCreationPending();
+			control.isCreationPending = true;
 			return control;
 		}
 
