@@ -181,10 +181,19 @@ namespace ni.game.based.ui
 			myStateDelegates.Add(handler);
 		}
 
+		private bool myWasClicked;
+
 		/// <summary>A button that blocks repeated clicks takes only its first one.</summary>
 		public void setBlockRepeatedClick(bool isBlock)
 		{
 			myIsBlockRepeatedClick = isBlock;
+		}
+
+		private bool isRepeatedClickBlocked()
+		{
+			var isBlocked = myIsBlockRepeatedClick && myWasClicked;
+			myWasClicked = true;
+			return isBlocked;
 		}
 	}
 }

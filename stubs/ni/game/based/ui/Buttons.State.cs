@@ -3,9 +3,18 @@ namespace ni.game.based.ui
 {
 	public partial class NIButtonBaseMesh
 	{
+		/// <summary>Sets the state; the state delegates hear of a change.</summary>
 		public void setState(NIButtonStates state)
 		{
+			var previous = myState;
 			myState = state;
+			if (previous != state)
+			{
+				foreach (var handler in myStateDelegates.ToArray())
+				{
+					handler(previous, state);
+				}
+			}
 		}
 
 		public void removeAllListeners()

@@ -49,7 +49,7 @@ namespace ni.game.based.ui
 		/// <summary>A press: the listeners run, then an ActionEvent with the button's action is fired; a disabled or hidden button ignores it.</summary>
 		public override void click()
 		{
-			if (!myIsEnabled || !isActiveDeeply())
+			if (!myIsEnabled || !isActiveDeeply() || isRepeatedClickBlocked())
 			{
 				return;
 			}
@@ -65,13 +65,13 @@ namespace ni.game.based.ui
 
 		public override void hoverEnter()
 		{
-			myState = NIButtonStates.hover;
+			setState(NIButtonStates.hover);
 			runHoverDelegates(true);
 		}
 
 		public override void hoverLeave()
 		{
-			myState = NIButtonStates.up;
+			setState(NIButtonStates.up);
 			runHoverDelegates(false);
 		}
 	}
