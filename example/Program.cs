@@ -18,7 +18,7 @@ public static class Program
 		new GameObject("BootManager").AddComponent<DraculaBootManager>();
 		wait(1000);
 		string line;
-		while (!BaseBootManager.isQuitRequested && (line = Console.ReadLine()) != null)
+		while (!BaseBootManager.isQuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
 		{
 			var parts = line.Trim().Split(' ', 2);
 			var arg = parts.Length > 1 ? parts[1].Trim() : "";
@@ -29,7 +29,6 @@ public static class Program
 				case "leave": withObject(arg, HostInput.leave); break;
 				case "wait": wait(int.Parse(arg)); break;
 				case "screen": Console.Write(screen()); break;
-				case "quit": return;
 				case "": break;
 				default: Console.WriteLine("? " + line); break;
 			}
