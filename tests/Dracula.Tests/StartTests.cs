@@ -79,13 +79,14 @@ namespace Dracula.Tests
 		[Fact]
 		public void LevelStartsAfterItsDialogAndABuildingsMenuButtonRunsItsFeature()
 		{
-			var screens = run(playLevel1[0], playLevel1[1], "wait 2000", "screen", playLevel1[3], playLevel1[4], playLevel1[5], playLevel1[6], playLevel1[7], "screen", "click Button", "screen");
+			var screens = run(playLevel1[0], playLevel1[1], "wait 2000", "screen", playLevel1[3], playLevel1[4], playLevel1[5], playLevel1[6], playLevel1[7], "screen", "hover Button", "wait 800", "screen", "click Button", "screen");
 			Assert.Contains("TextObjectTMP DialogText \"Build the village before sunrise!\"", screens[0]);
 			Assert.Contains("TextObjectTMP LevelNumberText \"Level <color=#C1E056>1\"", screens[0]);
 			Assert.Contains("TextObjectTMP TaskText \"Gather wood\"", screens[0]);
 			Assert.Contains("LevelMenuPopup LevelMenuPopup\n        MenuButtonComponent MenuButtonComponent", screens[1]);
-			Assert.Contains("TextObjectTMP gold \"15\"", screens[2]);
-			Assert.Contains("TextObjectTMP wood \"5\"", screens[2]);
+			Assert.Matches(new Regex("LevelInfoPopup LevelInfoPopup\n(.*\n)*.*\"Cut wood: 5 gold for 5 wood\""), screens[2]);
+			Assert.Contains("TextObjectTMP gold \"15\"", screens[3]);
+			Assert.Contains("TextObjectTMP wood \"5\"", screens[3]);
 		}
 
 		[Fact]

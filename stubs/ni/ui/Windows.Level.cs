@@ -139,7 +139,7 @@ namespace ni.ui
 		}
 	}
 
-	/// <summary>An entity's info (its name and role) shown near it while a menu button is hovered.</summary>
+	/// <summary>An entity's info (its localized name) shown near it while a menu button is hovered.</summary>
 	public partial class LevelInfoPopup : InfoPopupBase
 	{
 		public enum LevelInfoPopupType
@@ -170,13 +170,13 @@ namespace ni.ui
 			showPopup(position, extraDelay);
 		}
 
-		/// <summary>The title follows the entity's descriptor name.</summary>
+		/// <summary>The title follows the entity's descriptor: its localized name (a text key).</summary>
 		public void requeueUpdate()
 		{
 			if (myEntity != null)
 			{
 				var descriptor = myEntity.getComponent<e.DescriptorComponent>(e.DescriptorComponent.typeId).descriptor;
-				myTitleHolder.Text.setText("%" + descriptor.getName() + "%");
+				myTitleHolder.Text.setText(descriptor.getLocalizedName().String);
 			}
 		}
 	}

@@ -73,7 +73,7 @@ namespace ni.game.logic
 			myName = name;
 		}
 
-		/// <summary>The text key the entity is shown by (its name where none was set).</summary>
+		/// <summary>The text key the entity is shown by (%name% where none was set).</summary>
 		public void setLocalizedName(string name)
 		{
 			myLocalizedName = Str.create(name);
@@ -81,7 +81,7 @@ namespace ni.game.logic
 
 		public Str getLocalizedName()
 		{
-			return myLocalizedName ?? myName;
+			return myLocalizedName ?? Str.create("%" + myName + "%");
 		}
 	}
 
