@@ -9,10 +9,10 @@ namespace Dracula.Tests
 	/// <summary>The game started as Unity starts it: the example host run as a child process with scripted input; the printed screens are read back.</summary>
 	public class StartTests
 	{
-		private string myDataFolder = Path.Combine(Path.GetTempPath(), "dracula-start-" + Guid.NewGuid().ToString("N"));
+		internal string myDataFolder = Path.Combine(Path.GetTempPath(), "dracula-start-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>The screens the host printed for the input (split at "--- screen").</summary>
-		private string[] run(params string[] input)
+		internal string[] run(params string[] input)
 		{
 			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"))
 			{

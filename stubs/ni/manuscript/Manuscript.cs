@@ -39,7 +39,7 @@ namespace ni.manuscript.expressions.functions
 
 		protected virtual void createMessageBox()
 		{
-			myMessageWindow = BaseObject.createObject<BaseTutorialWindow>(null, true);
+			myMessageWindow = (BaseTutorialWindow)BaseObject.createObject(Gameplay.GameContext.getBootManager().getTutorialWindowClass(), null, true, true);
 		}
 
 		public void execute(string[] args)
@@ -55,7 +55,7 @@ namespace ni.manuscript
 {
 	public partial class Manuscript
 	{
-		private static readonly Dictionary<string, IManuscriptExpression> myFactories = new Dictionary<string, IManuscriptExpression>();
+		private static readonly Dictionary<string, IManuscriptExpression> myFactories = new Dictionary<string, IManuscriptExpression> { { "tutorialBox", new expressions.functions.OpenTutorialBox("tutorialBox") } };
 
 		public static void addFactoryClass(IManuscriptExpression factory)
 		{

@@ -152,13 +152,12 @@ namespace ni.game.achievements
 			GameContext.userProfiles.save(true);
 		}
 
-		/// <summary>Clears every achievement of the current player.</summary>
+		/// <summary>For a (new) current player: counting starts over and nothing waits to show; what the player completed stays in the profile.</summary>
 		public static void reset(string path)
 		{
 			foreach (var achieve in myAchieves)
 			{
 				achieve.myProgress = 0;
-				GameContext.userProfiles.setValue(profileKey(achieve.getId()), false);
 			}
 			myShowQueue.Clear();
 		}

@@ -116,7 +116,7 @@ namespace ni.game.based
 			}
 		}
 
-		/// <summary>One child of a layout: its class by name, then name, position, mesh, size, part widths/heights, text, font style, action, its own children; then its own fields are read from its node (onCreated runs there, once its subtree exists).</summary>
+		/// <summary>One child of a layout: its class by name, then name, its own layout file ("layout"), position, mesh, size, part widths/heights, text, font style, action, its own children; then its own fields are read from its node (onCreated runs there, once its subtree exists).</summary>
 		private void createLayoutChild(JsonObject node)
 		{
 			var typeName = (string)node["type"] ?? "BaseObject";
@@ -147,6 +147,7 @@ namespace ni.game.based
 			{
 				button.BUTTON_ACTION = (string)node["action"];
 			}
+			child.loadFromFile(node["layout"] != null ? Str.create((string)node["layout"]) : null);
 			child.loadChildren(node);
 			child._unSerializeImpl(new JsonSerializer(node), true);
 			if (node["fontStyle"] != null && child is TextObjectTMP styledText)

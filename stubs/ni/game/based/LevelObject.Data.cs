@@ -216,6 +216,7 @@ namespace ni.game.logic
 				var variable = variables.getItem(i);
 				GameContext.gameVariableRegistry.defineVariable(variable.getStr("name"), variable.getInt("value"), variable.getStr("group"));
 			}
+			GameContext.objectsManager.loadCraftRecipes(js.getArray("craftRecipes")); // the level's craft recipes (see CraftRecipe.loadFromJson)
 			var tasks = js.getArray("tasks");
 			for (int i = 0; tasks != null && i < tasks.size(); i++)
 			{

@@ -95,6 +95,7 @@ namespace ni.game.logic.actions
 		static ActionFabric()
 		{
 			registerAction(SystemStrings.str_changeVariables, new ChangeVariablesAction());
+			registerAction(Str.create("fireTrigger"), new FireTriggerAction());
 		}
 
 		public static void registerAction(Str name, ActionBase prototype)
