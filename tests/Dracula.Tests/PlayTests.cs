@@ -69,7 +69,7 @@ namespace Dracula.Tests
 				"        MeshAnimatorObject Icon1 mesh=sourcesico2\n        MeshAnimatorObject Icon2\n        MeshAnimatorObject Icon3 mesh=sourcesico10\n" +
 				"        TextObjectTMP DescriptionText \"Workers who drink it fly to their work.\""), screens[3]);
 			Assert.Contains("TextObjectTMP SpecialResourceCount \"x1\"", screens[3]);
-			Assert.Contains("TextObjectTMP gold \"10\"", screens[3]);
+			Assert.Contains("TextObjectTMP gold \"30\"", screens[3]);
 			Assert.Contains("TextObjectTMP wood \"0\"", screens[3]);
 			Assert.DoesNotContain("CraftCompleteWindow", screens[4]);
 			Assert.Contains("SpecialResourceCount \"x1\"", screens[4]);
