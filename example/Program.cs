@@ -46,11 +46,21 @@ public static class Program
 		}
 	}
 
-	/// <summary>The input goes to the last active object of that name (the one on top).</summary>
+	/// <summary>The input goes to the last active object of that name (the one on top); NAME@N: the N-th one as the screen lists them.</summary>
 	private static void withObject(string name, Action<BaseObject> input)
 	{
 		BaseObject target = null;
-		foreach (var obj in UnityEngine.Object.FindObjectsOfType<BaseObject>())
+		var at = name.Split('@');
+		if (at.Length == 2)
+		{
+			var found = new System.Collections.Generic.List<BaseObject>();
+			foreach (var root in GameObject.roots)
+			{
+				found.AddRange(Array.FindAll(root.transform.GetComponentsInChildren<BaseObject>(), obj => obj.name == at[0] && obj.isActiveDeeply()));
+			}
+			target = found.Count >= int.Parse(at[1]) ? found[int.Parse(at[1]) - 1] : null;
+		}
+		foreach (var obj in at.Length == 2 ? new BaseObject[0] : UnityEngine.Object.FindObjectsOfType<BaseObject>())
 		{
 			if (obj.name == name && obj.isActiveDeeply())
 			{
@@ -98,6 +108,11 @@ public static class Program
 			if (mesh != null)
 			{
 				text.Append(" mesh=").Append(mesh);
+			}
+			if (obj is MeshAnimator entityArt && obj.transform.parent != null && obj.transform.parent.name == "GridgroundLayer")
+			{
+				var position = obj.transform.position;
+				text.Append(" seq=").Append(entityArt.getCurrentSequenceName()).Append(" at=").Append(Math.Round(position.x, 1)).Append(',').Append(Math.Round(position.y, 1));
 			}
 			if (obj is NIButtonBaseMesh button && !button.isEnabled())
 			{

@@ -39,7 +39,7 @@ namespace Dracula.Tests
 
 		private static readonly string[] playLevel1 =
 		{
-			"click PlayButton", "click PlayLevelButton1", "wait 2000", "click DraculaDialogWindow", "wait 500", "click ClickToStartText", "click sawmill", "wait 500"
+			"click PlayButton", "click PlayLevelButton1", "wait 2000", "click DraculaDialogWindow", "wait 500", "click ClickToStartText"
 		};
 
 		[Fact]
@@ -76,30 +76,104 @@ namespace Dracula.Tests
 			Assert.Contains("\"MAP_COMICS_PLAYED\": true", profile());
 		}
 
-		[Fact]
-		public void LevelStartsAfterItsDialogAndABuildingsMenuButtonRunsItsFeature()
+		/// <summary>Wood cut at the sawmill (20 needed, 5 a cut), the worker sent again once it is done.</summary>
+		private const string cut = "click sawmill\nclick Button\nwait 2000";
+
+		/// <summary>The input to play level 1, then the rest.</summary>
+		private string[] play(params string[] input)
 		{
-			var screens = run(playLevel1[0], playLevel1[1], "wait 2000", "screen", playLevel1[3], playLevel1[4], playLevel1[5], playLevel1[6], playLevel1[7], "screen", "hover Button", "wait 800", "screen", "click Button", "screen");
-			Assert.Contains("TextObjectTMP DialogText \"Build the village before sunrise!\"", screens[0]);
-			Assert.Contains("TextObjectTMP LevelNumberText \"Level <color=#C1E056>1\"", screens[0]);
-			Assert.Contains("TextObjectTMP TaskText \"Gather wood\"", screens[0]);
-			Assert.Contains("LevelMenuPopup LevelMenuPopup\n        MenuButtonComponent MenuButtonComponent", screens[1]);
-			Assert.Matches(new Regex("LevelInfoPopup LevelInfoPopup\n(.*\n)*.*\"Cut wood: 5 gold for 5 wood\""), screens[2]);
-			Assert.Contains("TextObjectTMP gold \"15\"", screens[3]);
-			Assert.Contains("TextObjectTMP wood \"5\"", screens[3]);
+			return run(string.Join("\n", playLevel1) + "\n" + string.Join("\n", input));
+		}
+
+		/// <summary>Each of the lines is a whole line of the screen (but for indentation).</summary>
+		private static void shows(string screen, params string[] lines)
+		{
+			foreach (var expected in lines)
+			{
+				Assert.Matches(new Regex("^ *" + Regex.Escape(expected) + "$", RegexOptions.Multiline), screen);
+			}
+		}
+
+		/// <summary>The line of the object of that name on the screen.</summary>
+		private static string line(string screen, string name)
+		{
+			return Regex.Match(screen, "^ *\\S+ " + Regex.Escape(name) + "( .*)?$", RegexOptions.Multiline).Value.Trim();
 		}
 
 		[Fact]
-		public void DoneTasksCompleteTheLevelWithStarsSavedAndNextGoesToTheMap()
+		public void LevelStartsAfterItsDialogAndABuildingsMenuSendsAWorkerToWork()
 		{
-			var input = new System.Collections.Generic.List<string>(playLevel1);
-			input.AddRange(new[] { "click Button", "wait 500", "click sawmill", "wait 500", "click Button", "wait 4000", "screen", "click NextButton" });
-			var screens = run(input.ToArray());
-			Assert.Contains("LevelWinPopup LevelWinPopup", screens[0]);
-			Assert.Contains("\"newbie_STARS_LEVEL_1\": 3", profile());
-			Assert.Contains("\"newbie_COMPLETED_LEVEL_1\": true", profile());
-			Assert.Contains("TextObjectTMP InfoText \"Levels passed: 1 of 3\"", screens[1]);
-			Assert.Contains("NIButtonMesh PlayLevelButton2 mesh=mapico2\n", screens[1]);
+			var screens = run(playLevel1[0], playLevel1[1], "wait 2000", "screen", playLevel1[3], playLevel1[4], playLevel1[5], "click sawmill", "wait 500", "screen",
+				"hover Button", "wait 800", "screen", "click Button", "wait 300", "screen", "wait 1700", "screen", "wait 2000", "screen");
+			shows(screens[0], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP LevelNumberText \"Level <color=#C1E056>1\"", "TextObjectTMP TaskText \"Quarry stone\"");
+			Assert.Contains("LevelMenuPopup LevelMenuPopup\n        MenuButtonComponent MenuButtonComponent", screens[1]);
+			Assert.Matches(new Regex("LevelInfoPopup LevelInfoPopup\n(.*\n)*.*\"Cut wood: 5 gold for 5 wood\""), screens[2]);
+			// the worker leaves the castle for the sawmill's door, cuts, throws a log in, and comes back
+			shows(screens[3], "TextObjectTMP gold \"15\"", "TextObjectTMP workers \"1\"");
+			Assert.StartsWith("MeshAnimator worker mesh=worker seq=run0 at=-", line(screens[3], "worker"));
+			shows(screens[4], "TextObjectTMP wood \"5\"", "MeshAnimator sawmill mesh=sawmill seq=saw at=-3,0", "MeshAnimator circle_green mesh=highlight1", "MeshAnimator log mesh=log seq= at=-2.5,0");
+			Assert.Equal("", line(screens[5], "worker"));
+			shows(screens[5], "TextObjectTMP workers \"2\"");
+		}
+
+		[Fact]
+		public void BoostersStartFromTheirSlotsTakeEffectAndEndWithTheirTimers()
+		{
+			var screens = play("screen", "wait 61000", "screen", "click BonusButton3", "click BonusButton6", "click BonusButton7", "hover BonusButtonDark3", "wait 500", "screen",
+				"click sawmill", "click Button", "wait 3000", "screen", "wait 18000", "click sawmill", "click Button", "wait 3000", "screen");
+			// passive ones start themselves: a worker more, until their time is up; active ones wait for their slot's progress
+			shows(screens[0], "TextObjectTMP workers \"2\"", "NIButtonMesh BonusButtonDark3 mesh=bonusbtndark");
+			Assert.Matches("TimerText1 \"1[0-9]\"", screens[0]);
+			shows(screens[1], "TextObjectTMP workers \"1\"", "TextObjectTMP TimerText1 \"0\"", "NIButtonMesh BonusButton3 mesh=dpbonusbtn1");
+			// wood amulet: its timer runs, its neighbours wait, a cut gives 10 wood; level-up completes the smithy's work (+12 gold), gather the tree's (+2 wood)
+			shows(screens[2], "TextObjectTMP TimerText3 \"20\"", "NIButtonMesh BonusButtonDark5 mesh=bonusbtndark", "TextObjectTMP Text \"More wood from each cut for a while.\"", "TextObjectTMP gold \"32\"", "TextObjectTMP wood \"2\"", "MeshAnimator tree mesh=tree seq=shake at=-1,2");
+			shows(screens[3], "TextObjectTMP wood \"12\"");
+			// the amulet's time is up: its slot is no longer active, a cut gives 5 wood
+			shows(screens[4], "TextObjectTMP TimerText3 \"0\"", "TextObjectTMP wood \"17\"");
+			Assert.Equal("", line(screens[4], "BonusActive3"));
+		}
+
+		[Fact]
+		public void DoneTasksCompleteTheLevelWithStarsSavedRestartReplaysAndPauseOpensThePauseWindow()
+		{
+			var screens = play(cut, cut, cut, cut, "wait 5000", "screen", "click RestartButton", "wait 2000", "screen",
+				playLevel1[3], playLevel1[4], playLevel1[5], "click PauseButton", "wait 500", "screen");
+			shows(screens[0], "LevelWinPopup LevelWinPopup", "MeshAnimatorObject Star2 mesh=star", "MeshAnimatorObject MovingCloud mesh=cloud");
+			var saved = profile();
+			Assert.Contains("\"newbie_STARS_LEVEL_1\": 3", saved);
+			Assert.Contains("\"newbie_COMPLETED_LEVEL_1\": true", saved);
+			Assert.Contains("\"newbie_PLAY_TIMES_LEVEL_1\": 1", saved);
+			Assert.Matches("\"newbie_BEST_TIME_LEVEL_1\": [1-9]\\d{3}\\b", saved);
+			shows(screens[1], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP gold \"20\"");
+			shows(screens[2], "PauseWindow PauseWindow");
+		}
+
+		[Fact]
+		public void NextAfterTheLastLevelOpensTheAuthorsAndEarlierLevelsGoToTheMap()
+		{
+			Directory.CreateDirectory(myDataFolder);
+			File.WriteAllText(Path.Combine(myDataFolder, "profiles.json"), "{\"current\":\"Player\",\"profiles\":{\"Player\":{\"MAP_COMICS_PLAYED\":true," +
+				"\"newbie_COMPLETED_LEVEL_1\":true,\"newbie_STARS_LEVEL_1\":3,\"newbie_COMPLETED_LEVEL_2\":true,\"newbie_STARS_LEVEL_2\":2}}}");
+			var cutAlone = cut + "\nwait 1500"; // level 3: one worker
+			shows(run(playLevel1[0], "click PlayLevelButton3", "wait 2000", playLevel1[3], playLevel1[4], playLevel1[5], cutAlone, cutAlone, cutAlone, "wait 6000", "click NextButton", "wait 1000", "screen")[0],
+				"DraculaAuthorsWindow DraculaAuthorsWindow");
+			Assert.Contains("\"newbie_COMPLETED_LEVEL_3\": true", profile());
+
+			shows(play(cut, cut, cut, cut, "wait 5000", "click NextButton", "wait 1000", "screen")[0], "TextObjectTMP InfoText \"Levels passed: 3 of 3\"");
+		}
+
+		[Fact]
+		public void LevelDataFeaturesAndActionsTakeEffectInPlay()
+		{
+			var screens = play("click castle", "click Button@3", "wait 300", "click sawmill", "click Button", "wait 2500", "screen",
+				"click castle", "click Button@2", "click tree", "click smithy", "wait 4000", "screen", "click castle", "click Button@1", "wait 500", "screen", "click ActionButton", "wait 2000", "screen");
+			// hire (addActorToBase) costs 10 gold and adds a worker at the castle
+			shows(screens[0], "TextObjectTMP gold \"5\"", "TextObjectTMP workers \"3\"");
+			// sell (repeater 3 times +2 gold for 5 wood), the tree's work (returnedToBase +2 wood, workCompleted harvest), the smithy's (workCompleted +12 gold)
+			shows(screens[1], "TextObjectTMP gold \"18\"", "TextObjectTMP wood \"2\"", "MeshAnimator tree mesh=tree seq=shake at=-1,2");
+			// give up (openFailedMenu): the failed window; its Restart replays the level
+			shows(screens[2], "TextObjectTMP FirstText \"The level is lost. Play it again?\"");
+			shows(screens[3], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP wood \"0\"");
 		}
 	}
 }

@@ -173,7 +173,7 @@ namespace e
 				return;
 			}
 			var place = myEntity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId);
-			float step = isFlying ? myEntity.getComponent<FlyComponent>(FlyComponent.typeId).flySpeedFunction() : RUN_SPEED;
+			float step = isFlying ? myEntity.getComponent<FlyComponent>(FlyComponent.typeId).flySpeedFunction() : runStep();
 			while (step > 0 && POINTS.Count > 0)
 			{
 				var delta = POINTS[0] - place.getPosition();

@@ -245,6 +245,7 @@ namespace ni.game.logic
 				myScripts.Add(new Manuscript(scripts.getItem(i)));
 			}
 			myBuildings = js.getArray("buildings");
+			readPlayData(js);
 			GridgroundLayer = createObject<BaseObject>(this, true);
 			GridgroundLayer.name = "GridgroundLayer";
 			listenEvents<MouseClickEvent>(evt => onFirstClick());

@@ -133,7 +133,7 @@ namespace ni.game.logic.actions
 			for (int i = 0; variables != null && i < variables.size(); i++)
 			{
 				var item = variables.getItem(i);
-				myVariables.Add(new CalcVarBase(item.getStr("name"), item.getInt("value")));
+				addVariable(item);
 			}
 		}
 
@@ -149,7 +149,7 @@ namespace ni.game.logic.actions
 			{
 				foreach (var change in myVariables)
 				{
-					GameContext.gameVariableRegistry.getVariable(change.getName()).inc((int)change.getFloatValue());
+					GameContext.gameVariableRegistry.getVariable(change.getName()).inc(amount(change));
 				}
 			}
 			complete();

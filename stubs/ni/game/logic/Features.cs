@@ -137,7 +137,7 @@ namespace ni.game.logic.features
 			{
 				GameContext.gameVariableRegistry.getVariable(price.getName()).inc(-(int)price.getFloatValue());
 			}
-			ActionBase.runActions(this, myActions, 0, entity, completed);
+			runPaidActions(entity, completed);
 		}
 	}
 

@@ -156,6 +156,7 @@ namespace ni.game.logic
 			}
 			entities.Add(entity);
 			bindEntity(entity);
+			placeInLevel(entity);
 			return entity;
 		}
 

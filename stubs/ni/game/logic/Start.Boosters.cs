@@ -104,7 +104,7 @@ namespace ni.game.logic.features
 
 		private void startTimer(Entity entity)
 		{
-			var timer = new TimerTween(myTime);
+			var timer = new TimerTween(myTime / productionSpeed(entity));
 			timer.setCompleteHandler(() => produceResource(entity));
 			entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.setParameter(myItemProductionId, timer);
 			TweenManager.startTween(timer);

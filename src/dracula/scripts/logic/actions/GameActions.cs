@@ -73,7 +73,8 @@ namespace dracula.logic.features
 		{
 			var blackboard = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard;
 			blackboard.setParameter(str_progress, 0f);
-			GameContext.gameplayJobManager.addDelayed(myDelay, () =>
+			var move = entity.getComponent<CharacterMoveFeature>(CharacterMoveFeature.typeId);
+			GameContext.gameplayJobManager.addDelayed(move == null ? myDelay : (int)(myDelay / move.jobSpeedProvider()), () =>
 			{
 				blackboard.setParameter(str_progress, 1f);
 				complete();
