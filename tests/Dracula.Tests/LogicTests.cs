@@ -37,6 +37,7 @@ namespace Dracula.Tests
 			ActionFabric.registerAction(Str.create("sendWorker"), new SendWorkerAction());
 			ActionFabric.registerAction(Str.create("throwObject"), new ThrowObject());
 			ActionFabric.registerAction(Str.create("waitEvent"), new WaitEventAction());
+			ActionFabric.registerAction(Str.create("delayProgressbar"), new DelayProgressbarAction(0));
 		}
 
 		internal static Str S(string text) => Str.create(text);
@@ -238,6 +239,24 @@ namespace Dracula.Tests
 			action("{\"type\":\"saveDotPositions\"}").process(null, well, () => { });
 			Assert.Equal(new Vector3(3, 2, 0), blackboard(well).getParameter(S("door" + SystemStrings.str_position)));
 			Assert.Equal(new Vector3(2, 5, 0), blackboard(well).getParameter(S("roof" + SystemStrings.str_position)));
+		}
+
+		[Fact]
+		public void DelayProgressbarWaitsItsDelayShortenedByTheCharactersJobSpeed()
+		{
+			var anvil = entity("dpAnvil");
+			var smith = entity("dpSmith");
+			smith.addFeature(new CharacterMoveFeature { jobSpeedProvider = () => 2f });
+			var work = action("{\"type\":\"delayProgressbar\",\"delay\":1000}");
+			int slow = 0, fast = 0;
+			work.process(null, anvil, () => slow++);
+			work.process(null, smith, () => fast++);
+			frames(17);
+			Assert.Equal(new[] { 0, 1 }, new[] { slow, fast });
+			Assert.Equal(0f, blackboard(anvil).getParameter(S("progress")));
+			frames(15);
+			Assert.Equal(1, slow);
+			Assert.Equal(1f, blackboard(anvil).getParameter(S("progress")));
 		}
 
 		[Fact]
