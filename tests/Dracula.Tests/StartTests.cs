@@ -136,9 +136,10 @@ namespace Dracula.Tests
 		[Fact]
 		public void DoneTasksCompleteTheLevelWithStarsSavedRestartReplaysAndPauseOpensThePauseWindow()
 		{
-			var screens = play(cut, cut, cut, cut, "wait 5000", "screen", "click RestartButton", "wait 2000", "screen",
+			var screens = play("click smithy", cut, cut, cut, cut, "wait 5000", "screen", "click RestartButton", "wait 2000", "screen",
 				playLevel1[3], playLevel1[4], playLevel1[5], "click PauseButton", "wait 500", "screen");
-			shows(screens[0], "LevelWinPopup LevelWinPopup", "MeshAnimatorObject Star2 mesh=star", "MeshAnimatorObject MovingCloud mesh=cloud");
+			// the castle's onTriggerEvent and the smithy's waitEvent follow the levelCompleted trigger
+			shows(screens[0], "LevelWinPopup LevelWinPopup", "MeshAnimatorObject Star2 mesh=star", "MeshAnimatorObject MovingCloud mesh=cloud", "MeshAnimator smithy mesh=smithy seq=celebrate at=2,2");
 			var saved = profile();
 			Assert.Contains("\"newbie_STARS_LEVEL_1\": 3", saved);
 			Assert.Contains("\"newbie_COMPLETED_LEVEL_1\": true", saved);
@@ -165,15 +166,18 @@ namespace Dracula.Tests
 		[Fact]
 		public void LevelDataFeaturesAndActionsTakeEffectInPlay()
 		{
-			var screens = play("click castle", "click Button@3", "wait 300", "click sawmill", "click Button", "wait 2500", "screen",
-				"click castle", "click Button@2", "click tree", "click smithy", "wait 4000", "screen", "click castle", "click Button@1", "wait 500", "screen", "click ActionButton", "wait 2000", "screen");
-			// hire (addActorToBase) costs 10 gold and adds a worker at the castle
-			shows(screens[0], "TextObjectTMP gold \"5\"", "TextObjectTMP workers \"3\"");
-			// sell (repeater 3 times +2 gold for 5 wood), the tree's work (returnedToBase +2 wood, workCompleted harvest), the smithy's (workCompleted +12 gold)
-			shows(screens[1], "TextObjectTMP gold \"18\"", "TextObjectTMP wood \"2\"", "MeshAnimator tree mesh=tree seq=shake at=-1,2");
+			var screens = play("click castle", "click Button@4", "wait 300", cut, "wait 500", "screen", "click castle", "click Button@3", "click tree", "wait 300", "screen",
+				"click castle", "click Button@2", "wait 1000", "click smithy", "wait 4000", "screen", "click castle", "click Button@1", "wait 500", "screen", "click ActionButton", "wait 2000", "screen");
+			// hire (addActorToBase, insertBrain, saveDotPositions) costs 10 gold and adds a worker at the castle; the cut (sendWorker, throwObject, workCompleted's circlesEffect)
+			shows(screens[0], "TextObjectTMP gold \"5\"", "TextObjectTMP workers \"3\"", "TextObjectTMP wood \"5\"", "MeshAnimator circle_green mesh=highlight1");
+			// bats (createBaseOfWorker): the tree's work (actorRole bat) gets a bat
+			shows(screens[1], "TextObjectTMP gold \"0\"");
+			Assert.StartsWith("MeshAnimator bat mesh=bat seq=run0", line(screens[1], "bat"));
+			// sell (repeater: 3 times 2 gold for 5 wood); the tree's returnedToBase (+2 wood) and workCompleted (harvestEffect); the smithy's workCompleted (+12 gold)
+			shows(screens[2], "TextObjectTMP gold \"13\"", "TextObjectTMP wood \"2\"", "MeshAnimator tree mesh=tree seq=shake at=-1,2");
 			// give up (openFailedMenu): the failed window; its Restart replays the level
-			shows(screens[2], "TextObjectTMP FirstText \"The level is lost. Play it again?\"");
-			shows(screens[3], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP wood \"0\"");
+			shows(screens[3], "TextObjectTMP FirstText \"The level is lost. Play it again?\"");
+			shows(screens[4], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP wood \"0\"");
 		}
 	}
 }

@@ -152,6 +152,7 @@ namespace ni.game.logic.features
 			base.loadFromJson(json);
 			var returned = json.getObject("returnedToBase");
 			myReturnedToBaseFeature = returned == null ? null : FeatureFabric.loadFromJson(returned);
+			myActorRole = json.getStr("actorRole", SystemStrings.str_worker);
 			var completed = json.getObject("workCompleted");
 			myWorkCompletedFeature = completed == null ? null : FeatureFabric.loadFromJson(completed);
 		}

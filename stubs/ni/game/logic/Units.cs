@@ -85,6 +85,7 @@ namespace ni.game.logic.workqueue
 		{
 			myTotal[role] = count(myTotal, role) + amount;
 			myAtBase[role] = count(myAtBase, role) + amount;
+			callWorker(role, null);
 		}
 
 		public static int getTotalWorkersCount(Str role)

@@ -25,16 +25,27 @@ namespace ni.game.logic.features
 
 	public partial class ActorWorkFeature
 	{
-		/// <summary>The building is accepted for work and waits for a free worker; the worker comes from its base (queued at the building),
+		private Str myActorRole;
+
+		/// <summary>A building accepted for work takes no more until that work is done.</summary>
+		public override void doActions(Entity building, ActionCallback completed = null)
+		{
+			if (building.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.getParameter(SystemStrings.str_acceptedForWork) == null)
+			{
+				base.doActions(building, completed);
+			}
+		}
+
+		/// <summary>The building is accepted for work and waits for a free worker of the feature's "actorRole" (default worker); the worker comes from its base (queued at the building),
 		/// runs the work's actions, then the work completes (workCompleted), the worker walks back and returnedToBase runs.</summary>
 		protected override void runPaidActions(Entity building, ActionCallback completed)
 		{
 			building.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.setParameter(SystemStrings.str_acceptedForWork, this);
-			UnitWorkQueue.callWorker(SystemStrings.str_worker, () =>
+			UnitWorkQueue.callWorker(myActorRole, () =>
 			{
-				var bases = UnitWorkQueue.getWorkerBases(SystemStrings.str_worker);
+				var bases = UnitWorkQueue.getWorkerBases(myActorRole);
 				var home = bases.Count > 0 ? bases[0].myWorkerBaseEntity : building;
-				var worker = GameContext.objectsManager.createAndBindEntity(SystemStrings.str_worker);
+				var worker = GameContext.objectsManager.createAndBindEntity(myActorRole);
 				GameContext.objectsManager.applyRoleTypeHandler(worker);
 				var art = worker.getComponent<EntityView>(EntityView.typeId).getAnimator();
 				UnitsManager.placeEntityAtDot(worker, null, home, false, 0f, 0f, 0f);
@@ -49,7 +60,7 @@ namespace ni.game.logic.features
 					{
 						partOf(building, myReturnedToBaseFeature, SystemStrings.str_returnedToBase)?.doActions(building);
 						art.destroy();
-						UnitWorkQueue.returnWorker(SystemStrings.str_worker);
+						UnitWorkQueue.returnWorker(myActorRole);
 					};
 				});
 			});
@@ -76,20 +87,26 @@ namespace ni.game.logic.workqueue
 {
 	public static partial class UnitWorkQueue
 	{
-		private static readonly Queue<ActionCallback> myWaitingWork = new Queue<ActionCallback>();
+		private static readonly Dictionary<Str, Queue<ActionCallback>> myWaitingWork = new Dictionary<Str, Queue<ActionCallback>>();
 
-		/// <summary>The work (if any) waits; waiting works start, in the order asked, while a worker of the role is at its base (it leaves the base).</summary>
+		/// <summary>The work (if any) waits; the works waiting for the role start, in the order asked, while a worker of the role is at its base (it leaves the base).</summary>
 		public static void callWorker(Str role, ActionCallback work)
 		{
+			Queue<ActionCallback> waiting;
+			if (!myWaitingWork.TryGetValue(role, out waiting))
+			{
+				waiting = new Queue<ActionCallback>();
+				myWaitingWork[role] = waiting;
+			}
 			if (work != null)
 			{
-				myWaitingWork.Enqueue(work);
+				waiting.Enqueue(work);
 			}
-			while (count(myAtBase, role) > 0 && myWaitingWork.Count > 0)
+			while (count(myAtBase, role) > 0 && waiting.Count > 0)
 			{
 				myAtBase[role]--;
 				GameContext.eventsManager.fireEvent(new ni.game.gameresources.events.WorkersAmountAtBaseChangedEvent(role, myAtBase[role]));
-				myWaitingWork.Dequeue()();
+				waiting.Dequeue()();
 			}
 		}
 
