@@ -20,7 +20,7 @@ namespace Dracula.Tests
 		}).ToArray();
 
 		/// <summary>Wood cut at the sawmill (which opens the potion recipe), then the laboratory's brew (its craft check).</summary>
-		private static readonly string[] cutWood = { "click sawmill", "wait 500", "click Button", "wait 500" };
+		private static readonly string[] cutWood = { "click sawmillshop", "wait 500", "click Button", "wait 500" };
 		private static readonly string[] brew = { "click laboratory", "wait 500", "click Button" };
 
 		private string[] play(params string[] input)
@@ -80,12 +80,12 @@ namespace Dracula.Tests
 		{
 			var screens = play(started.Concat(cutWood).Concat(brew).Concat(new[] { "wait 3000", "screen", "wait 5000", "screen", "click OkButton", "click PauseButton", "click MapButton",
 				"click ActionButton", "wait 2000", "click MenuButton", "wait 1000", "click AchievesButton", "wait 1000" }).ToArray());
-			Assert.Matches(new Regex("AchieveFoundWindow AchieveFoundWindow\n(.*\n)*  TextObjectTMP AchieveName \"Alchemist\"\n(.*\n)*  TextObjectTMP CollectedAchievesText \"Collected: 1/5\""), screens[0]);
+			Assert.Matches(new Regex("AchieveFoundWindow AchieveFoundWindow\n(.*\n)*  TextObjectTMP AchieveName \"Alchemist\"\n(.*\n)*  TextObjectTMP CollectedAchievesText \"Collected: 1/10\""), screens[0]);
 			Assert.Contains("MeshAnimatorObject AchieveIcon mesh=achievementsico3", screens[0]);
 			Assert.DoesNotContain("AchieveFoundWindow", screens[1]);
 			Assert.Matches(new Regex("Item2\n        MeshAnimatorObject achieveLogo mesh=achievementsico3\n        TextObjectTMP achieveName \"Alchemist\"\n        TextObjectTMP achieveDesc \"Craft your first item.\""), screens[2]);
 			Assert.Matches(new Regex("Item3\n        MeshAnimatorObject achieveLogo mesh=achievementsico0\n        TextObjectTMP achieveName \"Amulet bearer\""), screens[2]);
-			Assert.Contains("TextObjectTMP CollectedText \"Collected: 1/5\"", screens[2]);
+			Assert.Contains("TextObjectTMP CollectedText \"Collected: 1/10\"", screens[2]);
 		}
 	}
 }

@@ -77,7 +77,7 @@ namespace Dracula.Tests
 		}
 
 		/// <summary>Wood cut at the sawmill (20 needed, 5 a cut), the worker sent again once it is done.</summary>
-		private const string cut = "click sawmill\nclick Button\nwait 2000";
+		private const string cut = "click sawmillshop\nclick Button\nwait 2000";
 
 		/// <summary>The input to play level 1, then the rest.</summary>
 		private string[] play(params string[] input)
@@ -103,7 +103,7 @@ namespace Dracula.Tests
 		[Fact]
 		public void LevelStartsAfterItsDialogAndABuildingsMenuSendsAWorkerToWork()
 		{
-			var screens = run(playLevel1[0], playLevel1[1], "wait 2000", "screen", playLevel1[3], playLevel1[4], playLevel1[5], "click sawmill", "wait 500", "screen",
+			var screens = run(playLevel1[0], playLevel1[1], "wait 2000", "screen", playLevel1[3], playLevel1[4], playLevel1[5], "click sawmillshop", "wait 500", "screen",
 				"hover Button", "wait 800", "screen", "click Button", "wait 300", "screen", "wait 1700", "screen", "wait 2000", "screen");
 			shows(screens[0], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP LevelNumberText \"Level <color=#C1E056>1\"", "TextObjectTMP TaskText \"Quarry stone\"");
 			Assert.Contains("LevelMenuPopup LevelMenuPopup\n        MenuButtonComponent MenuButtonComponent", screens[1]);
@@ -111,7 +111,7 @@ namespace Dracula.Tests
 			// the worker leaves the castle for the sawmill's door, cuts, throws a log in, and comes back
 			shows(screens[3], "TextObjectTMP gold \"15\"", "TextObjectTMP workers \"1\"");
 			Assert.StartsWith("MeshAnimator worker mesh=worker seq=run0 at=-", line(screens[3], "worker"));
-			shows(screens[4], "TextObjectTMP wood \"5\"", "MeshAnimator sawmill mesh=sawmill seq=saw at=-3,0", "MeshAnimator circle_green mesh=highlight1", "MeshAnimator log mesh=log seq= at=-2.5,0");
+			shows(screens[4], "TextObjectTMP wood \"5\"", "MeshAnimator sawmillshop mesh=sawmill seq=saw at=-3,0", "MeshAnimator circle_green mesh=highlight1", "MeshAnimator log mesh=log seq= at=-2.5,0");
 			Assert.Equal("", line(screens[5], "worker"));
 			shows(screens[5], "TextObjectTMP workers \"2\"");
 		}
@@ -120,7 +120,7 @@ namespace Dracula.Tests
 		public void BoostersStartFromTheirSlotsTakeEffectAndEndWithTheirTimers()
 		{
 			var screens = play("screen", "wait 61000", "screen", "click BonusButton3", "click BonusButton6", "click BonusButton7", "hover BonusButtonDark3", "wait 500", "screen",
-				"click sawmill", "click Button", "wait 3000", "screen", "wait 18000", "click sawmill", "click Button", "wait 3000", "screen");
+				"click sawmillshop", "click Button", "wait 3000", "screen", "wait 18000", "click sawmillshop", "click Button", "wait 3000", "screen");
 			// passive ones start themselves: a worker more, until their time is up; active ones wait for their slot's progress
 			shows(screens[0], "TextObjectTMP workers \"2\"", "NIButtonMesh BonusButtonDark3 mesh=bonusbtndark");
 			Assert.Matches("TimerText1 \"1[0-9]\"", screens[0]);
@@ -137,7 +137,8 @@ namespace Dracula.Tests
 		public void DoneTasksCompleteTheLevelWithStarsSavedRestartReplaysAndPauseOpensThePauseWindow()
 		{
 			var screens = play("click smithy", cut, cut, cut, cut, "wait 5000", "screen", "click RestartButton", "wait 2000", "screen",
-				playLevel1[3], playLevel1[4], playLevel1[5], "click PauseButton", "wait 500", "screen");
+				playLevel1[3], playLevel1[4], playLevel1[5], "click PauseButton", "wait 500", "screen",
+				"click MapButton", "click ActionButton", "wait 2000", "screen");
 			// the castle's onTriggerEvent and the smithy's waitEvent follow the levelCompleted trigger
 			shows(screens[0], "LevelWinPopup LevelWinPopup", "MeshAnimatorObject Star2 mesh=star", "MeshAnimatorObject MovingCloud mesh=cloud", "MeshAnimator smithy mesh=smithy seq=celebrate at=2,2");
 			var saved = profile();
@@ -145,8 +146,14 @@ namespace Dracula.Tests
 			Assert.Contains("\"newbie_COMPLETED_LEVEL_1\": true", saved);
 			Assert.Contains("\"newbie_PLAY_TIMES_LEVEL_1\": 1", saved);
 			Assert.Matches("\"newbie_BEST_TIME_LEVEL_1\": [1-9]\\d{3}\\b", saved);
-			shows(screens[1], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP gold \"20\"");
+			Assert.Contains("\"ACHIEVE_COMPLETED_9\": true", saved); // three sawmill works within a minute: the build3in1minute variable completes it
+			// the replay: the castle in its idle animation's base sequence; the cloud went with the completed level
+			shows(screens[1], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP gold \"20\"", "MeshAnimator castle mesh=castle seq=idle0 at=0,0");
+			Assert.DoesNotContain("MovingCloud", screens[1]);
 			shows(screens[2], "PauseWindow PauseWindow");
+			// its map button, confirmed: the level goes, and the pause window with it
+			shows(screens[3], "DraculaMapWindow DraculaMapWindow");
+			Assert.DoesNotContain("PauseWindow", screens[3]);
 		}
 
 		[Fact]

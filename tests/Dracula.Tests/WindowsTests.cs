@@ -82,14 +82,14 @@ namespace Dracula.Tests
 			var achieves = GameContext.windowManager.openWindowWithFog<AchievesWindow>(Str.create("Data/Windows/achieves"), WindowType.System, null);
 			var items = achieves.getChildByName<GridTable>("Content").getItems();
 
-			Assert.Equal(5, items.Count);
+			Assert.Equal(10, items.Count);
 			Assert.Equal("Castle keeper", text(items[0], "achieveName"));
 			Assert.Equal("Complete the first level.", text(items[0], "achieveDesc"));
 			Assert.False(items[0].getChildByName<NICheckboxMesh>("achieveCheckbox").isChecked());
 			Assert.Equal("achievementsico0", items[0].getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
 			Assert.True(items[2].getChildByName<NICheckboxMesh>("achieveCheckbox").isChecked());
 			Assert.Equal("achievementsico3", items[2].getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
-			Assert.Equal("Collected: 1/5", text(achieves, "CollectedText"));
+			Assert.Equal("Collected: 1/10", text(achieves, "CollectedText"));
 		}
 
 		[Fact]
@@ -104,7 +104,7 @@ namespace Dracula.Tests
 			frames(2.6f);
 			Assert.True(found.isActive());
 			Assert.Equal("Castle keeper", text(found, "AchieveName"));
-			Assert.Equal("Collected: 1/5", text(found, "CollectedAchievesText"));
+			Assert.Equal("Collected: 1/10", text(found, "CollectedAchievesText"));
 			Assert.Equal("achievementsico1", found.getChildByName<MeshAnimatorObject>("AchieveIcon").getResName().String);
 			Assert.False(ManuscriptEngine.isExecutionAllowed());
 			found.getChildByName<NIButtonMesh>("OkButton").click();
@@ -114,7 +114,7 @@ namespace Dracula.Tests
 			AchieveManager.setAchieveCompleted(3, true);
 			frames(2.6f);
 			Assert.Equal("Amulet bearer", text(found, "AchieveName"));
-			Assert.Equal("Collected: 2/5", text(found, "CollectedAchievesText"));
+			Assert.Equal("Collected: 2/10", text(found, "CollectedAchievesText"));
 			frames(GameConfig.TimeToShowAchieveFoundPopup / 1000f - 0.5f);
 			Assert.True(found.isActive());
 			frames(0.6f);

@@ -115,13 +115,20 @@ namespace ni.ui
 		}
 	}
 
-	/// <summary>Pause: the game stands still while it is shown (PauseWindowEvent); Continue hides it.</summary>
+	/// <summary>Pause: the game stands still while it is shown (PauseWindowEvent); Continue hides it, and so does the level going (it shows over a level only).</summary>
 	public partial class PauseWindow : UIWindowBase
 	{
 		protected override void onCreated()
 		{
 			base.onCreated();
 			getChildByName<NIButtonMesh>("ContinueButton")?.addListener(btn => hideNow());
+			listenEvents<LevelUnLoadedEvent>(evt =>
+			{
+				if (isActive())
+				{
+					hideNow();
+				}
+			});
 		}
 
 		protected override void onShow()

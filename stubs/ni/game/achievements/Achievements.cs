@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's achievements: the list from the achieve config, completion kept in the player's profile, completion by counted events while listening, and the queue of achievements to show.
+// Stand-in for the ni framework's achievements: the list from the achieve config, completion kept in the player's profile, completion by counted events or by a variable reaching its count while listening, and the queue of achievements to show.
 using System.Collections.Generic;
 using Gameplay;
 using ni.events;
@@ -16,6 +16,7 @@ namespace ni.game.achievements
 		private readonly string myDescriptionKey;
 		private readonly Str myIcon;
 		internal readonly string myEvent;
+		internal readonly Str myVariable;
 		internal readonly int myCount;
 		internal int myProgress;
 
@@ -26,6 +27,7 @@ namespace ni.game.achievements
 			myDescriptionKey = js.getString("description");
 			myIcon = js.getStr("icon");
 			myEvent = js.getString("event");
+			myVariable = js.getStr("variable");
 			myCount = js.getInt("count", 1);
 		}
 
@@ -59,14 +61,14 @@ namespace ni.game.achievements
 	{
 		private static readonly List<Achieve> myAchieves = new List<Achieve>();
 		private static readonly Queue<Achieve> myShowQueue = new Queue<Achieve>();
-		private static readonly List<IListenerHolder> myListeners = new List<IListenerHolder>();
+		private static readonly List<System.Action> myUnlisteners = new List<System.Action>();
 
 		internal static string profileKey(int id)
 		{
 			return "ACHIEVE_COMPLETED_" + id;
 		}
 
-		/// <summary>Reads the achievements from Resources/&lt;path&gt;.json ("achieves": name, description, icon, event, count).</summary>
+		/// <summary>Reads the achievements from Resources/&lt;path&gt;.json ("achieves": name, description, icon, event or variable, count).</summary>
 		public static void loadConfig(string path)
 		{
 			myAchieves.Clear();
@@ -119,21 +121,35 @@ namespace ni.game.achievements
 			return myShowQueue.Count > 0 ? myShowQueue.Dequeue() : null;
 		}
 
-		/// <summary>Counts each achievement's event (an action or a trigger) until its count completes it.</summary>
+		/// <summary>Counts each achievement's event (an action or a trigger) until its count completes it; one of a variable completes when the variable reaches its count.</summary>
 		public static void startListen(int levelNumber)
 		{
 			stopListen();
-			myListeners.Add(GameContext.eventsManager.registerListener<ActionEvent>(evt => countEvent(evt.ACTION)));
-			myListeners.Add(GameContext.eventsManager.registerListener<TriggerCompletedEvent>(evt => countEvent(evt.TRIGGER_ACTION)));
+			var actions = GameContext.eventsManager.registerListener<ActionEvent>(evt => countEvent(evt.ACTION));
+			var triggers = GameContext.eventsManager.registerListener<TriggerCompletedEvent>(evt => countEvent(evt.TRIGGER_ACTION));
+			myUnlisteners.Add(actions.unlisten);
+			myUnlisteners.Add(triggers.unlisten);
+			foreach (var achieve in myAchieves.FindAll(a => a.myVariable != null && !a.getCompleted()))
+			{
+				var variable = GameContext.gameVariableRegistry.getVariable(achieve.myVariable);
+				ulong id = variable.addValueListener((calcVar, oldValue, newValue) =>
+				{
+					if (newValue >= achieve.myCount)
+					{
+						setAchieveCompleted(achieve.getId(), true);
+					}
+				});
+				myUnlisteners.Add(() => variable.removeValueListener(id));
+			}
 		}
 
 		public static void stopListen()
 		{
-			foreach (var holder in myListeners)
+			foreach (var unlisten in myUnlisteners)
 			{
-				holder.unlisten();
+				unlisten();
 			}
-			myListeners.Clear();
+			myUnlisteners.Clear();
 		}
 
 		private static void countEvent(string eventName)

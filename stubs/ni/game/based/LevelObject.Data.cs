@@ -205,7 +205,7 @@ namespace ni.game.logic
 		public virtual void setReadyToStart(bool value) { }
 		protected virtual bool isPauseListenerAlive() { return false; }
 
-		/// <summary>Reads "name", "maxTime", "tasks", "properties" {name: value}, "variables" [{name, group, value}], "buildings" (descriptors with "x", "y"), "dialogs" {name: [frames]}, "scripts" [{type, commands}].</summary>
+		/// <summary>Reads "name", "maxTime", "tasks", "properties" {name: value}, "variables" [{name, group, value}], "buildings" (descriptors with "x", "y", "sequence"), "dialogs" {name: [frames]}, "scripts" [{type, commands}].</summary>
 		protected override void _unSerializeImpl(JsonSerializer js, bool isInitializedFromAwake)
 		{
 			myLevelName = js.getStr("name", Str.create(js.getInt("levelNum").ToString()));
@@ -283,6 +283,7 @@ namespace ni.game.logic
 				var entity = GameContext.objectsManager.createAndBindEntity(descriptor.getRole());
 				var art = entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator();
 				art.name = descriptor.getName().String;
+				art.setSequence(building.getStr("sequence")); // the sequence its art starts in (none if not said)
 				art.setEntity((EntityObject)entity);
 				art.addCollider();
 				GameContext.objectsManager.applyRoleTypeHandler(entity);

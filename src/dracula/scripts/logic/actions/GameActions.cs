@@ -144,7 +144,7 @@ namespace dracula.logic.features
 		}
 	}
 
-	/// <summary>"createMovingCloud": a cloud crosses the screen above the entity.</summary>
+	/// <summary>"createMovingCloud": a cloud crosses the screen above the entity, a part of the level.</summary>
 	public class CreateMovingCloudAction : ActionBase
 	{
 		private Str myMesh = Str.create("cloud");
@@ -165,15 +165,15 @@ namespace dracula.logic.features
 
 		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
 		{
-			var cloud = BaseObject.createObject<MeshAnimatorObject>(null, true);
+			var cloud = BaseObject.createObject<MeshAnimatorObject>(LevelObject.getLevelObject(), true); // it goes with the level
 			cloud.name = "MovingCloud";
 			cloud.setMesh(myMesh);
-			GameContext.addObject(cloud);
 			var start = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
 			cloud.transform.position = start;
 			var tween = TweenFactory.createPosition(cloud.transform, new Vector3(start.x + 25.6f, start.y, start.z), true, myDuration);
 			tween.setCompleteHandler(cloud.destroy);
 			TweenManager.startTween(tween);
+			cloud.addDestroyHandler(() => TweenManager.killTween(tween));
 			complete();
 		}
 	}
