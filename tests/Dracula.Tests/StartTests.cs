@@ -65,6 +65,18 @@ namespace Dracula.Tests
 		}
 
 		[Fact]
+		public void MenuButtonsOpenTheirWindows()
+		{
+			var screens = run("click OptionsButton", "screen", "click CloseButton", "click AchievesButton", "screen", "click CloseButton",
+				"click AuthorsButton", "screen", "click CloseButton", "click ChangePlayerButton", "screen");
+			Assert.Contains("DraculaOptionsWindow DraculaOptionsWindow", screens[0]);
+			Assert.Contains("AchievesWindow AchievesWindow", screens[1]);
+			Assert.DoesNotContain("DraculaOptionsWindow", screens[1]);
+			Assert.Contains("DraculaAuthorsWindow DraculaAuthorsWindow", screens[2]);
+			Assert.Contains("DraculaChangePlayerWindow DraculaChangePlayerWindow", screens[3]);
+		}
+
+		[Fact]
 		public void MapShowsPassedLevelsTheLevelToPlayLockedLevelsAndLevelInfoOnHover()
 		{
 			var screens = run("click PlayButton", "screen", "hover PlayLevelButton1", "wait 1000", "screen");
