@@ -25,10 +25,27 @@ namespace Dracula.Tests
 
 		private string[] play(params string[] input)
 		{
+			return playAfter(1, input);
+		}
+
+		/// <summary>The input run for a player who completed the levels up to lastCompleted.</summary>
+		private string[] playAfter(int lastCompleted, params string[] input)
+		{
 			Directory.CreateDirectory(myStart.myDataFolder);
+			var levels = string.Concat(Enumerable.Range(1, lastCompleted).Select(n => ",\"newbie_COMPLETED_LEVEL_" + n + "\":true"));
 			File.WriteAllText(Path.Combine(myStart.myDataFolder, "profiles.json"),
-				"{\"current\":\"Player\",\"profiles\":{\"Player\":{\"MAP_COMICS_PLAYED\":true,\"newbie_COMPLETED_LEVEL_1\":true}}}");
+				"{\"current\":\"Player\",\"profiles\":{\"Player\":{\"MAP_COMICS_PLAYED\":true" + levels + "}}}");
 			return myStart.run(input);
+		}
+
+		[Fact]
+		public void MapUnlocksBonusButtonsByProgressWithTheirTooltips()
+		{
+			var screens = playAfter(24, "click PlayButton", "hover BonusButton0", "wait 1000", "screen", "leave BonusButton0", "hover BonusButton1", "wait 1000", "screen");
+			Assert.Contains("NIButtonMesh BonusButton0 mesh=anchord8icolarge\n", screens[0]);
+			Assert.Contains("NIButtonMesh BonusButton1 mesh=defiicons\n", screens[0]);
+			Assert.Contains("TextObjectTMP Text \"The ghost ship's anchor: yours after level 23.\"", screens[0]);
+			Assert.DoesNotContain("BonusButtonInfoPopup", screens[1]);
 		}
 
 		[Fact]
