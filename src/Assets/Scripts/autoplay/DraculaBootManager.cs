@@ -780,7 +780,7 @@ namespace dracula
 
 		public override void addGlobalResource()
 		{
-			for (var i = 0; i < GameContext.getDifficultiesCount(); i++)
+			for (var i = 0; i < GameContext.getGameplayModeCount(); i++)
 			{
 				var levelKeyPrefix = GameContext.getLevelsKeyPrefix(i);
 				if (!Str.isNullOrEmpty(levelKeyPrefix))

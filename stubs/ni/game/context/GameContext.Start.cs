@@ -44,10 +44,6 @@ namespace Gameplay
 			return null;
 		}
 
-		public static int getDifficultiesCount()
-		{
-			return getGameplayModeCount();
-		}
 
 		/// <summary>The level's clock counts only in survival modes, once the gameplay started.</summary>
 		public static bool isTimeLimitStarted()
