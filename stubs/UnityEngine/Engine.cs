@@ -30,7 +30,7 @@ namespace UnityEngine
 			myStarted.Remove(behaviour);
 		}
 
-		/// <summary>One frame: the clock moves on, then every live behaviour gets its Start (once) or its Update.</summary>
+		/// <summary>One frame: the clock moves on, then every active behaviour gets its Start (once, on its first active frame) and its Update.</summary>
 		public static void step()
 		{
 			frameCount++;
@@ -38,7 +38,7 @@ namespace UnityEngine
 			beforeUpdate?.Invoke();
 			foreach (var behaviour in myBehaviours.ToArray())
 			{
-				if (behaviour.gameObject.isDestroyed || !myBehaviours.Contains(behaviour))
+				if (behaviour.gameObject.isDestroyed || !myBehaviours.Contains(behaviour) || !behaviour.enabled || !behaviour.gameObject.activeInHierarchy)
 				{
 					continue;
 				}
@@ -46,10 +46,7 @@ namespace UnityEngine
 				{
 					call(behaviour, "Start");
 				}
-				if (behaviour.enabled && behaviour.gameObject.activeInHierarchy)
-				{
-					call(behaviour, "Update");
-				}
+				call(behaviour, "Update");
 			}
 		}
 

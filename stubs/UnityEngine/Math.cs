@@ -49,8 +49,6 @@ namespace UnityEngine
 
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-
 		public override bool Equals(object other) { return other is Vector3 v && v == this; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 
@@ -117,7 +115,6 @@ namespace UnityEngine
 		public float a;
 
 		public static Color green => new Color(0, 1, 0, 1);
-		public static Color white => new Color(1, 1, 1, 1);
 
 		public Color(float r, float g, float b, float a = 1f)
 		{

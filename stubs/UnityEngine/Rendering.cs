@@ -37,8 +37,6 @@ namespace UnityEngine
 
 		public float GetFloat(string property) { return myProperties.TryGetValue(property, out var v) && v is float f ? f : 0f; }
 		public Color GetColor(string property) { return myProperties.TryGetValue(property, out var v) && v is Color c ? c : default(Color); }
-		public Vector4 GetVector(string property) { return myProperties.TryGetValue(property, out var v) && v is Vector4 c ? c : default(Vector4); }
-		public bool HasProperty(string property) { return myProperties.ContainsKey(property); }
 	}
 
 	public partial class ParticleSystem : Component

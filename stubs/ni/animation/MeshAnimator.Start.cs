@@ -59,11 +59,6 @@ namespace ni.animation.mesh
 			myHasCollider = false;
 		}
 
-		public bool hasCollider()
-		{
-			return myHasCollider;
-		}
-
 		/// <summary>A click on an entity's art (while it takes clicks): the entity's click event, then its click features run.</summary>
 		public override void click()
 		{

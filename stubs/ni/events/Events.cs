@@ -73,10 +73,6 @@ namespace ni.events
 			}
 		}
 
-		public int listenersCount()
-		{
-			return myListeners.Count;
-		}
 	}
 }
 

@@ -79,11 +79,6 @@ namespace b
 			}
 		}
 
-		public bool hasJob(string name)
-		{
-			return myJobs.Exists(j => j.name == name);
-		}
-
 		public void update()
 		{
 			float time = now();
@@ -105,9 +100,5 @@ namespace b
 			}
 		}
 
-		public void clear()
-		{
-			myJobs.Clear();
-		}
 	}
 }

@@ -83,11 +83,6 @@ namespace Gameplay
 			return this;
 		}
 
-		public bool isLooped()
-		{
-			return myLooped;
-		}
-
 		public void setCompleteHandler(ActionCallback handler)
 		{
 			myCompleteHandler = handler;
@@ -350,11 +345,6 @@ namespace Gameplay
 			}
 		}
 
-		public static bool isRunning(Tween tween)
-		{
-			return myTweens.Contains(tween);
-		}
-
 		internal static void remove(Tween tween)
 		{
 			myTweens.Remove(tween);
@@ -365,9 +355,9 @@ namespace Gameplay
 		{
 			foreach (var tween in myTweens.ToArray())
 			{
-				if (myTweens.Contains(tween))
+				if (myTweens.Contains(tween) && tween.advance(Clock.GetOneFrameTime(!tween.isGameplayTime)))
 				{
-					tween.advance(Clock.GetOneFrameTime(!tween.isGameplayTime));
+					myTweens.Remove(tween);
 				}
 			}
 		}

@@ -131,9 +131,13 @@ namespace ni.ui
 			});
 		}
 
+		/// <summary>Whether something else (e.g. the craft popup) held the pause when the window opened.</summary>
+		private bool myWasPaused;
+
 		protected override void onShow()
 		{
 			base.onShow();
+			myWasPaused = Clock.IsPaused();
 			Clock.setPaused(true);
 			GameContext.eventsManager.fireEvent(new PauseWindowEvent(true));
 		}
@@ -141,7 +145,7 @@ namespace ni.ui
 		protected override void onHide()
 		{
 			base.onHide();
-			Clock.setPaused(false);
+			Clock.setPaused(myWasPaused);
 			GameContext.eventsManager.fireEvent(new PauseWindowEvent(false));
 		}
 	}

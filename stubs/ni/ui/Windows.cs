@@ -140,7 +140,6 @@ namespace ni.ui
 	{
 		public WindowType windowType;
 		private float myAlpha = 1f;
-		private bool myHasHoverCollider = true;
 
 		public virtual void showNow()
 		{
@@ -173,14 +172,9 @@ namespace ni.ui
 			destroy();
 		}
 
+		/// <summary>The host hovers objects by name, with no colliders to clear.</summary>
 		public void clearHoverCollider()
 		{
-			myHasHoverCollider = false;
-		}
-
-		public bool hasHoverCollider()
-		{
-			return myHasHoverCollider;
 		}
 
 		public void setAlpha(float alpha)
@@ -588,7 +582,13 @@ namespace ni.ui
 			getChildByName<NIButtonMesh>(myCreatePlayerButtonName).addListener(btn =>
 			{
 				var info = GameContext.windowManager.openWindowWithFog<InfoWindow>(myCreatePlayerWindowPath1, WindowType.System, null);
-				mySelectedName = "Player " + (GameContext.userProfiles.getProfileNames().Count + 1);
+				var names = GameContext.userProfiles.getProfileNames();
+				int number = names.Count + 1;
+				while (names.Contains("Player " + number))
+				{
+					number++;
+				}
+				mySelectedName = "Player " + number;
 				info.setText(mySelectedName);
 				GameContext.userProfiles.setCurrentProfile(mySelectedName);
 				fillList();

@@ -16,10 +16,5 @@ namespace ni.utils
 		{
 			return myFirst;
 		}
-
-		public B getSecond()
-		{
-			return mySecond;
-		}
 	}
 }

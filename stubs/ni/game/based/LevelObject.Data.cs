@@ -211,11 +211,13 @@ namespace ni.game.logic
 			myLevelName = js.getStr("name", Str.create(js.getInt("levelNum").ToString()));
 			myMaxTime = js.getFloat("maxTime");
 			var variables = js.getArray("variables");
+			var levelVariables = new HashSet<Str>();
 			for (int i = 0; variables != null && i < variables.size(); i++)
 			{
 				var variable = variables.getItem(i);
-				GameContext.gameVariableRegistry.defineVariable(variable.getStr("name"), variable.getInt("value"), variable.getStr("group"));
+				levelVariables.Add(GameContext.gameVariableRegistry.defineVariable(variable.getStr("name"), variable.getInt("value"), variable.getStr("group")).getName());
 			}
+			addDestroyHandler(() => GameContext.gameVariableRegistry.removeVariables(v => levelVariables.Contains(v.getName())));
 			GameContext.objectsManager.loadCraftRecipes(js.getArray("craftRecipes")); // the level's craft recipes (see CraftRecipe.loadFromJson)
 			var tasks = js.getArray("tasks");
 			for (int i = 0; tasks != null && i < tasks.size(); i++)

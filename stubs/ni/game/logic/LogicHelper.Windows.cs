@@ -1,6 +1,6 @@
-// Stand-in for the ni framework's logic helper, menu part: tutorials are allowed in the gameplay modes that have them.
+// Stand-in for the ni framework's logic helper, menu part: the level scripts of type tutorial run in the gameplay modes that have tutorials.
 using Gameplay;
-using ni.game.tutorial;
+using ni.manuscript;
 
 namespace ni.game.logic
 {
@@ -8,7 +8,7 @@ namespace ni.game.logic
 	{
 		public static void setTutorialsPermissions()
 		{
-			TutorialManager.setTutorialsAllowed(GameContext.hasTutorials());
+			ManuscriptEngine.enableScriptsForType(SystemStrings.str_tutorial, GameContext.hasTutorials());
 		}
 	}
 }

@@ -172,6 +172,28 @@ namespace ni.game.logic
 			{
 				feature.bind(entity);
 			}
+			var view = entity.getComponent<EntityView>(EntityView.typeId);
+			if (view != null && view.getAnimator() != null)
+			{
+				view.getAnimator().addDestroyHandler(() => unbindEntity(entity, descriptor));
+			}
+		}
+
+		/// <summary>The entity's art is gone (with its level): its features end and the registry forgets it.</summary>
+		private void unbindEntity(Entity entity, GameObjectDescriptor descriptor)
+		{
+			if (!myBoundEntities.Remove(entity))
+			{
+				return;
+			}
+			foreach (var feature in descriptor.getFeatures())
+			{
+				feature.unbind(entity);
+			}
+			foreach (var entities in myEntitiesByRole.Values)
+			{
+				entities.Remove(entity);
+			}
 		}
 	}
 }

@@ -102,6 +102,12 @@ namespace ni.game.logic.features
 			startTimer(entity);
 		}
 
+		public override void unbind(Entity entity)
+		{
+			TweenManager.killTween(entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.getParameter(myItemProductionId) as Tween);
+			base.unbind(entity);
+		}
+
 		private void startTimer(Entity entity)
 		{
 			var timer = new TimerTween(myTime / productionSpeed(entity));

@@ -205,8 +205,10 @@ namespace ni.ui
 		/// <summary>Hides at once, or after the given timeout.</summary>
 		public void hidePopup(bool immediately, int hideTimeout)
 		{
+			int usualTimeout = myHideTimeout;
 			myHideTimeout = hideTimeout;
 			hidePopup(immediately);
+			myHideTimeout = usualTimeout;
 		}
 	}
 

@@ -12,7 +12,6 @@ namespace ni.game.tutorial
 	public static partial class TutorialManager
 	{
 		private static readonly List<BaseTutorialWindow> myOpenWindows = new List<BaseTutorialWindow>();
-		private static bool myTutorialsAllowed = true;
 
 		internal static void opened(BaseTutorialWindow window)
 		{
@@ -25,15 +24,6 @@ namespace ni.game.tutorial
 			return myOpenWindows.Count > 0;
 		}
 
-		public static void setTutorialsAllowed(bool allowed)
-		{
-			myTutorialsAllowed = allowed;
-		}
-
-		public static bool areTutorialsAllowed()
-		{
-			return myTutorialsAllowed;
-		}
 	}
 
 	/// <summary>A tutorial message box near its owner: content from Data/Windows/TutorialBox, text sized box.</summary>
@@ -51,11 +41,6 @@ namespace ni.game.tutorial
 		public void setTutorialText(string text)
 		{
 			myText = text;
-		}
-
-		public string getTutorialText()
-		{
-			return myText;
 		}
 
 		protected virtual BaseObject getContent()

@@ -111,7 +111,7 @@ namespace ni.utils.calc
 		private readonly Dictionary<Str, CalcVarBase> myVariables = new Dictionary<Str, CalcVarBase>();
 		private readonly List<CalcVarBase> myOrder = new List<CalcVarBase>();
 
-		/// <summary>Declares a variable (or resets the default of an existing one).</summary>
+		/// <summary>Declares a variable, replacing an earlier one of that name.</summary>
 		public CalcVarBase defineVariable(Str name, object defaultValue, Str group = null)
 		{
 			var variable = new CalcVarBase(name, defaultValue, group);

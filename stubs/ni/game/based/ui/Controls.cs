@@ -96,7 +96,7 @@ namespace ni.game.based.ui
 
 		public override void click()
 		{
-			if (isEnabled())
+			if (isEnabled() && isActiveDeeply())
 			{
 				myIsChecked = !myIsChecked;
 			}

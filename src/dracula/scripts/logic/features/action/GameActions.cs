@@ -4,6 +4,7 @@ using dracula.ui;
 using e;
 using Gameplay;
 using ni.game.based;
+using ni.game.based.ui;
 using ni.game.gameresources.events;
 using ni.game.logic;
 using ni.game.logic.actions;
@@ -74,7 +75,8 @@ namespace dracula.logic.features
 			var blackboard = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard;
 			blackboard.setParameter(str_progress, 0f);
 			var move = entity.getComponent<CharacterMoveFeature>(CharacterMoveFeature.typeId);
-			GameContext.gameplayJobManager.addDelayed(move == null ? myDelay : (int)(myDelay / move.jobSpeedProvider()), () =>
+			float jobSpeed = move == null ? 1f : move.jobSpeedProvider();
+			GameContext.gameplayJobManager.addDelayed(jobSpeed > 0 ? (int)(myDelay / jobSpeed) : myDelay, () =>
 			{
 				blackboard.setParameter(str_progress, 1f);
 				complete();
@@ -134,12 +136,14 @@ namespace dracula.logic.features
 			var art = entity.getComponent<EntityView>(EntityView.typeId).getAnimator();
 			var icon = BaseObject.createObject<MeshAnimatorObject>(art, true);
 			icon.name = "IconsCarousel";
+			var jobs = new List<b.JobHandle>();
 			for (int i = 0; i < myIcons.Count; i++)
 			{
 				var mesh = myIcons[i];
-				GameContext.gameplayJobManager.addDelayed(i * myInterval, () => icon.setMesh(mesh), "IconsCarouselJob");
+				jobs.Add(GameContext.gameplayJobManager.addDelayed(i * myInterval, () => icon.setMesh(mesh), "IconsCarouselJob"));
 			}
-			GameContext.gameplayJobManager.addDelayed(myIcons.Count * myInterval, icon.destroy, "IconsCarouselEndJob");
+			jobs.Add(GameContext.gameplayJobManager.addDelayed(myIcons.Count * myInterval, icon.destroy, "IconsCarouselEndJob"));
+			icon.addDestroyHandler(() => jobs.ForEach(GameContext.gameplayJobManager.removeJob));
 			complete();
 		}
 	}
@@ -220,73 +224,9 @@ namespace dracula.logic.features
 			window.setFirstText("%level_failed%");
 			window.setActionButtonText("%RESTART_BTN%");
 			window.setCancelButtonText("%MAP_BTN%");
+			window.getChildByName<NIButtonMesh>("CancelButton").BUTTON_ACTION = "GOTO_MAP";
 			window.setActionDelegate(() => GameContext.eventsManager.fireEvent(new ActionEvent("REPLAY_LEVEL")));
 			complete();
-		}
-	}
-
-	/// <summary>Feature "changeDisplayParameters": while bound, the entity's art shows the feature's colour (HSBA).</summary>
-	public class ChangeDisplayParametersFeature : FeatureBase
-	{
-		private Vector4 myHSBA = ni.animation.RendererHolder.DefaultHSBA;
-
-		/// <summary>Reads "hsba": {"h", "s", "b", "a"}.</summary>
-		public override void loadFromJson(JsonSerializer json)
-		{
-			base.loadFromJson(json);
-			var hsba = json.getObject("hsba");
-			if (hsba != null)
-			{
-				myHSBA = new Vector4(hsba.getFloat("h"), hsba.getFloat("s"), hsba.getFloat("b"), hsba.getFloat("a", 1f));
-			}
-		}
-
-		public override void bind(d.Entity entity)
-		{
-			base.bind(entity);
-			var renderer = entity.getComponent<EntityView>(EntityView.typeId).getAnimator().rendererHolder;
-			renderer.setHSBA(myHSBA);
-			renderer.updateShader();
-		}
-	}
-}
-
-namespace dracula.logic.actions
-{
-	using ni.utils;
-
-	/// <summary>"checkCraft": each craft whose cost is there is done; what it cost and made goes out in a CheckCraftActionEvent.</summary>
-	public class CheckCraftAction : ActionBase
-	{
-		public override ActionBase createInstance()
-		{
-			return new CheckCraftAction();
-		}
-
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
-		{
-			foreach (var recipe in GameContext.objectsManager.getCraftRecipes())
-			{
-				if (recipe.isOpenByUser() && recipe.canBeCompletedCraft())
-				{
-					var cost = recipe.getCraftCost().ConvertAll(v => new Pair<Str, int>(v.getName(), (int)v.getFloatValue()));
-					var result = recipe.getCraftProduct().ConvertAll(v => new Pair<Str, int>(v.getName(), (int)v.getFloatValue()));
-					recipe.completeCraft();
-					GameContext.eventsManager.fireEvent(new CheckCraftActionEvent(cost, result));
-				}
-			}
-			complete();
-		}
-	}
-}
-
-namespace dracula.ui
-{
-	/// <summary>The message window of the "god box": shown over fog.</summary>
-	public class MessageGodBoxWindowFabric : BaseObjectFabric<UIWindowBase>
-	{
-		public MessageGodBoxWindowFabric() : base(true, true)
-		{
 		}
 	}
 }
