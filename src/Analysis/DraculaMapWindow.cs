@@ -314,7 +314,7 @@ namespace dracula.ui
 			if (myBonusBack7 != null)
 			{
 				float x = CameraUtils.getMaxX() - Mathf.Clamp(1.07f + 0.91f * (CameraUtils.getAspect() - CameraUtils.ASPECT_4_BY_3) / (CameraUtils.ASPECT_16_BY_9 - CameraUtils.ASPECT_4_BY_3), 1.07f, 1.98f);
-				myBonusBack7.transform.position = PositionHelper.setPosX(myBonusBack7.transform.position, x);
+				myBonusBack7.transform.position = PositionHelper.changePositionX(myBonusBack7.transform.position, x);
 			}
 		}
 		
@@ -323,7 +323,7 @@ namespace dracula.ui
 			if (myLogo != null)
 			{
 				float x = CameraUtils.getMinX() + Mathf.Clamp(2.58f + 1.3f * (CameraUtils.getAspect() - CameraUtils.ASPECT_4_BY_3) / (CameraUtils.ASPECT_16_BY_9 - CameraUtils.ASPECT_4_BY_3), 2.58f, 3.88f);
-				myLogo.transform.position = PositionHelper.setPosX(myLogo.transform.position, x);
+				myLogo.transform.position = PositionHelper.changePositionX(myLogo.transform.position, x);
 			}
 		}
 		
@@ -335,13 +335,13 @@ namespace dracula.ui
 				float multilineX = (CameraUtils.getMaxX16x9() - 1.68f - 3.92f)*2 + 1.92f;
 				myButtonsBack0.setPartWidth(2, multilineX);
 				myButtonsBack0.applyModifications();
-				myButtonsBack0.transform.position = PositionHelper.setPosX(myButtonsBack0.transform.position, -myButtonsBack0.getWindowWidth() / 2);
+				myButtonsBack0.transform.position = PositionHelper.changePositionX(myButtonsBack0.transform.position, -myButtonsBack0.getWindowWidth() / 2);
 			}
 
 			if (myInfoText != null)
 			{
 				//Info text position update
-				myInfoText.transform.localPosition = PositionHelper.setPosX(myInfoText.transform.localPosition, myButtonsBack0.getWindowWidth() / 2);
+				myInfoText.transform.localPosition = PositionHelper.changePositionX(myInfoText.transform.localPosition, myButtonsBack0.getWindowWidth() / 2);
 			}
 		}
 

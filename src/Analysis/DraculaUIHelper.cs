@@ -91,10 +91,10 @@ namespace dracula.ui
 				float bigPanelWindowSize = Math.Max(infoText.getTextWidth() - 2.8f*2, minPartWidth);
 				backgroundMultiline.setPartWidth(2, bigPanelWindowSize);
 				backgroundMultiline.applyModifications();
-				backgroundMultiline.transform.position = PositionHelper.setPosX(backgroundMultiline.transform.position, -backgroundMultiline.getWindowWidth() / 2);
+				backgroundMultiline.transform.position = PositionHelper.changePositionX(backgroundMultiline.transform.position, -backgroundMultiline.getWindowWidth() / 2);
 				
 				//Info text position update
-				infoText.transform.localPosition = PositionHelper.setPosX(infoText.transform.localPosition, backgroundMultiline.getWindowWidth()/2);
+				infoText.transform.localPosition = PositionHelper.changePositionX(infoText.transform.localPosition, backgroundMultiline.getWindowWidth()/2);
 			}
 		}
 

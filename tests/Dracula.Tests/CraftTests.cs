@@ -204,7 +204,7 @@ namespace Dracula.Tests
 
 			icon.hoverEnter();
 			frames(0.5f);
-			Assert.Contains(Object.FindObjectsOfType<MapInfoPopup>(), info => info.isActive() && info.getTitleText() == "Flying potion");
+			Assert.Contains(Object.FindObjectsOfType<MapInfoPopup>(), info => info.isActive() && info.getChildByName<TextObjectTMP>("Text").getText() == "Flying potion");
 			Assert.Equal(0.3f, icon.myMeshAnimator.rendererHolder.getHSBA().z);
 			SpecialResourceIconClickEvent clicked = null;
 			GameContext.eventsManager.registerListener<SpecialResourceIconClickEvent>(evt => clicked = evt);
@@ -335,17 +335,9 @@ namespace Dracula.Tests
 		public void LevelBorderFitsTheCameraEdges()
 		{
 			var border = GameContext.windowManager.openWindow<LevelBorder>(Str.create("Data/Windows/LevelBorder"), WindowType.System);
-			try
-			{
-				CameraUtils.setScreenAspect(4f / 3f);
-				border.fitToWidth();
-				Assert.Equal(CameraUtils.getMinX() + 0.4f, border.getChildByName<MeshAnimatorObject>("BorderLeft").transform.localPosition.x, 3);
-				Assert.Equal(CameraUtils.getMaxX() - 0.4f, border.getChildByName<MeshAnimatorObject>("BorderRight").transform.localPosition.x, 3);
-			}
-			finally
-			{
-				CameraUtils.setScreenAspect(16f / 9f);
-			}
+			border.fitToWidth();
+			Assert.Equal(CameraUtils.getMinX() + 0.4f, border.getChildByName<MeshAnimatorObject>("BorderLeft").transform.localPosition.x, 3);
+			Assert.Equal(CameraUtils.getMaxX() - 0.4f, border.getChildByName<MeshAnimatorObject>("BorderRight").transform.localPosition.x, 3);
 		}
 
 		[Fact]

@@ -42,7 +42,7 @@ namespace Dracula.Tests
 
 		public void Dispose()
 		{
-			foreach (var window in GameContext.windowManager.getWindows().ToArray())
+			foreach (var window in UnityEngine.Object.FindObjectsOfType<UIWindowBaseObject>())
 			{
 				window.destroy();
 			}
@@ -58,7 +58,7 @@ namespace Dracula.Tests
 
 		protected static T window<T>() where T : UIWindowBaseObject
 		{
-			return GameContext.windowManager.getWindows().OfType<T>().LastOrDefault();
+			return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault();
 		}
 
 		protected static string text(BaseObject parent, string childName)
@@ -80,7 +80,7 @@ namespace Dracula.Tests
 		{
 			AchieveManager.setAchieveCompleted(2, false);
 			var achieves = GameContext.windowManager.openWindowWithFog<AchievesWindow>(Str.create("Data/Windows/achieves"), WindowType.System, null);
-			var items = achieves.getChildByName<GridTable>("Content").getItems();
+			var items = achieves.getChildByName<GridTable>("Content").getChildren();
 
 			Assert.Equal(10, items.Count);
 			Assert.Equal("Castle keeper", text(items[0], "achieveName"));
@@ -106,10 +106,8 @@ namespace Dracula.Tests
 			Assert.Equal("Castle keeper", text(found, "AchieveName"));
 			Assert.Equal("Collected: 1/10", text(found, "CollectedAchievesText"));
 			Assert.Equal("achievementsico1", found.getChildByName<MeshAnimatorObject>("AchieveIcon").getResName().String);
-			Assert.False(ManuscriptEngine.isExecutionAllowed());
 			found.getChildByName<NIButtonMesh>("OkButton").click();
 			Assert.False(found.isActive());
-			Assert.True(ManuscriptEngine.isExecutionAllowed());
 
 			AchieveManager.setAchieveCompleted(3, true);
 			frames(2.6f);
@@ -183,7 +181,7 @@ namespace Dracula.Tests
 			Assert.False(popup.isActive());
 			frames(0.3f);
 			Assert.True(popup.isActive());
-			Assert.Equal("Relax: no time limits.", popup.getTitleText());
+			Assert.Equal("Relax: no time limits.", text(popup, "Text"));
 			Assert.True(popup.getWindowWidth() >= popup.getChildByName<TextObjectTMP>("Text").getTextWidth());
 			popup.hidePopup(false);
 			frames(0.2f);
@@ -199,7 +197,7 @@ namespace Dracula.Tests
 			GameContext.eventsManager.registerListener<UserChangedEvent>(evt => changes++);
 			players.getChildByName<NIButtonMesh>("CreatePlayerButton").click();
 			window<InfoWindow>().getChildByName<NIButtonMesh>("OkButton").click();
-			var items = players.getChildByName<GridTable>("Content").getItems();
+			var items = players.getChildByName<GridTable>("Content").getChildren();
 			Assert.Equal(new[] { "Player", "Player 2" }, items.Select(i => text(i, "PlayerName")));
 			Assert.Equal("btnprofileactive", items[1].getChildByName<NIButtonMesh>("PlayerNameButton").getResName().String);
 

@@ -18,10 +18,10 @@ namespace dracula.ui
 
         public void fitToWidth()
         {
-            myBorderLeft.transform.localPosition = PositionHelper.changeX(myBorderLeft.transform.localPosition,
+            myBorderLeft.transform.localPosition = PositionHelper.changePositionX(myBorderLeft.transform.localPosition,
                 ni.camera.CameraUtils.getMinX() + myBorderLeft.myMeshAnimator.calculateFrameAABB().size.x / 2.0f
             );
-            myBorderRight.transform.localPosition = PositionHelper.changeX(myBorderRight.transform.localPosition,
+            myBorderRight.transform.localPosition = PositionHelper.changePositionX(myBorderRight.transform.localPosition,
                 ni.camera.CameraUtils.getMaxX() - myBorderRight.myMeshAnimator.calculateFrameAABB().size.x / 2.0f
             );
         }

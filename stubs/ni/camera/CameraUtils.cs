@@ -19,11 +19,6 @@ namespace ni.camera
 			return Math.Max(ASPECT_4_BY_3, Math.Min(ASPECT_21_BY_9, myScreenAspect));
 		}
 
-		public static void setScreenAspect(float aspect)
-		{
-			myScreenAspect = aspect;
-		}
-
 		public static float getMaxY() { return myHalfHeight; }
 		public static float getMinY() { return -myHalfHeight; }
 		public static float getMaxX() { return myHalfHeight * getAspect(); }

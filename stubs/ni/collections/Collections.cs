@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace C
 {
-	public partial class LookupTable<K, V> : IEnumerable<KeyValuePair<K, V>>
+	public partial class LookupTable<K, V>
 	{
 		private readonly Dictionary<K, V> myItems = new Dictionary<K, V>();
 
@@ -27,21 +27,6 @@ namespace C
 		public void remove(K key)
 		{
 			myItems.Remove(key);
-		}
-
-		public int count()
-		{
-			return myItems.Count;
-		}
-
-		public IEnumerator<KeyValuePair<K, V>> GetEnumerator()
-		{
-			return myItems.GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 

@@ -9,6 +9,7 @@ using ni.game.based;
 using ni.game.briefings;
 using ni.game.gameresources.events;
 using ni.game.logic;
+using ni.game.logic.features;
 using ni.ui;
 using ni.utils.str;
 
@@ -66,12 +67,23 @@ namespace ni.core
 			GameContext.eventsManager.fireEvent(new ActionEvent("GOTO_MENU"));
 		}
 
+		/// <summary>Binds the descriptor's features to the entity and tells the game about each one.</summary>
 		public static void bindHandler(Entity entity, GameObjectDescriptor descriptor)
 		{
+			foreach (var feature in descriptor.getFeatures())
+			{
+				feature.bind(entity);
+				GameContext.eventsManager.fireEvent(new BindFeatureEvent(entity as EntityObject, feature));
+			}
 		}
 
+		/// <summary>Ends the descriptor's features on the entity.</summary>
 		public static void unbindHandler(Entity entity, GameObjectDescriptor descriptor)
 		{
+			foreach (var feature in descriptor.getFeatures())
+			{
+				feature.unbind(entity);
+			}
 		}
 
 		public virtual void onSetupEnumerations() { }

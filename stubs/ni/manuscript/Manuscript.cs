@@ -83,11 +83,6 @@ namespace ni.manuscript
 			}
 		}
 
-		public static bool isExecutionAllowed()
-		{
-			return myIsExecutionAllowed;
-		}
-
 		internal static void run(System.Action command)
 		{
 			if (myIsExecutionAllowed)

@@ -63,11 +63,9 @@ namespace ni.serialization
 		}
 
 		public void add(string key, float value) { myNode[key] = value; }
-		public void add(string key, int value) { myNode[key] = value; }
 		public void add(string key, bool value) { myNode[key] = value; }
 		public void add(string key, string value) { myNode[key] = value; }
 		public void add(string key, Str value) { myNode[key] = value == null ? null : value.String; }
-		public void add(string key, JsonSerializer value) { myNode[key] = value.myNode; }
 
 		public Array getArray(string key)
 		{

@@ -8,17 +8,11 @@ namespace ni.serialization
 	{
 		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+		/// <summary>The text of Resources/&lt;path&gt;.json, or null where there is none.</summary>
 		public static string LoadText(string path)
 		{
-			foreach (var candidate in new[] { path + ".json", path, path + ".txt" })
-			{
-				var file = Path.Combine(root, candidate);
-				if (File.Exists(file))
-				{
-					return File.ReadAllText(file);
-				}
-			}
-			return null;
+			var file = Path.Combine(root, path + ".json");
+			return File.Exists(file) ? File.ReadAllText(file) : null;
 		}
 	}
 }

@@ -10,7 +10,6 @@ namespace Gameplay
 		private static bool myPaused;
 		private static bool myAutoUpdate = true;
 		private static bool myLocked;
-		private static bool myGameplayWindowsEnabled = true;
 
 		private static bool isStopped => myPaused || !myAutoUpdate;
 
@@ -73,14 +72,9 @@ namespace Gameplay
 			myLocked = locked;
 		}
 
+		/// <summary>The stand-in holds no gameplay window back while a briefing runs: nothing to enable.</summary>
 		public static void enableGameplayWindows(bool enabled)
 		{
-			myGameplayWindowsEnabled = enabled;
-		}
-
-		public static bool isGameplayWindowsEnabled()
-		{
-			return myGameplayWindowsEnabled;
 		}
 	}
 

@@ -68,7 +68,6 @@ namespace ni.ui
 	/// <summary>Creates controls and windows from their layout files and keeps the open windows.</summary>
 	public partial class WindowsManager
 	{
-		private readonly List<UIWindowBaseObject> myWindows = new List<UIWindowBaseObject>();
 		private readonly List<BaseObject> myFogs = new List<BaseObject>();
 		private readonly Dictionary<Str, BaseObjectFabric> myFabrics = new Dictionary<Str, BaseObjectFabric>();
 
@@ -89,8 +88,6 @@ namespace ni.ui
 		{
 			var window = (T)BaseObject.createFromLayout(typeof(T), path);
 			window.windowType = type;
-			myWindows.Add(window);
-			window.addDestroyHandler(() => myWindows.Remove(window));
 			window.showNow();
 			tween?.Invoke(window);
 			return window;
@@ -128,11 +125,6 @@ namespace ni.ui
 		public BaseObject openWindow(Str path)
 		{
 			return myFabrics.TryGetValue(path, out var fabric) ? fabric.create(path) : null;
-		}
-
-		public List<UIWindowBaseObject> getWindows()
-		{
-			return myWindows;
 		}
 	}
 
@@ -448,11 +440,6 @@ namespace ni.ui
 			GameContext.jobManager.removeJob(myHideJob);
 			myShowJob = null;
 			myHideJob = null;
-		}
-
-		public string getTitleText()
-		{
-			return myTitleHolder.Text.getText();
 		}
 	}
 

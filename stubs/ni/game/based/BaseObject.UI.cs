@@ -232,16 +232,6 @@ namespace ni.game.based
 {
 	public static partial class PositionHelper
 	{
-		public static Vector3 setPosX(Vector3 position, float x)
-		{
-			return new Vector3(x, position.y, position.z);
-		}
-
-		public static Vector3 changeX(Vector3 position, float x)
-		{
-			return new Vector3(x, position.y, position.z);
-		}
-
 		public static Vector3 offsetX(Vector3 position, float dx)
 		{
 			return new Vector3(position.x + dx, position.y, position.z);
@@ -259,7 +249,7 @@ namespace ni.game.based
 
 		public static void setLocalPositionX(Transform transform, float x)
 		{
-			transform.localPosition = setPosX(transform.localPosition, x);
+			transform.localPosition = changePositionX(transform.localPosition, x);
 		}
 
 		public static void offsetLocalY(Transform transform, float dy)

@@ -160,7 +160,7 @@ namespace ni.game.logic
 			return entity;
 		}
 
-		/// <summary>Binds the descriptor's features to the entity (once).</summary>
+		/// <summary>Binds the descriptor to the entity (once), through the game's bind hook (the boot manager's handler by default).</summary>
 		public void bindEntity(Entity entity)
 		{
 			if (!myBoundEntities.Add(entity))
@@ -168,10 +168,7 @@ namespace ni.game.logic
 				return;
 			}
 			var descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId).descriptor;
-			foreach (var feature in descriptor.getFeatures())
-			{
-				feature.bind(entity);
-			}
+			(GameObjectDescriptorManager.bindHook ?? ni.core.BaseBootManager.bindHandler)(entity, descriptor);
 			var view = entity.getComponent<EntityView>(EntityView.typeId);
 			if (view != null && view.getAnimator() != null)
 			{
@@ -186,10 +183,7 @@ namespace ni.game.logic
 			{
 				return;
 			}
-			foreach (var feature in descriptor.getFeatures())
-			{
-				feature.unbind(entity);
-			}
+			(GameObjectDescriptorManager.unbindHook ?? ni.core.BaseBootManager.unbindHandler)(entity, descriptor);
 			foreach (var entities in myEntitiesByRole.Values)
 			{
 				entities.Remove(entity);

@@ -240,14 +240,10 @@ namespace ni.ui
 			tween?.Invoke(window);
 		}
 
-		/// <summary>Keeps the window among the open ones, of that type.</summary>
+		/// <summary>An open window takes its type (its layer among the windows).</summary>
 		public void addWindow(UIWindowBaseObject window, WindowType type)
 		{
 			window.windowType = type;
-			if (!myWindows.Contains(window))
-			{
-				myWindows.Add(window);
-			}
 		}
 	}
 

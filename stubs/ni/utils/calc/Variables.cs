@@ -67,11 +67,6 @@ namespace ni.utils.calc
 			}
 		}
 
-		public void setValue(int value)
-		{
-			setValue((object)value);
-		}
-
 		public void inc(int delta)
 		{
 			if (myValue is float f)

@@ -127,11 +127,6 @@ namespace ni.game.based.ui
 			myGapY = gapY + margin;
 		}
 
-		public List<BaseObject> getItems()
-		{
-			return myItems;
-		}
-
 		/// <summary>Makes count items from the template and lets the caller fill each one.</summary>
 		public void setup(uint count, GridItemSetup setupItem)
 		{
