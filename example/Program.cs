@@ -1,18 +1,22 @@
 // The host's stand-in: does Unity's part for the game. Creates the boot manager as Unity would, steps frames,
 // delivers input read from standard input and prints the screen.
-// (The art of a shown object is printed as its mesh.) Commands: click NAME | hover NAME | leave NAME | wait MS | screen | quit
+// (The art of a shown object is printed as its mesh.) Commands: click NAME | hover NAME | leave NAME | effect NAME JSON | wait MS | screen | quit
 using System;
 using System.Text;
 using dracula;
 using ni.animation.mesh;
+using ni.camera.effects;
 using ni.core;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
+using ni.serialization;
 using UnityEngine;
 
 public static class Program
 {
+	private static GameObject myCamera;
+
 	public static void Main()
 	{
 		new GameObject("BootManager").AddComponent<DraculaBootManager>();
@@ -27,6 +31,7 @@ public static class Program
 				case "click": withObject(arg, HostInput.click); break;
 				case "hover": withObject(arg, HostInput.hover); break;
 				case "leave": withObject(arg, HostInput.leave); break;
+				case "effect": addEffect(arg); break;
 				case "wait": wait(int.Parse(arg)); break;
 				case "screen": Console.Write(screen()); break;
 				case "": break;
@@ -75,6 +80,21 @@ public static class Program
 		input(target);
 	}
 
+	/// <summary>As a scene does: the effect CameraEffects.NAME placed on the host's camera, the JSON loaded into it.</summary>
+	private static void addEffect(string arg)
+	{
+		var parts = arg.Split(' ', 2);
+		var type = typeof(BaseCameraEffect).Assembly.GetType("CameraEffects." + parts[0]);
+		if (type == null || !type.IsSubclassOf(typeof(BaseCameraEffect)))
+		{
+			Console.WriteLine("no camera effect " + parts[0]);
+			return;
+		}
+		myCamera = myCamera ?? new GameObject("Camera");
+		var effect = (BaseCameraEffect)myCamera.AddComponent(type);
+		effect.unSerialize(JsonSerializer.parse(parts.Length > 1 ? parts[1] : "{}"));
+	}
+
 	/// <summary>The active objects as a tree by indentation: type, name, text, mesh, and disabled buttons.</summary>
 	private static string screen()
 	{
@@ -95,6 +115,19 @@ public static class Program
 		var obj = transform.gameObject.GetComponent<BaseObject>();
 		if (obj is MeshAnimator && transform.parent != null && transform.parent.gameObject.GetComponent<MeshAnimatorObject>() != null)
 		{
+			return;
+		}
+		if (obj is BaseCameraEffect)
+		{
+			foreach (var effect in transform.GetComponentsInChildren<BaseCameraEffect>())
+			{
+				text.Append(new string(' ', depth * 2)).Append(effect.GetType().Name).Append(' ').Append(effect.name).Append(" shader=").Append(effect.shader.name);
+				foreach (var property in effect.material.properties)
+				{
+					text.Append(' ').Append(property.Key).Append('=').Append(property.Value);
+				}
+				text.Append('\n');
+			}
 			return;
 		}
 		if (obj != null)

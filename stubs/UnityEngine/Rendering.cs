@@ -37,6 +37,9 @@ namespace UnityEngine
 
 		public float GetFloat(string property) { return myProperties.TryGetValue(property, out var v) && v is float f ? f : 0f; }
 		public Color GetColor(string property) { return myProperties.TryGetValue(property, out var v) && v is Color c ? c : default(Color); }
+
+		/// <summary>What the material holds, in the order it was first set.</summary>
+		public IEnumerable<KeyValuePair<string, object>> properties => myProperties;
 	}
 
 	public partial class ParticleSystem : Component

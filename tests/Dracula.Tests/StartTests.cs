@@ -198,5 +198,16 @@ namespace Dracula.Tests
 			shows(screens[3], "TextObjectTMP FirstText \"The level is lost. Play it again?\"");
 			shows(screens[4], "TextObjectTMP DialogText \"Build the village before sunrise!\"", "TextObjectTMP wood \"0\"");
 		}
+
+		[Fact]
+		public void EffectsPlacedOnTheCameraRenderTheirLoadedParameters()
+		{
+			var screens = run("effect SunRaysEffect {\"_X\":0.75,\"_RayColor1\":\"0.2,0.4,0.6,0.8\",\"_Speed1\":2.5}", "effect TintEffect {\"_Tint\":\"1,0,0,1\",\"_Intensity\":0.3}",
+				"effect NoSuchEffect {}", "screen");
+			Assert.Equal("no camera effect NoSuchEffect\n", screens[0]);
+			Assert.StartsWith("SunRaysEffect Camera shader=VellaLio/Sun/SunRays _X=0.75 _RayColor1=RGBA(0.2, 0.4, 0.6, 0.8) ", line(screens[1], "Camera"));
+			Assert.Contains(" _Speed1=2.5 ", line(screens[1], "Camera"));
+			shows(screens[1], "TintEffect Camera shader=VellaLio/Other/TintShader _Tint=RGBA(1, 0, 0, 1) _Intensity=0.3");
+		}
 	}
 }
