@@ -236,6 +236,11 @@ namespace dracula.ui
 		
 		private static void freeCircle(MeshAnimator circle, bool removeFromUsedCirclesList = true)
 		{
+			if (removeFromUsedCirclesList && !myUsedCircles.Contains(circle))
+			{
+				return;
+			}
+
 			if (myCirclesHolder == null)
 			{
 				myCirclesHolder = BaseObject.createObject<BaseObject>();

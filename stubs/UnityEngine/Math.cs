@@ -124,6 +124,9 @@ namespace UnityEngine
 			this.a = a;
 		}
 
+		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
 		public override string ToString()
 		{
 			return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";

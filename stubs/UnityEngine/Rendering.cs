@@ -36,7 +36,7 @@ namespace UnityEngine
 		public void SetVector(string property, Vector4 value) { myProperties[property] = value; }
 
 		public float GetFloat(string property) { return myProperties.TryGetValue(property, out var v) && v is float f ? f : 0f; }
-		public Color GetColor(string property) { return myProperties.TryGetValue(property, out var v) && v is Color c ? c : default(Color); }
+		public Color GetColor(string property) { return myProperties.TryGetValue(property, out var v) && v is Color c ? c : v is Vector4 w ? w : default(Color); }
 
 		/// <summary>What the material holds, in the order it was first set.</summary>
 		public IEnumerable<KeyValuePair<string, object>> properties => myProperties;

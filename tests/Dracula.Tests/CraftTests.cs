@@ -327,7 +327,9 @@ namespace Dracula.Tests
 
 			item.free();
 			Assert.False(item.isActive() || cross.isActive() || item.isProgressCircleActive());
-			Assert.Same(item, ResourceItem.getOrCreate(Str.create("sourcesico0"), Str.create("gold")));
+			var reused = ResourceItem.getOrCreate(Str.create("sourcesico0"), Str.create("coins"));
+			Assert.Same(item, reused);
+			Assert.Equal("coins", reused.getVarName().String);
 			Assert.NotSame(item, ResourceItem.getOrCreate(Str.create("sourcesico0"), Str.create("gold")));
 		}
 

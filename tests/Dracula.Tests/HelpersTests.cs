@@ -46,6 +46,7 @@ namespace Dracula.Tests
 			delay.Complete(true);
 			Assert.True(delay.IsComplete());
 			Assert.Equal(0, calls);
+			Assert.Equal(0f, delay.GetOvershoot());
 
 			delay.Reset();
 			delay.Complete();

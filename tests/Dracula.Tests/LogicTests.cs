@@ -396,6 +396,10 @@ namespace Dracula.Tests
 			Assert.Equal(new Vector3(-0.5f, 0, 0), place(igor).getPosition());
 			Assert.True(place(igor).getScaleX() < 0);
 			Assert.False(blackboard(igor).containsKey(S("swVictim")));
+
+			// a work center with no queued request: the action completes at once
+			action("{\"type\":\"sendWorker\"}").process(null, entity("swIdle"), () => completed++);
+			Assert.Equal(3, completed);
 		}
 
 		[Fact]

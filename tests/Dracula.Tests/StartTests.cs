@@ -203,11 +203,12 @@ namespace Dracula.Tests
 		public void EffectsPlacedOnTheCameraRenderTheirLoadedParameters()
 		{
 			var screens = run("effect SunRaysEffect {\"_X\":0.75,\"_RayColor1\":\"0.2,0.4,0.6,0.8\",\"_Speed1\":2.5}", "effect TintEffect {\"_Tint\":\"1,0,0,1\",\"_Intensity\":0.3}",
-				"effect NoSuchEffect {}", "screen");
+				"effect NoSuchEffect {}", "effect HsbaEffect {\"_HSLAAdjust\":\"0.1,0.2,0.3,0.5\"}", "screen");
 			Assert.Equal("no camera effect NoSuchEffect\n", screens[0]);
 			Assert.StartsWith("SunRaysEffect Camera shader=VellaLio/Sun/SunRays _X=0.75 _RayColor1=RGBA(0.2, 0.4, 0.6, 0.8) ", line(screens[1], "Camera"));
 			Assert.Contains(" _Speed1=2.5 ", line(screens[1], "Camera"));
 			shows(screens[1], "TintEffect Camera shader=VellaLio/Other/TintShader _Tint=RGBA(1, 0, 0, 1) _Intensity=0.3");
+			Assert.Contains("HsbaEffect Camera shader=VellaLio/Other/HSBA _HSLRangeMin=0 _HSLRangeMax=0 _HSLAAdjust=(0.1, 0.2, 0.3, 0.5)", screens[1]);
 		}
 	}
 }

@@ -36,6 +36,18 @@ namespace Dracula.Tests
 			Assert.Equal(2, circlesOn(art));
 			LogicTests.frames(150);
 			Assert.Equal(0, circlesOn(art));
+
+			// the level unloads while a circle fades: the circle goes back to the pool once, so two later circles are two objects
+			DraculaUIHelper.addCirclesEffect(entity, null, 1);
+			LogicTests.frames(2);
+			GameContext.eventsManager.fireEvent(new LevelUnLoadedEvent());
+			LogicTests.frames(200);
+			var other = (EntityObject)LogicTests.entity("circlesTarget");
+			DraculaUIHelper.addCirclesEffect(entity, null, 1);
+			DraculaUIHelper.addCirclesEffect(other, null, 1);
+			LogicTests.frames(2);
+			Assert.Equal(1, circlesOn(art));
+			Assert.Equal(1, circlesOn(LogicTests.art(other)));
 		}
 
 		[Fact]

@@ -63,10 +63,10 @@ namespace dracula.ui
                     
                     var posFeature = myTargetEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
                     UnityEngine.Vector3 scale = posFeature;
-                    UnityEngine.Bounds bounds = transformComponent.getAnimator().calculateFrameAABB();
                     
                     if (transformComponent != null && transformComponent.getAnimator() != null)
                     {
+                        UnityEngine.Bounds bounds = transformComponent.getAnimator().calculateFrameAABB();
                         this.transform.position = new UnityEngine.Vector3(
                             scale.x, 
                             scale.y + bounds.max.y,

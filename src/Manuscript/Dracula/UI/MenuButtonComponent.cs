@@ -184,7 +184,7 @@ namespace dracula.ui
             eePf.setPosition(this.transform.position);
             
 			EntityView targetTransformComponent = targetEntity.getComponent<EntityView>(EntityView.typeId);
-			if (targetTransformComponent != null)
+			if (targetTransformComponent != null && targetTransformComponent.getAnimator() != null)
 			{
 				gameObjectDescriptor.setName(targetTransformComponent.getAnimator().getName());
 			}

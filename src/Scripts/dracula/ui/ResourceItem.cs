@@ -74,7 +74,9 @@ namespace dracula.ui
 				resourceItem.myVarName = varName;
 				return resourceItem;
 			}
-			return resourceItemStack.Pop();
+			var pooledItem = resourceItemStack.Pop();
+			pooledItem.myVarName = varName;
+			return pooledItem;
 		}
 
 		public void free()

@@ -29,6 +29,7 @@ namespace CameraEffects {
 			base.serialize(js);
             js.add("_HSLRangeMin", HslRangeMin);
             js.add("_HSLRangeMax", HslRangeMax);
+            js.add("_HSLAAdjust", SerializerHelper.stringFromColor(HslaAdjust));
         }
 
 		protected override void _unSerializeImpl(JsonSerializer js, bool isInitializedFromAwake)
@@ -36,6 +37,7 @@ namespace CameraEffects {
 			base._unSerializeImpl(js, false);
             HslRangeMin = js.getFloat("_HSLRangeMin", 0.0f);
             HslRangeMax = js.getFloat("_HSLRangeMax", 0.0f);
+            HslaAdjust = SerializerHelper.colorFromString(js.getString("_HSLAAdjust", "0,0,0,1"));
 
 			if (isInitializedFromAwake) {
 				onCreated();

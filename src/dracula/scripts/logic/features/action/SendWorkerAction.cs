@@ -75,6 +75,10 @@ namespace dracula.logic.features
 						blackboardComponent.blackboard.deleteParameter(blackboardEntity);
 					};
 				}
+				else
+				{
+					complete();
+				}
 			}
 			else
 			{

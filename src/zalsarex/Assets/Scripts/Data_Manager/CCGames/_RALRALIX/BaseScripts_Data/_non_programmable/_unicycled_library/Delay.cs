@@ -95,7 +95,7 @@ namespace Timing
         {
             if (!IsComplete())
             {
-                _elapsedTime = float.MaxValue;
+                _elapsedTime = _timeBeforeCompleted;
                 CheckIfIsCompleted(suppressCompletedDelegate);
             }
         }
