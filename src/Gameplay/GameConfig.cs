@@ -1,5 +1,5 @@
 using System;
-using C;
+using ni.collections;
 using ni.serialization;
 using ni.utils.json;
 using ni.utils.math;

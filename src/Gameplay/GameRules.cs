@@ -1,4 +1,4 @@
-using C;
+using ni.collections;
 using ni.serialization;
 using ni.utils.json;
 using ni.utils.math;

@@ -1,5 +1,5 @@
 using Gameplay;
-using b;
+using ni.timing;
 using ni.utils.str;
 
 namespace Timing

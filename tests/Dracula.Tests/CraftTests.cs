@@ -6,6 +6,7 @@ using dracula.logic.actions;
 using dracula.ui;
 using Gameplay;
 using ni.camera;
+using ni.collections;
 using ni.events;
 using ni.game.based;
 using ni.game.based.text;
@@ -14,6 +15,7 @@ using ni.game.gameresources.events;
 using ni.game.logic;
 using ni.game.logic.craft;
 using ni.serialization;
+using ni.timing;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;
@@ -30,14 +32,14 @@ namespace Dracula.Tests
 
 		public CraftTests()
 		{
-			GameContext.gameplayJobManager = new b.JobManager(true);
+			GameContext.gameplayJobManager = new JobManager(true);
 			GameContext.objectsManager = new ObjectsRegistry();
 			GameContext.gameVariableRegistry = new VariablesManager();
 			GameContext.setCurrent(new GameInstance(new DraculaGameDataModel()));
 			Clock.setLocked(false);
 			Clock.setPaused(false);
 			// the pool outlives the windows that each test destroys
-			typeof(ResourceItem).GetField("myResourceItemsPool", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new C.LookupTable<Str, Stack<ResourceItem>>());
+			typeof(ResourceItem).GetField("myResourceItemsPool", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new LookupTable<Str, Stack<ResourceItem>>());
 			GameContext.objectsManager.loadCraftRecipes(JsonSerializer.parse(
 				"{\"r\":[{\"name\":\"recipe_potionfly\",\"type\":\"potions\",\"minLevel\":2,\"cost\":[{\"name\":\"gold\",\"value\":100},{\"name\":\"wood\",\"value\":50}],\"product\":[{\"name\":\"potionfly\"}]}]}").getArray("r"));
 		}

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using b;
-using d;
 using dracula.logic.actions;
 using dracula.logic.features;
-using e;
 using Gameplay;
+using ni.ai;
 using ni.animation.mesh;
+using ni.entities;
 using ni.game.based;
 using ni.game.gameresources.events;
 using ni.game.logic;
@@ -67,9 +66,9 @@ namespace Dracula.Tests
 
 		internal static Blackboard blackboard(Entity entity) => entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard;
 
-		internal static CameraEffects.BaseObjectComponent place(Entity entity) => entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId);
+		internal static BaseObjectComponent place(Entity entity) => entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 
-		internal static string brain(Entity entity) => ((C.BrainTask)blackboard(entity).getParameter(UnitsManager.str_brainTask))?.name.String;
+		internal static string brain(Entity entity) => ((BrainTask)blackboard(entity).getParameter(UnitsManager.str_brainTask))?.name.String;
 
 		internal static void frames(int count, Func<bool> until = null)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using d;
 using dracula;
 using dracula.ui;
 using Gameplay;

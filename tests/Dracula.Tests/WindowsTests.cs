@@ -17,6 +17,7 @@ using ni.game.briefings;
 using ni.game.logic;
 using ni.game.tutorial;
 using ni.manuscript;
+using ni.timing;
 using ni.ui;
 using ni.utils.str;
 using UnityEngine;
@@ -33,7 +34,7 @@ namespace Dracula.Tests
 			Environment.SetEnvironmentVariable("DRACULA_DATA_DIR", folder);
 			GameContext.userProfiles = new ProfileStorage();
 			GameContext.eventsManager = new EventsManager();
-			GameContext.jobManager = new b.JobManager(false);
+			GameContext.jobManager = new JobManager(false);
 			GameContext.windowManager = new WindowsManager();
 			GameContext.setDifficulty(0, DraculaStrings.str_newbie, true, true);
 			GameContext.setDifficulty(1, DraculaStrings.str_expert, true, true);

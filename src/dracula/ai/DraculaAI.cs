@@ -1,4 +1,4 @@
-using C;
+using ni.ai;
 using ni.game.logic;
 
 namespace dracula.ai

@@ -1,4 +1,5 @@
 using ni.game.based.ui;
+using ni.timing;
 using ni.utils.str;
 using ni.game.based;
 using ni.serialization;
@@ -8,7 +9,6 @@ using ni.utils;
 using Gameplay;
 using Timing;
 using Scheduling;
-using b;
 
 namespace dracula.ui
 {

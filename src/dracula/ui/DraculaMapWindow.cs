@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Gameplay;
-using D;
 using ni.camera;
 using ni.events;
 using ni.game.based;

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
+using ni.collections;
+using ni.entities;
+using ni.timing;
 using UnityEngine;
 using Gameplay;
-using a;
-using b;
-using C;
-using e;
 using ni.animation;
 using ni.animation.mesh;
 using ni.camera;

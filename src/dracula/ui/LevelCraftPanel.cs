@@ -1,7 +1,10 @@
 using ni.animation;
+using ni.collections;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.logic;
+using ni.timing;
 using ni.utils.calc;
 using ni.ui;
 using UnityEngine;
@@ -13,9 +16,6 @@ using ni.game.gameresources.events;
 using ni.game.based.text;
 using System.Collections;
 using Gameplay;
-using C;
-using d;
-using e;
 
 namespace dracula.ui
 {
@@ -252,7 +252,7 @@ namespace dracula.ui
                     destroyBlinkingTweens();
                     mySpecialResourceIcon.addCollider();
                     mySpecialResourceIcon.clearOnHoverEnterDelegate();
-                    mySpecialResourceIcon.addOnHoverEnterDelegate(new b.ActionCallback(() =>
+                    mySpecialResourceIcon.addOnHoverEnterDelegate(new ActionCallback(() =>
                     {
                         if (mySpecialResourceIcon != null)
                         {
@@ -272,7 +272,7 @@ namespace dracula.ui
                     }));
 
                     mySpecialResourceIcon.clearOnHoverLeaveDelegate();
-                    mySpecialResourceIcon.addOnHoverLeaveDelegate(new b.ActionCallback(() =>
+                    mySpecialResourceIcon.addOnHoverLeaveDelegate(new ActionCallback(() =>
                     {
                         if (mySpecialResourceIcon != null)
                         {
@@ -290,7 +290,7 @@ namespace dracula.ui
 
                     mySpecialResourceIcon.CheckMeshAnimationSystem = false;
 
-                    mySpecialResourceIcon.setLBClickListener(new b.ActionCallback(() => {
+                    mySpecialResourceIcon.setLBClickListener(new ActionCallback(() => {
                         GameContext.eventsManager.fireEvent(new SpecialResourceIconClickEvent(mySpecialResourceIcon, myVarName));
                     }));
                 }

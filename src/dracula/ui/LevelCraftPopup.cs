@@ -4,6 +4,7 @@ using ni.game.based.ui;
 using ni.game.gameresources.events;
 using ni.game.logic;
 using ni.game.logic.craft;
+using ni.timing;
 using ni.utils.math;
 using ni.utils.str;
 using ni.ui;
@@ -14,8 +15,6 @@ using ni.utils.calc;
 using ni.camera;
 using ni.game.tutorial;
 using Gameplay;
-using b;
-using D;
 
 namespace dracula.ui
 {
@@ -351,7 +350,7 @@ namespace dracula.ui
 
         private void addPopupToCraftButton(int index, Str message)
         {
-            myCompleteCraftButtons[index].addOnHoverEnterDelegate(new b.ActionCallback(() =>
+            myCompleteCraftButtons[index].addOnHoverEnterDelegate(new ActionCallback(() =>
             {
                 myCraftButtonTooltip.setTexts(message.String);
 
@@ -362,7 +361,7 @@ namespace dracula.ui
                 myCraftButtonTooltip.showPopup(myPosition);
             }));
 
-            myCompleteCraftButtons[index].addOnHoverLeaveDelegate(new b.ActionCallback(() =>
+            myCompleteCraftButtons[index].addOnHoverLeaveDelegate(new ActionCallback(() =>
             {
                 myCraftButtonTooltip.hidePopup(false);
             }));

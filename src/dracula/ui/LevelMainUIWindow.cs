@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using C;
-using D;
 using Gameplay;
 using ni.animation;
 using ni.camera;
+using ni.collections;
 using ni.events;
 using ni.game.based;
 using ni.game.based.ui;

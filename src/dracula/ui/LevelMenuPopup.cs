@@ -1,16 +1,14 @@
 using System.Collections.Generic;
-using b;
-using C;
-using CameraEffects;
-using d;
-using e;
 using Gameplay;
 using ni.animation;
+using ni.collections;
+using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.logic;
 using ni.game.logic.features;
+using ni.timing;
 using ni.ui;
 using ni.utils.math;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using b;
 using Gameplay;
 using ni.animation;
 using ni.events;
@@ -8,6 +7,7 @@ using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.logic;
 using ni.manuscript.expressions.functions;
+using ni.timing;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.math;

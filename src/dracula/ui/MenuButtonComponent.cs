@@ -1,16 +1,12 @@
 using System.Collections.Generic;
-using a;
-using b;
-using CameraEffects;
-using D;
-using d;
-using e;
 using Gameplay;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.logic;
 using ni.game.logic.features;
+using ni.timing;
 using ni.ui;
 using ni.utils.str;
 

@@ -1,8 +1,8 @@
 // Stand-in for the ni framework's animator parts and sequences: named part animators attached to an object, per-sequence fps, an animation controller's end hook.
 using System.Collections.Generic;
 using ni.animation.mesh;
-using ni.game.based;
 using ni.events;
+using ni.game.based;
 using ni.utils.str;
 using UnityEngine;
 

@@ -1,9 +1,8 @@
 // Stand-in for the ni framework's art, start part: every object may have a renderer holder; an animator's bounds follow its object's scale; a collider makes the art take clicks, which reach its entity.
-using CameraEffects;
-using e;
 using Gameplay;
-using ni.game.logic.features;
 using ni.animation;
+using ni.entities;
+using ni.game.logic.features;
 using UnityEngine;
 
 namespace ni.game.based
@@ -79,7 +78,7 @@ namespace ni.animation.mesh
 	}
 }
 
-namespace CameraEffects
+namespace ni.entities
 {
 	public partial class BaseObjectComponent
 	{

@@ -1,8 +1,8 @@
-// Stand-in for the ni framework's collections (namespace C): a lookup table that answers the value type's default for a missing key, a growable item list, an entity collection.
+// Stand-in for the ni framework's collections: a lookup table that answers the value type's default for a missing key, a growable item list, an entity collection.
 using System.Collections;
 using System.Collections.Generic;
 
-namespace C
+namespace ni.collections
 {
 	public partial class LookupTable<K, V>
 	{

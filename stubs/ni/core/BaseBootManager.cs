@@ -1,15 +1,15 @@
 // Stand-in for the ni framework's boot manager: Unity's Start runs the game's start hooks and its loading jobs (one a frame), then the game goes to its main menu; levels and windows change through the transitions controller.
 using System;
 using System.Collections.Generic;
-using b;
-using d;
 using Gameplay;
+using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.game.briefings;
 using ni.game.gameresources.events;
 using ni.game.logic;
 using ni.game.logic.features;
+using ni.timing;
 using ni.ui;
 using ni.utils.str;
 

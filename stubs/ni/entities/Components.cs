@@ -1,19 +1,20 @@
-// Stand-in for the ni framework's entity components (namespaces e, CameraEffects): blackboard, view, descriptor, name, dots, moving along points, animation hooks, work center, scene object.
+// Stand-in for the ni framework's entity components: blackboard, view, descriptor, name, dots, moving along points, animation hooks, work center, scene object.
 using System.Collections.Generic;
-using b;
-using d;
 using Gameplay;
 using ni.animation.mesh;
+using ni.collections;
+using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.game.logic;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.game.spots;
+using ni.timing;
 using ni.utils.str;
 using UnityEngine;
 
-namespace e
+namespace ni.entities
 {
 	/// <summary>One key/value store.</summary>
 	public partial class Blackboard
@@ -122,9 +123,9 @@ namespace e
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<DotComponent>();
 		private readonly List<Dot> myDots = new List<Dot>();
 
-		public C.EntityCollection<Dot> getDots()
+		public EntityCollection<Dot> getDots()
 		{
-			return new C.EntityCollection<Dot>(myDots);
+			return new EntityCollection<Dot>(myDots);
 		}
 
 		internal void addDot(Dot dot)
@@ -135,7 +136,7 @@ namespace e
 		/// <summary>Where the entity's named dot is in the world; without a name (or an unknown one), where the entity is.</summary>
 		public static Vector3 getDotWorldPosition(Entity entity, Str dotName = null)
 		{
-			var position = entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId).getPosition();
+			var position = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
 			var dots = entity.getComponent<DotComponent>(typeId);
 			var dot = dots == null ? null : dots.myDots.Find(item => item.myData == dotName);
 			return dot == null ? position : position + dot.myOffset;
@@ -172,7 +173,7 @@ namespace e
 			{
 				return;
 			}
-			var place = myEntity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId);
+			var place = myEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 			float step = isFlying ? myEntity.getComponent<FlyComponent>(FlyComponent.typeId).flySpeedFunction() : runStep();
 			while (step > 0 && POINTS.Count > 0)
 			{
@@ -219,10 +220,7 @@ namespace e
 			myAnimator.myControllerEndHook = null;
 		}
 	}
-}
 
-namespace CameraEffects
-{
 	/// <summary>The entity's object in the scene: position, scale and angle.</summary>
 	public partial class BaseObjectComponent
 	{
@@ -290,7 +288,7 @@ namespace CameraEffects
 					queueEvent = evt;
 				}
 			});
-			entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().addDestroyHandler(() => holder.unlisten());
+			entity.getComponent<EntityView>(EntityView.typeId).getAnimator().addDestroyHandler(() => holder.unlisten());
 		}
 	}
 }
@@ -327,7 +325,7 @@ namespace ni.game.spots
 	}
 }
 
-namespace e
+namespace ni.entities
 {
 	public partial class EntityView
 	{

@@ -1,9 +1,10 @@
-// Stand-in for the ni framework's entities (namespace d): an entity holds its components by component type; one type id per component class.
+// Stand-in for the ni framework's entities: an entity holds its components by component type; one type id per component class.
 using System;
 using System.Collections.Generic;
 using Gameplay;
+using ni.entities;
 
-namespace d
+namespace ni.entities
 {
 	/// <summary>Identifies one component class.</summary>
 	public partial class ComponentType
@@ -50,8 +51,8 @@ namespace d
 
 namespace ni.game.logic
 {
-	/// <summary>The entity class the registry creates: d.Entity under its other name.</summary>
-	public partial class EntityObject : d.Entity
+	/// <summary>The entity class the registry creates: Entity under its other name.</summary>
+	public partial class EntityObject : Entity
 	{
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the ni framework's game events: plain messages the game fires and listens to.
 using System.Collections.Generic;
-using d;
+using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.utils.calc;
@@ -240,7 +240,7 @@ namespace ni.ui
 	}
 }
 
-namespace D
+namespace ni.events
 {
 	/// <summary>The screen's size or aspect changed.</summary>
 	public partial class ScreenSizeEvent : AbstractEvent

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using ni.manuscript.expressions;
 using ni.serialization;
+using ni.timing;
 using ni.utils.str;
 
 namespace ni.manuscript
@@ -14,7 +15,7 @@ namespace ni.manuscript
 		private readonly List<string[]> myCommands = new List<string[]>();
 		private int myCurrentCommand;
 		private readonly List<AfterCommandExecute> myAfterCommandDelegates = new List<AfterCommandExecute>();
-		private readonly List<b.ActionCallback> myCompletedListeners = new List<b.ActionCallback>();
+		private readonly List<ActionCallback> myCompletedListeners = new List<ActionCallback>();
 
 		/// <summary>Reads "type" and "commands": [["name", "arg" ...] ...].</summary>
 		public Manuscript(JsonSerializer json)
@@ -62,7 +63,7 @@ namespace ni.manuscript
 			myAfterCommandDelegates.Add(handler);
 		}
 
-		public void addCompletedListener(b.ActionCallback listener)
+		public void addCompletedListener(ActionCallback listener)
 		{
 			myCompletedListeners.Add(listener);
 		}

@@ -1,7 +1,7 @@
 // Stand-in for the ni framework's JSON serializer on System.Text.Json: read a node's fields with defaults, add fields, round-trip.
 using System.Globalization;
-using System.Linq;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using ni.utils.json;

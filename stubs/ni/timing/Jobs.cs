@@ -1,8 +1,8 @@
-// Stand-in for the ni framework's job scheduler (namespace b): callbacks run once their delay has passed on the clock, repeat as asked, and can be removed and returned.
+// Stand-in for the ni framework's job scheduler: callbacks run once their delay has passed on the clock, repeat as asked, and can be removed and returned.
 using System.Collections.Generic;
 using Gameplay;
 
-namespace b
+namespace ni.timing
 {
 	public delegate void ActionCallback();
 

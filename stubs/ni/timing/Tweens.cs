@@ -1,7 +1,8 @@
 // Stand-in for the game's tweens: a tween advances by the frame time (gameplay or real), interpolates with its ease, calls its callbacks, sequences and loops.
 using System;
 using System.Collections.Generic;
-using b;
+using ni.entities;
+using ni.timing;
 
 namespace Gameplay
 {

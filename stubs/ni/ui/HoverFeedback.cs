@@ -1,7 +1,7 @@
-// Stand-in for the framework's hover feedback (namespace a): the hover sound a menu button plays.
+// Stand-in for the framework's hover feedback: the hover sound a menu button plays.
 using Gameplay;
 
-namespace a
+namespace ni.ui
 {
 	public static partial class HoverFeedback
 	{

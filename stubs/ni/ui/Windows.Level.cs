@@ -1,8 +1,7 @@
 // Stand-in for the ni framework's level and map windows: level UI base (shown with the level), map window (scrollable layer, level buttons), pause window, level info popup, containers, prefabs.
 using System.Collections.Generic;
-using D;
-using d;
 using Gameplay;
+using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.game.based.ui;
@@ -186,7 +185,7 @@ namespace ni.ui
 		{
 			if (myEntity != null)
 			{
-				var descriptor = myEntity.getComponent<e.DescriptorComponent>(e.DescriptorComponent.typeId).descriptor;
+				var descriptor = myEntity.getComponent<DescriptorComponent>(DescriptorComponent.typeId).descriptor;
 				myTitleHolder.Text.setText(descriptor.getLocalizedName().String);
 			}
 		}

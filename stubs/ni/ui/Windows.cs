@@ -1,13 +1,13 @@
 // Stand-in for the ni framework's windows: window base classes, the window manager that builds windows from layout files (with fog, fabrics), popups, multiline backs, confirmation/info/options/authors/player windows.
 using System;
 using System.Collections.Generic;
-using b;
 using Gameplay;
 using ni.animation;
 using ni.events;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
+using ni.timing;
 using ni.ui;
 using ni.ui.alignment;
 using ni.utils.str;

@@ -6,7 +6,9 @@ using ni.ai.behavior3.engine;
 using ni.animation;
 using ni.animation.mesh;
 using ni.camera;
+using ni.collections;
 using ni.core;
+using ni.entities;
 using ni.events;
 using ni.game.achievements;
 using ni.game.based;
@@ -45,12 +47,7 @@ using ni.game.logic.workqueue;
 using ni.ui.button;
 using ni.utils.config;
 using Gameplay;
-using CameraEffects;
 using Timing;
-using C;
-using D;
-using d;
-using e;
 
 namespace dracula
 {

@@ -1,8 +1,8 @@
 using Gameplay;
-using b;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
+using ni.timing;
 using ni.ui;
 using ni.utils.math;
 using ni.utils.str;

@@ -7,6 +7,7 @@ using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.gameresources.events;
 using ni.game.logic;
+using ni.timing;
 using ni.ui;
 using ni.utils.str;
 using Timing;
@@ -32,7 +33,7 @@ namespace dracula.ui
 		private TextObjectTMP myGameplayModeText;
 		private NIButtonMesh myChangeGameplayModeButton0;
 		private NIButtonMesh myChangeGameplayModeButton1;
-		private readonly List<b.ActionCallback> myHoverEnterDelegateList = new List<b.ActionCallback>();
+		private readonly List<ActionCallback> myHoverEnterDelegateList = new List<ActionCallback>();
 		private readonly List<NIButtonMesh> myPlayModeButtonList = new List<NIButtonMesh>();
 
 		private static BonusButtonInfoPopup myGameplayModesTooltip;
@@ -167,7 +168,7 @@ namespace dracula.ui
 					lockAllPlayModeButtons();
 				});
 			
-				b.ActionCallback hoverEnterDelegate = delegate
+				ActionCallback hoverEnterDelegate = delegate
 				{
 					var bp = button.transform.position;
 					showGameplayModesTooltip(buttonText, new Vector3(bp.x + 4, bp.y - 0.6f, bp.z));

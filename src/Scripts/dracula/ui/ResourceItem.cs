@@ -1,8 +1,9 @@
 using Gameplay;
-using b;
-using C;
+using ni.collections;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.text;
+using ni.timing;
 using ni.ui;
 using ni.utils.math;
 using ni.utils.str;

@@ -1,7 +1,7 @@
+using ni.collections;
+using ni.entities;
 using ni.events;
 using ni.game.logic.actions;
-using C;
-using d;
 
 namespace ni.game.logic.features
 {

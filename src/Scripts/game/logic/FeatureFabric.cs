@@ -1,6 +1,6 @@
+using ni.collections;
 using ni.serialization;
 using ni.game.logic.workqueue;
-using C;
 
 namespace ni.game.logic.features
 {

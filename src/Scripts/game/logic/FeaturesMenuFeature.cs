@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using ni.animation;
 using ni.animation.mesh;
+using ni.collections;
+using ni.entities;
 using ni.game.based;
 using ni.game.logic.actions;
 using ni.serialization;
+using ni.timing;
 using UnityEngine;
 using Gameplay;
-using CameraEffects;
-using b;
-using C;
-using d;
-using e;
 
 namespace ni.game.logic.features
 {

@@ -1,10 +1,9 @@
 using ni.animation.mesh;
+using ni.collections;
+using ni.entities;
 using ni.serialization;
 using Gameplay;
-using b;
-using C;
-using d;
-using e;
+using ni.timing;
 
 namespace ni.game.logic.features
 {

@@ -1,8 +1,7 @@
+using ni.entities;
 using ni.events;
 using ni.serialization;
 using Gameplay;
-using d;
-using e;
 
 namespace ni.game.logic.features
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gameplay;
+using ni.entities;
 using ni.game.based;
 using ni.game.logic;
 using ni.game.logic.actions;
@@ -86,12 +87,12 @@ namespace dracula.logic
 			return 0;
 		}
 
-		public static int getWorkersAmountInBuilding(d.Entity entity)
+		public static int getWorkersAmountInBuilding(Entity entity)
 		{
 			return (int)EntityUtils.getObjectFromBlackboard(entity, DraculaStrings.str_arrivedActorsCount);
 		}
 
-		public static int getUpgradeLevel(d.Entity entity)
+		public static int getUpgradeLevel(Entity entity)
 		{
 			GameObjectDescriptor gameObjectDescriptor = EntityUtils.getGameObjectDescriptor(entity);
 			if (gameObjectDescriptor != null && gameObjectDescriptor.getRoleType() == DraculaStrings.str_building)
@@ -125,7 +126,7 @@ namespace dracula.logic
 			return GameContext.userProfiles.hasKey(GameContext.getLevelsKeyPrefix() + "_SHOP_ITEM_PURCHASED_" + itemNum);
 		}
 
-		public static Str getRandomIdleSequence(d.Entity entity)
+		public static Str getRandomIdleSequence(Entity entity)
 		{
 			if (EntityUtils.getRole(entity) == SystemStrings.str_worker)
 			{

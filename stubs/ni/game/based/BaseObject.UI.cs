@@ -226,10 +226,7 @@ namespace ni.game.based
 			return new Vector3(x, position.y, position.z);
 		}
 	}
-}
 
-namespace ni.game.based
-{
 	public static partial class PositionHelper
 	{
 		public static Vector3 offsetX(Vector3 position, float dx)

@@ -1,13 +1,14 @@
 // Stand-in for the ni framework's level data: name, times, tasks, properties, variables, buildings, dialogs and scripts read from the level's JSON, and the level's start (first click) and time.
 using System;
 using System.Collections.Generic;
-using b;
 using Gameplay;
+using ni.entities;
 using ni.events;
 using ni.game.briefings;
 using ni.game.logic;
 using ni.manuscript;
 using ni.serialization;
+using ni.timing;
 using ni.utils.calc;
 using ni.utils.str;
 using UnityEngine;
@@ -283,14 +284,14 @@ namespace ni.game.logic
 				descriptor.loadFromJson(building);
 				GameContext.objectsManager.registerDescriptor(descriptor);
 				var entity = GameContext.objectsManager.createAndBindEntity(descriptor.getRole());
-				var art = entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator();
+				var art = entity.getComponent<EntityView>(EntityView.typeId).getAnimator();
 				art.name = descriptor.getName().String;
 				art.setSequence(building.getStr("sequence")); // the sequence its art starts in (none if not said)
 				art.setEntity((EntityObject)entity);
 				art.addCollider();
 				GameContext.objectsManager.applyRoleTypeHandler(entity);
 				GridgroundLayer.addChild(art);
-				entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId).setPosition(
+				entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).setPosition(
 					new Vector3(building.getFloat("x"), building.getFloat("y"), 0f));
 			}
 			foreach (var script in myScripts)
@@ -403,7 +404,7 @@ namespace ni.game.logic
 			}
 			foreach (var entity in entities)
 			{
-				entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId).blackboard.setParameter(Str.create("productionSpeed"), coeff);
+				entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.setParameter(Str.create("productionSpeed"), coeff);
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the ni framework's level object: the level being played, its number, level strings and star times, read from its data.
 using System.Collections.Generic;
+using ni.entities;
 using ni.serialization;
 using ni.utils.str;
 
@@ -75,10 +76,10 @@ namespace ni.game.logic
 	public partial class EELevelObject : ni.game.based.LevelObject
 	{
 		/// <summary>A new entity of the role (not bound) whose art plays the sequence.</summary>
-		public static d.Entity createEntityForAnimator(Str role, Str sequence)
+		public static Entity createEntityForAnimator(Str role, Str sequence)
 		{
 			var entity = GameContext.objectsManager.createEntity(role);
-			entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().setSequence(sequence, SequenceSwitchType.Normal);
+			entity.getComponent<EntityView>(EntityView.typeId).getAnimator().setSequence(sequence, SequenceSwitchType.Normal);
 			return entity;
 		}
 	}

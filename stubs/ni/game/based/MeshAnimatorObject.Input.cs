@@ -1,9 +1,8 @@
 // Stand-in for the ni framework's mesh objects, input part: a collider that lets an icon take hover and left clicks, hover delegates, art bounds, entity and shadow of an animator.
 using System.Collections.Generic;
-using b;
-using d;
-using e;
 using ni.animation.mesh;
+using ni.entities;
+using ni.timing;
 using UnityEngine;
 
 namespace ni.game.based
@@ -114,7 +113,7 @@ namespace ni.animation.mesh
 	}
 }
 
-namespace e
+namespace ni.entities
 {
 	public partial class AnimationController
 	{

@@ -1,7 +1,7 @@
 // Stand-in for the ni framework's briefings: named comics (none in this game's data, so they finish at once) and dialogs shown in the boot manager's dialog window.
-using b;
 using Gameplay;
 using ni.game.based;
+using ni.timing;
 
 namespace ni.game.briefings
 {

@@ -1,5 +1,5 @@
 // Stand-in for the ni framework's GameContext logic services: the component types, the object registry and the prefix of the level keys in the profile.
-using d;
+using ni.entities;
 using ni.game.logic;
 using ni.utils.str;
 

@@ -1,7 +1,7 @@
 // Stand-in for the ni framework's GameContext, start part: the boot manager, level transitions, briefings, the level's time limit and the entity filter.
 using System;
-using d;
 using ni.core;
+using ni.entities;
 using ni.game.based;
 using ni.game.briefings;
 using ni.utils.debug;

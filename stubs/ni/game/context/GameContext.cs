@@ -1,8 +1,8 @@
 // Stand-in for the ni framework's GameContext: the services the game reaches statically. Each part of the framework adds its services in its own file.
-using b;
 using ni.audio;
 using ni.config;
 using ni.events;
+using ni.timing;
 using ni.utils.calc;
 using ni.utils.str;
 

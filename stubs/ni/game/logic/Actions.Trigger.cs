@@ -1,9 +1,9 @@
 // Stand-in for the ni framework's trigger action: completes a named trigger (with its parameter) for whoever listens.
-using b;
-using d;
 using Gameplay;
+using ni.entities;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 
 namespace ni.game.logic.actions
 {

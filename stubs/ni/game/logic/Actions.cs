@@ -1,12 +1,12 @@
 // Stand-in for the ni framework's actions: an action loads its type, object name and variable conditions from JSON; the fabric builds registered types; changeVariables adds to variables.
 using System;
 using System.Collections.Generic;
-using b;
-using C;
-using d;
 using Gameplay;
+using ni.collections;
+using ni.entities;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 using ni.utils.calc;
 using ni.utils.str;
 

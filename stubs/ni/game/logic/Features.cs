@@ -1,11 +1,11 @@
 // Stand-in for the ni framework's features: a feature loads its actions, cost, conditions, min level and switch variable from JSON, binds to entities and runs its actions when they can be paid.
 using System.Collections.Generic;
-using b;
-using C;
-using d;
 using Gameplay;
+using ni.collections;
+using ni.entities;
 using ni.game.logic.actions;
 using ni.serialization;
+using ni.timing;
 using ni.utils.calc;
 using ni.utils.str;
 
@@ -118,7 +118,7 @@ namespace ni.game.logic.features
 		/// <summary>Ends the behaviours the feature started on the entity.</summary>
 		public virtual void unbind(Entity entity)
 		{
-			entity.getComponent<e.DescriptorComponent>(e.DescriptorComponent.typeId)?.removeBehaviours(this);
+			entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId)?.removeBehaviours(this);
 		}
 
 		/// <summary>When the actions can be done (and the click hook agrees), pays the cost and runs them in order, then completed.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the ni framework's logic helper: the player's progress through the levels (from the profile) and the resources' icons (from the game's data model).
 using Gameplay;
+using ni.entities;
 using ni.utils.str;
 
 namespace ni.game.logic
@@ -71,15 +72,12 @@ namespace ni.game.logic
 			return GameContext.getCurrent().getGameDataModel().getResource(resourceName).getIcon2();
 		}
 	}
-}
 
-namespace ni.game.logic
-{
 	public static partial class EntityUtils
 	{
-		public static void setBlackboardValue(d.Entity entity, Str key, object value)
+		public static void setBlackboardValue(Entity entity, Str key, object value)
 		{
-			entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId).blackboard.setParameter(key, value);
+			entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.setParameter(key, value);
 		}
 	}
 }

@@ -1,9 +1,8 @@
 // Stand-in for the ni framework's object registry: descriptors by role, role fabrics, entities created with their components and bound to their descriptor's features, entities by role.
 using System.Collections.Generic;
-using d;
-using e;
 using ni.animation;
 using ni.animation.mesh;
+using ni.entities;
 using ni.game.logic.features;
 using ni.game.spots;
 using ni.serialization;
@@ -127,9 +126,9 @@ namespace ni.game.logic
 			var view = new EntityView();
 			view.setAnimator(art);
 			entity.addComponent(EntityView.typeId, view);
-			var place = new CameraEffects.BaseObjectComponent();
+			var place = new BaseObjectComponent();
 			place.setBaseObject(art);
-			entity.addComponent(CameraEffects.BaseObjectComponent.typeId, place);
+			entity.addComponent(BaseObjectComponent.typeId, place);
 			entity.addComponent(BlackboardComponent.typeId, new BlackboardComponent());
 			entity.addComponent(DescriptorComponent.typeId, new DescriptorComponent { descriptor = descriptor });
 			entity.addComponent(NameComponent.typeId, new NameComponent(role));
@@ -139,7 +138,7 @@ namespace ni.game.logic
 			entity.addComponent(FlyComponent.typeId, new FlyComponent());
 			entity.addComponent(FollowToDotComponent.typeId, new FollowToDotComponent(entity));
 			entity.addComponent(AnimationController.typeId, new AnimationController(art));
-			entity.addComponent(CameraEffects.WorkCenterComponent.typeId, new CameraEffects.WorkCenterComponent(entity));
+			entity.addComponent(WorkCenterComponent.typeId, new WorkCenterComponent(entity));
 			return entity;
 		}
 

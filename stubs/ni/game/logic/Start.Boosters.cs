@@ -1,16 +1,15 @@
 // Stand-in for the ni framework's services the level's boosters and tasks use: work queue bases, production timers, entity queries, tutorial fog, click tweens, text rects, animation play/stop.
 using System;
 using System.Collections.Generic;
-using b;
-using d;
-using e;
 using Gameplay;
 using ni.animation.mesh;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
+using ni.timing;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.str;
@@ -244,7 +243,7 @@ namespace ni.game.tutorial
 	}
 }
 
-namespace CameraEffects
+namespace ni.entities
 {
 	/// <summary>An entity that reacts to clicks keeps its tweens (click, show ...) by name.</summary>
 	public partial class ClickableComponent
@@ -263,10 +262,7 @@ namespace CameraEffects
 			myTweens[name] = tween;
 		}
 	}
-}
 
-namespace e
-{
 	/// <summary>An entity's settings from its data, e.g. "conditions" "a;b".</summary>
 	public partial class ConfigComponent
 	{

@@ -1,11 +1,8 @@
 // Stand-in for the ni framework's level UI needs: an object's own entity, renderer component, descriptor names, feature icons, button state delegates, role type handlers, worker paths, windows opened over fog.
 using System.Collections.Generic;
-using b;
-using CameraEffects;
-using d;
-using e;
 using Gameplay;
 using ni.animation;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.logic;
@@ -14,7 +11,7 @@ using ni.ui;
 using ni.utils.str;
 using UnityEngine;
 
-namespace e
+namespace ni.entities
 {
 	/// <summary>The renderer that draws an entity.</summary>
 	public partial class RendererComponent
@@ -257,10 +254,8 @@ namespace ni.ui
 	}
 }
 
-namespace e
+namespace ni.entities
 {
-	public delegate float FloatGetter();
-
 	/// <summary>How fast a character does its jobs (a factor from its provider).</summary>
 	public partial class CharacterMoveFeature
 	{
@@ -274,10 +269,7 @@ namespace e
 		public static readonly ComponentType typeId = GameContext.componentsManager.getType<CharacterRunSpeedFeature>();
 		public FloatGetter runSpeedProvider = () => 1f;
 	}
-}
 
-namespace d
-{
 	public partial class ComponentsManager
 	{
 		public T create<T>() where T : new()

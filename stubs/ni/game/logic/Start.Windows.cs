@@ -1,9 +1,9 @@
 // Stand-in for the ni framework's small start-time helpers: descriptor bind hooks, guards, the in-level flag, window texts by child name, info window and options state, window and dialog tweens.
 using System;
-using b;
-using d;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.text;
+using ni.timing;
 using ni.utils.str;
 
 namespace ni.game.logic

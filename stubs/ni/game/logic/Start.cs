@@ -1,11 +1,12 @@
 // Stand-in for the ni framework's services the boot manager and level use at start: entity filter by components, cursors, error reports, the selector action.
 using System;
 using System.Collections.Generic;
-using C;
+using ni.collections;
+using ni.entities;
 using ni.game.logic;
 using ni.game.logic.actions;
 
-namespace d
+namespace ni.entities
 {
 	/// <summary>Finds the live entities that have all the filter's component types.</summary>
 	public partial class EntityManager
@@ -70,9 +71,9 @@ namespace ni.game.logic
 	public partial class ObjectsRegistry
 	{
 		/// <summary>Every entity registered under a role.</summary>
-		public List<d.Entity> getAllEntities()
+		public List<Entity> getAllEntities()
 		{
-			var result = new List<d.Entity>();
+			var result = new List<Entity>();
 			foreach (var role in myEntitiesByRole.Keys)
 			{
 				result.AddRange(getEntitiesWithRole(role));

@@ -1,13 +1,13 @@
 // Stand-in for the ni framework's units: brain tasks by name, workers counted per role, entities placed at and sent to other entities' dots, entity helpers.
 using System.Collections.Generic;
-using d;
-using e;
+using ni.ai;
+using ni.entities;
 using ni.events;
 using ni.game.logic;
 using ni.utils.str;
 using UnityEngine;
 
-namespace C
+namespace ni.ai
 {
 	/// <summary>A named task of a unit's brain.</summary>
 	public partial class BrainTask
@@ -44,7 +44,7 @@ namespace ni.game.units
 		/// <summary>Blackboard key of the task the unit's brain runs.</summary>
 		public static readonly Str str_brainTask = Str.create("brainTask");
 
-		public static void insertBrain(Entity entity, C.BrainTask task)
+		public static void insertBrain(Entity entity, BrainTask task)
 		{
 			entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.setParameter(str_brainTask, task);
 		}
@@ -53,7 +53,7 @@ namespace ni.game.units
 		public static void placeEntityAtDot(Entity entity, Str dotName, Entity target, bool isLocal, float xOffset, float yOffset, float zOffset)
 		{
 			var position = DotComponent.getDotWorldPosition(target, dotName) + new Vector3(xOffset, yOffset, zOffset);
-			entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId).setPosition(position);
+			entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).setPosition(position);
 		}
 
 		/// <summary>The character walks to the target's dot.</summary>
@@ -122,7 +122,7 @@ namespace ni.game.logic
 		/// <summary>Turns the entity's art to face the point (mirrored when the point is to its left).</summary>
 		public static void rotateEntityToPoint(Entity entity, Vector3 point)
 		{
-			var place = entity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId);
+			var place = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
 			float scaleX = System.Math.Abs(place.getScaleX());
 			place.setScale(point.x < place.getPosition().x ? -scaleX : scaleX, place.getScaleY());
 		}

@@ -1,13 +1,12 @@
 // Stand-in for the ni framework's work in play: an actorWork feature calls a worker from its base, the worker runs the work's actions and walks back; speeds from the characters' providers; level descriptors.
 using System.Collections.Generic;
-using b;
-using d;
-using e;
 using Gameplay;
+using ni.entities;
 using ni.game.logic.actions;
 using ni.game.logic.workqueue;
 using ni.game.units;
 using ni.serialization;
+using ni.timing;
 using ni.utils.calc;
 using ni.utils.str;
 using UnityEngine;
@@ -153,7 +152,7 @@ namespace ni.game.logic.actions
 	}
 }
 
-namespace e
+namespace ni.entities
 {
 	public partial class FollowToDotComponent
 	{

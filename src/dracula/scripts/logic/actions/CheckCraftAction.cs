@@ -1,6 +1,8 @@
 using Gameplay;
+using ni.entities;
 using ni.game.logic.actions;
 using ni.game.logic.features;
+using ni.timing;
 using ni.utils.str;
 
 namespace dracula.logic.actions
@@ -15,7 +17,7 @@ namespace dracula.logic.actions
 			return new CheckCraftAction();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			foreach (var recipe in GameContext.objectsManager.getCraftRecipes())
 			{

@@ -1,4 +1,4 @@
-using e;
+using ni.entities;
 using ni.game.logic.features;
 using ni.serialization;
 using UnityEngine;
@@ -21,7 +21,7 @@ namespace dracula.logic.features
 			}
 		}
 
-		public override void bind(d.Entity entity)
+		public override void bind(Entity entity)
 		{
 			base.bind(entity);
 			var renderer = entity.getComponent<EntityView>(EntityView.typeId).getAnimator().rendererHolder;

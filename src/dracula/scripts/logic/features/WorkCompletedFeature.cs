@@ -1,7 +1,9 @@
 using Gameplay;
+using ni.entities;
 using ni.game.achievements;
 using ni.game.logic;
 using ni.game.logic.features;
+using ni.timing;
 using ni.utils;
 using ni.utils.calc;
 using ni.utils.str;
@@ -13,7 +15,7 @@ namespace dracula.logic.features
 		private static float myTime0 = float.MinValue, myTime1 = float.MinValue, myTime2 = float.MinValue;
 		private static readonly Str strBuild3in1minute = Str.create("build3in1minute");
 
-		public override void doActions(d.Entity entity, b.ActionCallback completed = null)
+		public override void doActions(Entity entity, ActionCallback completed = null)
 		{
 			if (completed == null)
 			{
@@ -21,12 +23,12 @@ namespace dracula.logic.features
 				{
 				};
 			}
-			b.ActionCallback actionCompleteHandler = delegate
+			ActionCallback actionCompleteHandler = delegate
 			{
 				completed();
                 if (AchieveManager.getAchieve(9) != null && !AchieveManager.getAchieve(9).getCompleted())
 				{
-					e.DescriptorComponent descriptorComponent = entity.getComponent<e.DescriptorComponent>(e.DescriptorComponent.typeId);
+					DescriptorComponent descriptorComponent = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
 					if (descriptorComponent != null && DraculaLevel.isBuildingForRepairOrUpgrade(descriptorComponent.descriptor.getName()))
 					{
 						myTime0 = myTime1;

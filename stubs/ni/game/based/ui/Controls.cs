@@ -1,6 +1,5 @@
 // Stand-in for the ni framework's UI controls: mesh buttons (listeners, BUTTON_ACTION event, enabled state, hover delegates), checkboxes, texts measured from their characters, multiline backs, slide areas with an item grid.
 using System.Collections.Generic;
-using b;
 using Gameplay;
 using ni.animation;
 using ni.game.gameresources.events;

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using ni.entities;
+using ni.events;
+using ni.timing;
 using ni.ui;
 using ni.camera;
 using ni.game.based;
@@ -12,7 +15,6 @@ using ni.game.gameresources.events;
 using ni.game.logic;
 using Gameplay;
 using Timing;
-using CameraEffects;
 using dracula;
 
 namespace dracula.ui
@@ -218,7 +220,7 @@ namespace dracula.ui
             }
         }
 
-        protected override void onChangeScreenSize(D.ScreenSizeEvent evt)
+        protected override void onChangeScreenSize(ScreenSizeEvent evt)
         {
             base.onChangeScreenSize(evt);
 
@@ -267,29 +269,29 @@ namespace dracula.ui
 
             public MeshAnimatorObject[] myBonusActives;
 
-            public b.ActionCallback[] myBonusActivesRaycastEnterDelegates;
+            public ActionCallback[] myBonusActivesRaycastEnterDelegates;
 
             public NIButtonMesh[] myBonusButtons;
 
-            public b.ActionCallback[] myBonusButtonsRaycastEnterDelegates;
+            public ActionCallback[] myBonusButtonsRaycastEnterDelegates;
 
             public NIButtonMesh[] myBonusButtonsDark;
 
-            public b.ActionCallback[] myBonusButtonsDarkRaycastEnterDelegates;
+            public ActionCallback[] myBonusButtonsDarkRaycastEnterDelegates;
 
             public NIProgressbarMesh[] myBonusProgressbars;
 
-            public b.JobHandle[] myBonusProgressJobs;
+            public JobHandle[] myBonusProgressJobs;
 
             public Multiline[] myBonusMultilineProgressbars;
 
-            public b.JobHandle[] myBonusMultilineProgressJobs;
+            public JobHandle[] myBonusMultilineProgressJobs;
 
             public MeshAnimatorObject[] myBonusTimerBacks;
 
             public TextObjectTMP[] myBonusTimers;
 
-            public b.JobHandle[] myBonusTimerJobs;
+            public JobHandle[] myBonusTimerJobs;
 
             public Str myLastUsedActiveBooster;
 
@@ -317,7 +319,7 @@ namespace dracula.ui
             private DraculaLevel myDraculaLevel;
             private LevelTasksPanel myLevelTasksPanel;
 
-            private b.JobHandle myShowBonusInfoTooltipJob;
+            private JobHandle myShowBonusInfoTooltipJob;
 
             private Str myLastOwnerBoosterName = Str.Empty;
 
@@ -333,20 +335,20 @@ namespace dracula.ui
                 myChangeBonusButtonBacks = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
                 myBonusIcons = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
                 myBonusActives = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
-                myBonusActivesRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount + 1];
+                myBonusActivesRaycastEnterDelegates = new ActionCallback[GameConfig.BoostersCount + 1];
                 myBonusButtons = new NIButtonMesh[GameConfig.BoostersCount + 1];
-                myBonusButtonsRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount + 1];
+                myBonusButtonsRaycastEnterDelegates = new ActionCallback[GameConfig.BoostersCount + 1];
                 myBonusButtonsDark = new NIButtonMesh[GameConfig.BoostersCount + 1];
-                myBonusButtonsDarkRaycastEnterDelegates = new b.ActionCallback[GameConfig.BoostersCount + 1];
+                myBonusButtonsDarkRaycastEnterDelegates = new ActionCallback[GameConfig.BoostersCount + 1];
                 myBonusProgressbars = new NIProgressbarMesh[GameConfig.BoostersCount + 1];
-                myBonusProgressJobs = new b.JobHandle[GameConfig.BoostersCount + 1];
+                myBonusProgressJobs = new JobHandle[GameConfig.BoostersCount + 1];
                 myBonusMultilineProgressbars = new Multiline[GameConfig.BoostersCount + 1];
-                myBonusMultilineProgressJobs = new b.JobHandle[GameConfig.BoostersCount + 1];               
+                myBonusMultilineProgressJobs = new JobHandle[GameConfig.BoostersCount + 1];               
                 myBonusTimerBacks = new MeshAnimatorObject[GameConfig.BoostersCount + 1];
                 myBonusTimers = new TextObjectTMP[GameConfig.BoostersCount + 1];
-                myBonusTimerJobs = new b.JobHandle[GameConfig.BoostersCount + 1];
+                myBonusTimerJobs = new JobHandle[GameConfig.BoostersCount + 1];
                 
-                b.ActionCallback onHoverEnterDelegate = () =>
+                ActionCallback onHoverEnterDelegate = () =>
                 {
                     if (PositionHelper.isInputEnabled())
                     {
@@ -508,7 +510,7 @@ namespace dracula.ui
                     MeshAnimatorObject tip = myBonuses[index];                    
                     tip.setActive(true);
 
-                    b.ActionCallback onHoverEnterDelegate = () =>
+                    ActionCallback onHoverEnterDelegate = () =>
                     {
                         if (PositionHelper.isInputEnabled())
                         {
@@ -795,7 +797,7 @@ namespace dracula.ui
                 if (myBonusActives[index] != null)
                 {
                     myBonusActives[index].setActive(isActive);
-                    e.AnimationController animComp = myBonusActives[index].getEntity().getComponent<e.AnimationController>(e.AnimationController.typeId);
+                    AnimationController animComp = myBonusActives[index].getEntity().getComponent<AnimationController>(AnimationController.typeId);
 
                     if (playAnimation)
                     {

@@ -1,9 +1,11 @@
 using Gameplay;
+using ni.entities;
 using ni.game.gameresources.events;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.str;
 
@@ -26,7 +28,7 @@ namespace dracula.logic.actions
             myFirstSpawnVar = json.getStr("firstSpawnVar");
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
             if (checkAllConditions(entity))

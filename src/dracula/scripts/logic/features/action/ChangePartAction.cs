@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using ni.animation.mesh;
+using ni.entities;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.str;
@@ -33,12 +35,12 @@ namespace dracula.logic.features
 			return new ChangePartAction();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
 			if (checkAllConditions(entity))
 			{
-				List<SequencePart> parts = entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().getParts();
+				List<SequencePart> parts = entity.getComponent<EntityView>(EntityView.typeId).getAnimator().getParts();
 				if (searchFoolName)
 				{
 					for (int i = 0; i < parts.Count; i++)

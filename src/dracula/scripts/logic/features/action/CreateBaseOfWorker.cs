@@ -1,5 +1,7 @@
 using Gameplay;
+using ni.ai;
 using ni.animation.mesh;
+using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.game.gameresources.events;
@@ -9,6 +11,7 @@ using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.game.units;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.str;
 
@@ -31,14 +34,14 @@ namespace dracula.logic.features
 			return new CreateBaseOfWorker();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
 			GameContext.objectsManager.registerRoleFabric(myActorRole, delegate
 			{
-				d.Entity entityForAnimator = EELevelObject.createEntityForAnimator(myActorRole, SystemStrings.str_run0);
-				UnitsManager.insertBrain(entityForAnimator, C.BrainFactory.getBrainTaskByTaskName(SystemStrings.str_runToWork));
-				entityForAnimator.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
+				Entity entityForAnimator = EELevelObject.createEntityForAnimator(myActorRole, SystemStrings.str_run0);
+				UnitsManager.insertBrain(entityForAnimator, BrainFactory.getBrainTaskByTaskName(SystemStrings.str_runToWork));
+				entityForAnimator.getComponent<EntityView>(EntityView.typeId).getAnimator().setSequence(SystemStrings.str_run0, SequenceSwitchType.Normal);
 				return entityForAnimator;
 			});
 			ni.utils.calc.CalcVarBase calcVarBase = GameContext.gameVariableRegistry.tryGetVariable(myActorRole);

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using CameraEffects;
 using dracula.ui;
-using e;
 using Gameplay;
+using ni.entities;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.gameresources.events;
@@ -10,6 +9,7 @@ using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.str;
@@ -38,7 +38,7 @@ namespace dracula.logic.features
 			}
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			var variables = myResources.ConvertAll(GameContext.gameVariableRegistry.getVariable);
 			var position = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
@@ -70,7 +70,7 @@ namespace dracula.logic.features
 			myDelay = json.getInt("delay", myDelay);
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			var blackboard = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard;
 			blackboard.setParameter(str_progress, 0f);
@@ -101,7 +101,7 @@ namespace dracula.logic.features
 			mySequence = json.getStr("sequence", mySequence);
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			entity.getComponent<EntityView>(EntityView.typeId).getAnimator().setSequence(mySequence, ni.animation.mesh.SequenceSwitchType.Normal);
 			complete();
@@ -131,12 +131,12 @@ namespace dracula.logic.features
 			myInterval = json.getInt("interval", myInterval);
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			var art = entity.getComponent<EntityView>(EntityView.typeId).getAnimator();
 			var icon = BaseObject.createObject<MeshAnimatorObject>(art, true);
 			icon.name = "IconsCarousel";
-			var jobs = new List<b.JobHandle>();
+			var jobs = new List<JobHandle>();
 			for (int i = 0; i < myIcons.Count; i++)
 			{
 				var mesh = myIcons[i];
@@ -167,7 +167,7 @@ namespace dracula.logic.features
 			myDuration = json.getFloat("duration", myDuration);
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			var cloud = BaseObject.createObject<MeshAnimatorObject>(LevelObject.getLevelObject(), true); // it goes with the level
 			cloud.name = "MovingCloud";
@@ -203,7 +203,7 @@ namespace dracula.logic.features
 			myStopOnClick = json.getBool("stopOnClick");
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			DraculaUIHelper.addCirclesEffect((EntityObject)entity, myColor, myCount, myStopOnClick);
 			complete();
@@ -218,7 +218,7 @@ namespace dracula.logic.features
 			return new OpenFailedMenuAction();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			var window = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameRules.ConfirmationWindowPath(), WindowType.System, null);
 			window.setFirstText("%level_failed%");

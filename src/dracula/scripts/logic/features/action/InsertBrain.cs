@@ -1,9 +1,12 @@
+using ni.ai;
+using ni.entities;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.game.units;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.str;
 
@@ -24,12 +27,12 @@ namespace dracula.logic.features
 			return new InsertBrain();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
 			if (!Str.isNullOrEmpty(myStartBrainTask))
 			{
-				UnitsManager.insertBrain(entity, C.BrainFactory.getBrainTaskByTaskName(myStartBrainTask));
+				UnitsManager.insertBrain(entity, BrainFactory.getBrainTaskByTaskName(myStartBrainTask));
 			}
 			complete();
 		}

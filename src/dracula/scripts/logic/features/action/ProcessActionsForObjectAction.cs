@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using Gameplay;
+using ni.collections;
+using ni.entities;
 using ni.game.based;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.str;
 
@@ -12,7 +15,7 @@ namespace dracula.logic.features
     public class ProcessActionsForObjectAction : ActionBase
     {
         private Str myTargerRole;
-		private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
+		private ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
 
 		public override void loadFromJson(JsonSerializer json)
 		{
@@ -35,12 +38,12 @@ namespace dracula.logic.features
 			return new ProcessActionsForObjectAction();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                List<d.Entity> entities = GameContext.objectsManager.getEntitiesWithRole(myTargerRole);
+                List<Entity> entities = GameContext.objectsManager.getEntitiesWithRole(myTargerRole);
 
                 if (entities == null || entities.Count == 0)
                 {

@@ -1,8 +1,11 @@
 using Gameplay;
+using ni.collections;
+using ni.entities;
 using ni.game.based;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.str;
@@ -11,7 +14,7 @@ namespace dracula.logic.features
 {
     public class RepeaterAction : ActionBase
     {
-	    private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
+	    private ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
 	    private Str myLevelString;
         private Str myVar;
         private int delayBetweenRepeat = 300;
@@ -40,7 +43,7 @@ namespace dracula.logic.features
             return new RepeaterAction();
         }
 
-        public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+        public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
         {
             base.process(feature, entity, complete);
             if (checkAllConditions(entity))

@@ -1,8 +1,11 @@
+using ni.collections;
+using ni.entities;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.spots;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.str;
 using UnityEngine;
@@ -16,18 +19,18 @@ namespace dracula.logic.features
             return new SaveDotPositionsToBlackBoardAction();
         }
 
-        public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+        public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
         {
             base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                e.DotComponent component = entity.getComponent<e.DotComponent>(e.DotComponent.typeId);
-                e.BlackboardComponent blackboardComponent = entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId);
+                DotComponent component = entity.getComponent<DotComponent>(DotComponent.typeId);
+                BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
 
-                C.EntityCollection<Dot> dotsInside = component.getDots();
+                EntityCollection<Dot> dotsInside = component.getDots();
                 for (int i = 0; i < dotsInside.getCount(); i++)
                 {
-                    Vector3 pos = e.DotComponent.getDotWorldPosition(entity, dotsInside.get(i).myData);
+                    Vector3 pos = DotComponent.getDotWorldPosition(entity, dotsInside.get(i).myData);
 
                     blackboardComponent.blackboard.setParameter(Str.create(dotsInside.get(i).myData.String + SystemStrings.str_position.String), pos);
                 }

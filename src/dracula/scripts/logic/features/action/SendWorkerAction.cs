@@ -1,9 +1,12 @@
+using ni.collections;
+using ni.entities;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.game.units;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.str;
 
@@ -11,8 +14,8 @@ namespace dracula.logic.features
 {
 	public class SendWorkerAction : ActionBase
 	{
-		private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
-		private C.ItemList<ActionBase> myActionsOnTarget = new C.ItemList<ActionBase>(8);
+		private ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
+		private ItemList<ActionBase> myActionsOnTarget = new ItemList<ActionBase>(8);
 		private Str entityDot;
 		private Str mySequence;
 		private Str blackboardEntity;
@@ -49,26 +52,26 @@ namespace dracula.logic.features
 			return new SendWorkerAction();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
 			if (checkAllConditions(entity))
 			{
-				CameraEffects.WorkCenterComponent workCenter = entity.getComponent<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.typeId);
-				e.EntityView component = entity.getComponent<e.EntityView>(e.EntityView.typeId);
+				WorkCenterComponent workCenter = entity.getComponent<WorkCenterComponent>(WorkCenterComponent.typeId);
+				EntityView component = entity.getComponent<EntityView>(EntityView.typeId);
 				AddEntityToQueueEvent workRequest = workCenter.queueEvent;
 				if (workRequest != null)
 				{
 					//если не указана сущуность, то отправляем вошедшее, иначе заранее записанную в блэкборду
-					e.BlackboardComponent blackboardComponent = entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId);
-					d.Entity targetEntity = Str.isNullOrEmpty(blackboardEntity) == false ? (d.Entity)blackboardComponent.blackboard.getParameter(blackboardEntity) : workRequest.myEntity;
+					BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+					Entity targetEntity = Str.isNullOrEmpty(blackboardEntity) == false ? (Entity)blackboardComponent.blackboard.getParameter(blackboardEntity) : workRequest.myEntity;
 
 					UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, entityDot);
 					component.getAnimator().setSequence(Str.isNullOrEmpty(mySequence)? SystemStrings.str_run0 : mySequence);
-					entity.getComponent<e.FollowToDotComponent>(e.FollowToDotComponent.typeId).onEndListener = delegate
+					entity.getComponent<FollowToDotComponent>(FollowToDotComponent.typeId).onEndListener = delegate
 					{
 						processAllActions(feature, myActions, entity, complete);
-						EntityUtils.rotateEntityToPoint(entity, e.DotComponent.getDotWorldPosition(targetEntity));
+						EntityUtils.rotateEntityToPoint(entity, DotComponent.getDotWorldPosition(targetEntity));
 						processAllActions(feature, myActionsOnTarget, targetEntity, delegate
 						{
 						});

@@ -1,5 +1,7 @@
 using System;
 using Gameplay;
+using ni.collections;
+using ni.entities;
 using ni.events;
 using ni.game.logic;
 using ni.game.logic.actions;
@@ -7,6 +9,7 @@ using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.game.units;
 using ni.serialization;
+using ni.timing;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.str;
@@ -28,8 +31,8 @@ namespace dracula.logic.features
 		private Str targetDot;
 		private Str myRole;
 		//действия после достижения сущностью (на месте "кидателя")
-		private C.ItemList<ActionBase> myActions = new C.ItemList<ActionBase>(8);
-		private C.ItemList<ActionBase> myActionsOnTarget = new C.ItemList<ActionBase>(8);
+		private ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
+		private ItemList<ActionBase> myActionsOnTarget = new ItemList<ActionBase>(8);
 
 		public override void loadFromJson(JsonSerializer json)
 		{
@@ -69,22 +72,22 @@ namespace dracula.logic.features
 			return new ThrowObject();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                CameraEffects.WorkCenterComponent workCenter = entity.getComponent<CameraEffects.WorkCenterComponent>(CameraEffects.WorkCenterComponent.typeId);
+                WorkCenterComponent workCenter = entity.getComponent<WorkCenterComponent>(WorkCenterComponent.typeId);
 
                 AddEntityToQueueEvent workRequest = workCenter.queueEvent;
                 if (workRequest != null)
                 {
-                    d.Entity newEntity = GameContext.objectsManager.createAndBindEntity(myRole);
-                    newEntity.getComponent<e.NameComponent>(e.NameComponent.typeId).setName(myObjName);
+                    Entity newEntity = GameContext.objectsManager.createAndBindEntity(myRole);
+                    newEntity.getComponent<NameComponent>(NameComponent.typeId).setName(myObjName);
                     GameContext.objectsManager.bindEntity(newEntity);
 
-                    CameraEffects.BaseObjectComponent tdc = newEntity.getComponent<CameraEffects.BaseObjectComponent>(CameraEffects.BaseObjectComponent.typeId);
-                    e.EntityView m = newEntity.getComponent<e.EntityView>(e.EntityView.typeId);
+                    BaseObjectComponent tdc = newEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+                    EntityView m = newEntity.getComponent<EntityView>(EntityView.typeId);
 
                     tdc.setScale(0.2f, 0.2f);
                     float oldScaleX = tdc.getScaleX();
@@ -99,7 +102,7 @@ namespace dracula.logic.features
 
                     UnitsManager.placeEntityAtDot(newEntity, Str.Empty, entity, false, myXOffset, myYOffset, myZOffset);
 
-                    Vector3 target = e.DotComponent.getDotWorldPosition(workRequest.myEntity, targetDot);
+                    Vector3 target = DotComponent.getDotWorldPosition(workRequest.myEntity, targetDot);
                     
                     //летим
                     flyToTarget(newEntity, tdc.getPosition(), target);
@@ -123,7 +126,7 @@ namespace dracula.logic.features
                     
                     TweenManager.startTween(tween);
                     
-                    newEntity.getComponent<e.FollowToDotComponent>(e.FollowToDotComponent.typeId).onEndListener = delegate
+                    newEntity.getComponent<FollowToDotComponent>(FollowToDotComponent.typeId).onEndListener = delegate
                     {
                         if (!tween.isFinished())
                         {
@@ -145,11 +148,11 @@ namespace dracula.logic.features
             }
         }
 
-        private void flyToTarget(d.Entity entity, Vector3 startPosition, Vector3 finishPosition)
+        private void flyToTarget(Entity entity, Vector3 startPosition, Vector3 finishPosition)
         {
-            e.FlyComponent flyComponent = entity.getComponent<e.FlyComponent>(GameContext.componentsManager.getType<e.FlyComponent>());
+            FlyComponent flyComponent = entity.getComponent<FlyComponent>(GameContext.componentsManager.getType<FlyComponent>());
             flyComponent.flySpeedFunction = () => mySpeed;
-            e.FollowToDotComponent followComponent = entity.getComponent<e.FollowToDotComponent>(GameContext.componentsManager.getType<e.FollowToDotComponent>());
+            FollowToDotComponent followComponent = entity.getComponent<FollowToDotComponent>(GameContext.componentsManager.getType<FollowToDotComponent>());
             followComponent.isFlying = true;
 
 		    float shakeY = Math.Abs(finishPosition.x - startPosition.x) < 0.4 ? 0 : -(0.01f) + Math.Abs(finishPosition.x - startPosition.x);

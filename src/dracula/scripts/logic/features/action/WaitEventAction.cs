@@ -1,9 +1,11 @@
 using Gameplay;
+using ni.entities;
 using ni.events;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.timing;
 using ni.utils.str;
 
 namespace dracula.logic.features
@@ -25,10 +27,10 @@ namespace dracula.logic.features
 			return new WaitEventAction();
 		}
 
-		public override void process(FeatureBase feature, d.Entity entity, b.ActionCallback complete)
+		public override void process(FeatureBase feature, Entity entity, ActionCallback complete)
 		{
 			base.process(feature, entity, complete);
-			e.BlackboardComponent blackboardComponent = entity.getComponent<e.BlackboardComponent>(e.BlackboardComponent.typeId);
+			BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
 			IListenerHolder listener = blackboardComponent.blackboard.getParameter(str_waitEvent) as IListenerHolder;
 			if (listener != null)
 			{
@@ -42,7 +44,7 @@ namespace dracula.logic.features
 					complete();
 				}
 			});
-			entity.getComponent<e.EntityView>(e.EntityView.typeId).getAnimator().addDestroyHandler(new HookHandler(delegate
+			entity.getComponent<EntityView>(EntityView.typeId).getAnimator().addDestroyHandler(new HookHandler(delegate
 			{
 				listener.unlisten();
 				listener = null;

@@ -1,4 +1,3 @@
-using b;
 using Gameplay;
 using ni.events;
 using ni.game.based;
@@ -6,6 +5,7 @@ using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.logic;
 using ni.manuscript;
+using ni.timing;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.math;
