@@ -8,7 +8,6 @@ using ni.game.logic.craft;
 using ni.utils;
 using Gameplay;
 using Timing;
-using Scheduling;
 
 namespace dracula.ui
 {

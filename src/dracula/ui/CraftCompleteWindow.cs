@@ -8,7 +8,6 @@ using ni.manuscript;
 using ni.events;
 using ni.game.tutorial;
 using ni.game.logic;
-using ni.game.resources;
 using ni.utils.str;
 using dracula.logic.actions;
 using ni.game.logic.craft;

@@ -11,7 +11,6 @@ using ni.ui;
 using ni.utils;
 using ni.utils.calc;
 using ni.utils.math;
-using ni.utils.pixels;
 using ni.utils.str;
 using Str = ni.utils.str.Str;
 

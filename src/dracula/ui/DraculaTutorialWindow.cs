@@ -6,9 +6,7 @@ using ni.game.based.ui;
 using ni.game.logic;
 using ni.game.tutorial;
 using ni.utils;
-using ni.utils.disptasking;
 using ni.utils.math;
-using ni.utils.pixels;
 using ni.utils.str;
 using Str = ni.utils.str.Str;
 

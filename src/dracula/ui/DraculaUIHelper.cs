@@ -12,16 +12,12 @@ using ni.events;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
-using ni.tasks;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;
-using ni.utils.disptasking;
 using ni.utils.math;
-using ni.utils.pixels;
 using ni.utils.str;
 using ni.game.logic;
-using ni.services.controllers;
 using Str = ni.utils.str.Str;
 
 namespace dracula.ui
