@@ -140,8 +140,8 @@ namespace dracula
 
 		private FeatureBase getQueueForWorkFeature(EntityObject entity)
 		{
-			BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-			if (toggle != null && toggle.blackboard.containsKey(str_queueForWork_unbinded))
+			BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+			if (blackboardComponent != null && blackboardComponent.blackboard.containsKey(str_queueForWork_unbinded))
 			{
 				return null;
 			}
@@ -216,8 +216,8 @@ namespace dracula
 				isCanCraft = isCanCraft && recipe.isAvailable(getLevelNum());
 				isCanCraft = isCanCraft && recipe.canBeCompletedCraft();
 				isCanCraft = isCanCraft && (getQueueForWorkFeature(entity) != null);
-				BlackboardComponent productionEntityToggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-				isCanCraft = isCanCraft && (productionEntityToggle.blackboard.getParameter(SystemStrings.str_acceptedForWork) == null);
+				BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+				isCanCraft = isCanCraft && (blackboardComponent.blackboard.getParameter(SystemStrings.str_acceptedForWork) == null);
 				if (isCanCraft)
 				{
 					GameContext.eventsManager.fireEvent(new CraftRecipeTimeToUseEvent(recipe));
@@ -265,9 +265,8 @@ namespace dracula
 				JobCallback briefingCompletedDelegate = GameContext.getBriefingManager().getBriefingCompletedDelegate();
 				if (briefingCompletedDelegate != null)
 				{
-					JobCallback cachedDelegate = briefingCompletedDelegate;
 					GameContext.getBriefingManager().setBriefingCompletedDelegate(null);
-					cachedDelegate();
+					briefingCompletedDelegate();
 				}
 				else
 				{
@@ -400,7 +399,7 @@ namespace dracula
 				Manuscript script = myScripts[i];
 				if (script.getType() == SystemStrings.str_tutorial)
 				{
-					script.addAfterCommandExecuteDelegate(afterTutorialCommandExecuteHolder);
+					script.addAfterCommandExecuteDelegate(afterTutorialCommandExecuteHandler);
 				}
 			}
 
@@ -602,9 +601,9 @@ namespace dracula
 
 			listenEvents<RoleSpeechEvent>((evt) =>
 			{
-				string soundName = evt.roleName.String;
+				string roleName = evt.roleName.String;
 				
-				switch (soundName)
+				switch (roleName)
 				{
 					case "dog": { GameContext.soundManager.playSound("dog_happily_barking", false, 3); } break;
 	
@@ -735,10 +734,10 @@ namespace dracula
 				return 3;
 			}
 
-			ConfigComponent ac = entity.getComponent<ConfigComponent>(ConfigComponent.typeId);
-			if (ac != null)
+			ConfigComponent configComponent = entity.getComponent<ConfigComponent>(ConfigComponent.typeId);
+			if (configComponent != null)
 			{
-				string[] parts = ac.conditions.Split(';');
+				string[] parts = configComponent.conditions.Split(';');
 				foreach (var part in parts)
 				{
 					var pcs = part.Split('_');
@@ -830,7 +829,7 @@ namespace dracula
 
 		}
 
-		private void afterTutorialCommandExecuteHolder(Manuscript manuscript,
+		private void afterTutorialCommandExecuteHandler(Manuscript manuscript,
 			IManuscriptExpression manuscriptExpression)
 		{
 			if (!GameContext.userProfiles.getValue("CURRENT_HINT_CHECKBOX_STATE", true))
@@ -1035,7 +1034,7 @@ namespace dracula
 					break;
 				case "booster.worker.add.amulet":
 				{
-					UnitWorkQueue.unRegisterWorkersAmount(SystemStrings.str_worker, 1);
+					UnitWorkQueue.unRegisterWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAddAmulet);
 					GameContext.eventsManager.fireEvent(
 						new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker,
 							UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
@@ -1050,8 +1049,8 @@ namespace dracula
 			for (var i = res.Count - 1; i >= 0; i--)
 			{
 				var entity = res[i];
-				var mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
-				if (mgod != null && mgod.descriptor.getFeature(SystemStrings.str_actorWork) is ActorWorkFeature feature)
+				var descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
+				if (descriptor != null && descriptor.descriptor.getFeature(SystemStrings.str_actorWork) is ActorWorkFeature feature)
 				{
 					FeatureBase workCompletedFeature = feature.getWorkCompletedFeature();
 					if (workCompletedFeature != null)
@@ -1068,11 +1067,11 @@ namespace dracula
 			for (int i = res.Count - 1; i >= 0; i--)
 			{
 				Entity entity = res[i];
-				BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-				DescriptorComponent mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
-				if (mgod != null && mgod.descriptor.getFeature(SystemStrings.str_propductionFeature) is ProductionFeature productionFeature)
+				BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+				DescriptorComponent descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
+				if (descriptor != null && descriptor.descriptor.getFeature(SystemStrings.str_propductionFeature) is ProductionFeature productionFeature)
 				{
-					TimerTween tween = FeatureBase.getTimerTweenForFeature(toggle, productionFeature.myItemProductionId);
+					TimerTween tween = FeatureBase.getTimerTweenForFeature(blackboardComponent, productionFeature.myItemProductionId);
 					if (tween!= null)
 					{
 						tween.stop();
@@ -1093,11 +1092,11 @@ namespace dracula
 
 		private bool checkTarget(Entity entity)
 		{
-			DescriptorComponent mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
-			if (mgod != null && mgod.descriptor != null && GameContext.objectsManager.isEntityBindedToRole(mgod.descriptor.getRole(), entity))
+			DescriptorComponent descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
+			if (descriptor != null && descriptor.descriptor != null && GameContext.objectsManager.isEntityBindedToRole(descriptor.descriptor.getRole(), entity))
 			{
-				BlackboardComponent toggle = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-				if (toggle != null && toggle.blackboard.getParameter(SystemStrings.str_EntityUnderConstruction) == null)
+				BlackboardComponent blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+				if (blackboardComponent != null && blackboardComponent.blackboard.getParameter(SystemStrings.str_EntityUnderConstruction) == null)
 				{
 					return true;
 				}
@@ -1110,23 +1109,23 @@ namespace dracula
 		{
 			if (checkTarget(entity))
 			{
-				DescriptorComponent mgod = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
-				if (mgod != null)
+				DescriptorComponent descriptor = entity.getComponent<DescriptorComponent>(DescriptorComponent.typeId);
+				if (descriptor != null)
 				{
-					FeatureBase feature = mgod.descriptor.getFeature(SystemStrings.str_actorWork);
+					FeatureBase feature = descriptor.descriptor.getFeature(SystemStrings.str_actorWork);
 					if (feature != null)
 					{
 						UnitWorkQueue.tryCancelWorkOnItem(entity);
 						((ActorWorkFeature)feature).doActionsBeforeWorkTarget(entity, null);
 					}
 					
-					feature = mgod.descriptor.getFeature(SystemStrings.str_workCompleted);
+					feature = descriptor.descriptor.getFeature(SystemStrings.str_workCompleted);
 					if (feature != null)
 					{
 						feature.doActions(entity, null);
 					}
 					
-					feature = mgod.descriptor.getFeature(SystemStrings.str_returnedToBase);
+					feature = descriptor.descriptor.getFeature(SystemStrings.str_returnedToBase);
 					if (feature != null)
 					{
 						feature.doActions(entity, null);

@@ -109,8 +109,8 @@ namespace dracula
 				{
 					if (!allConditionsCheckState)
 					{
-						var workers = GameContext.objectsManager.getEntitiesWithRole(DraculaStrings.str_workerbase);
-						if (workers != null && workers.Count > 0)
+						var workerBases = GameContext.objectsManager.getEntitiesWithRole(DraculaStrings.str_workerbase);
+						if (workerBases != null && workerBases.Count > 0)
 						{
 							WorkerBaseFeature workerBaseFeature;
 							var path = WorkerBaseFeature.findPathTo(entity, out workerBaseFeature, SystemStrings.str_worker, true, true);
@@ -382,22 +382,22 @@ namespace dracula
 
 			BaseObject fogScreen = null;
 			CalcVarBase mouseClickVar = GameContext.gameVariableRegistry.getVariable(Str.create("mouseclick"));
-			GameContext.eventsManager.registerListener<MouseClickEvent>(action =>
+			GameContext.eventsManager.registerListener<MouseClickEvent>(evt =>
 			{
 				mouseClickVar.inc(1);
 				myLastMouseClickTime = Clock.GetTime(true);
 			});
-			GameContext.eventsManager.registerListener<TriggerCompletedEvent>(action =>
+			GameContext.eventsManager.registerListener<TriggerCompletedEvent>(evt =>
 			{
-				switch (action.TRIGGER_ACTION)
+				switch (evt.TRIGGER_ACTION)
 				{
 					case "craft.open":
-						GameContext.objectsManager.getCraftRecipeByName(Str.create((string)action.myParameter)).setIsOpenByUser(true);
-						GameContext.eventsManager.fireEvent(new CraftRecipeOpenEvent((string)action.myParameter));
+						GameContext.objectsManager.getCraftRecipeByName(Str.create((string)evt.myParameter)).setIsOpenByUser(true);
+						GameContext.eventsManager.fireEvent(new CraftRecipeOpenEvent((string)evt.myParameter));
 						GameContext.soundManager.playSound("craft_add", false, 8, false);
 						break;
 					case "achieveCompleted":
-						AchieveManager.setAchieveCompleted((int) action.myParameter, true);
+						AchieveManager.setAchieveCompleted((int) evt.myParameter, true);
 						break;
 					case "levelCompleted":
 						fogScreen = GameContext.windowManager.createFogScreen(WindowType.SystemTop);
@@ -545,15 +545,15 @@ namespace dracula
 					characterMoveFeature = character.addFeature(GameContext.componentsManager.create<CharacterMoveFeature>());
 				}
 
-				var characterRunSpeedFeature0 = character.getComponent<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.typeId);
-				if (characterRunSpeedFeature0 == null)
+				var characterRunSpeedFeature = character.getComponent<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.typeId);
+				if (characterRunSpeedFeature == null)
 				{
-					characterRunSpeedFeature0 = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
+					characterRunSpeedFeature = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
 				}
 
 				if (role == SystemStrings.str_worker)
 				{
-					characterRunSpeedFeature0.runSpeedProvider = () =>
+					characterRunSpeedFeature.runSpeedProvider = () =>
 					{
 						return GameConfig.WorkerSpeed*EELevelObject.myCharacterRunSpeedCoeff*EELevelObject.myWorkerRunSpeedCoeff;
 					};
@@ -565,7 +565,7 @@ namespace dracula
 					return;
 				}
 						
-				characterRunSpeedFeature0.runSpeedProvider = () => getRunSpeedByRole(role)*EELevelObject.myCharacterRunSpeedCoeff*EELevelObject.myWorkerRunSpeedCoeff;
+				characterRunSpeedFeature.runSpeedProvider = () => getRunSpeedByRole(role)*EELevelObject.myCharacterRunSpeedCoeff*EELevelObject.myWorkerRunSpeedCoeff;
 				
 				characterMoveFeature.jobSpeedProvider = () =>
 				{
@@ -581,13 +581,13 @@ namespace dracula
 					characterMoveFeature = character.addFeature(GameContext.componentsManager.create<CharacterMoveFeature>());
 				}
 
-				var characterRunSpeedFeature0 = character.getComponent<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.typeId);
-				if (characterRunSpeedFeature0 == null)
+				var characterRunSpeedFeature = character.getComponent<CharacterRunSpeedFeature>(CharacterRunSpeedFeature.typeId);
+				if (characterRunSpeedFeature == null)
 				{
-					characterRunSpeedFeature0 = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
+					characterRunSpeedFeature = character.addFeature(GameContext.componentsManager.create<CharacterRunSpeedFeature>());
 				}
 				
-				characterRunSpeedFeature0.runSpeedProvider = () =>
+				characterRunSpeedFeature.runSpeedProvider = () =>
 				{
 					return GameConfig.CharacterSpeed*EELevelObject.myCharacterRunSpeedCoeff;
 				};
