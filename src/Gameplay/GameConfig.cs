@@ -53,8 +53,8 @@ namespace Gameplay {
 			AMULET_BOOSTER_WORKER_ADD_TIME_ = getConfigIntValue("boosterWorkerAddAmuletTime");
 			configIntValues.set(Str.create("boosterWorkerAddAmuletTime"), AMULET_BOOSTER_WORKER_ADD_TIME_);
 			
-			WORKER_ADD_BOOSTER_TIME_ = getConfigIntValue("booster_worker_add");
-			configIntValues.set(Str.create("booster_worker_add"), WORKER_ADD_BOOSTER_TIME_);
+			BOOSTER_WORKER_ADD_ = getConfigIntValue("booster_worker_add");
+			configIntValues.set(Str.create("booster_worker_add"), BOOSTER_WORKER_ADD_);
 			
 			MAP_INFO_POPUP_SHOW_TIMEOUT_ = getConfigIntValue("mapInfoPopupShowTimeout");
 			configIntValues.set(Str.create("mapInfoPopupShowTimeout"), MAP_INFO_POPUP_SHOW_TIMEOUT_);
@@ -95,8 +95,8 @@ namespace Gameplay {
 			LEVEL_COMPLETED_EVENT_DELAY_ = getConfigIntValue("LevelCompletedEventDelay");
 			configIntValues.set(Str.create("LevelCompletedEventDelay"), LEVEL_COMPLETED_EVENT_DELAY_);
 			
-			AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_ = getConfigIntValue("booster_worker_add_amulet");
-			configIntValues.set(Str.create("booster_worker_add_amulet"), AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_);
+			BOOSTER_WORKER_ADD_AMULET_ = getConfigIntValue("booster_worker_add_amulet");
+			configIntValues.set(Str.create("booster_worker_add_amulet"), BOOSTER_WORKER_ADD_AMULET_);
 			
 			BOOSTER_RUNSPEED_AMULET_ = getConfigFloatValue("booster_runspeed_amulet");
 			configFloatValues.set(Str.create("booster_runspeed_amulet"), BOOSTER_RUNSPEED_AMULET_);
@@ -203,7 +203,7 @@ namespace Gameplay {
 		}
 		public static int BoosterWorkerAdd {
 			get {
-				return WORKER_ADD_BOOSTER_TIME_;
+				return BOOSTER_WORKER_ADD_;
 			}
 		}
 		public static int MapInfoPopupShowTimeout {
@@ -273,7 +273,7 @@ namespace Gameplay {
 		}
 		public static int BoosterWorkerAddAmulet {
 			get {
-				return AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_;
+				return BOOSTER_WORKER_ADD_AMULET_;
 			}
 		}
 		public static float BoosterRunspeedAmulet {
@@ -442,7 +442,7 @@ namespace Gameplay {
 		static int ACHIEVE_FOUND_TIMEOUT_;
 		static int AMULET_BOOSTER_LEVELUP_TIME_;
 		static int AMULET_BOOSTER_WORKER_ADD_TIME_;
-		static int WORKER_ADD_BOOSTER_TIME_;
+		static int BOOSTER_WORKER_ADD_;
 		static int MAP_INFO_POPUP_SHOW_TIMEOUT_;
 		static Str AMULET_BOOSTER_STONE_VARIABLE_;
 		static int AMULET_BOOSTER_RUNSPEED_TIME_;
@@ -456,7 +456,7 @@ namespace Gameplay {
 		static Str MA_WORKER_;
 		static int MAX_WORKER_ICONS_TO_SHOW_;
 		static int LEVEL_COMPLETED_EVENT_DELAY_;
-		static int AMULET_BOOSTER_WORKER_ADD_BOOSTER_TIME_;
+		static int BOOSTER_WORKER_ADD_AMULET_;
 		static float BOOSTER_RUNSPEED_AMULET_;
 		static Str COMMENT_;
 		static float BOOSTER_JOBSPEED_AMULET_;

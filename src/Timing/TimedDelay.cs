@@ -11,14 +11,14 @@ namespace Timing
     {
         private float _elapsedTime;
         private float _timeBeforeCompleted;
-        private readonly float _saveDelayElapsedtime;
+        private readonly float _startTime;
         private float _delayOvershoot;
         private bool _delayCompleted;
-        private readonly bool _useRealtimeElaspedtime;
+        private readonly bool _useRealtime;
         private readonly EaseCurve _easeCurve;
         private ActionCallback _callbackAfterComplete;
         private Str _label;
-        private float _startTime;
+        private float _lastUpdateTime;
 
 
         /// <summary>
@@ -28,13 +28,13 @@ namespace Timing
         /// <param name="startTime"></param>
         /// <param name="easeFunction"></param>
         /// <param name="easeCurve">the curve used when a tween is created from this delay (Optional)</param>
-        /// <param name="useRealtimeElaspedtime">to specify whether real time or game time is used</param>
-        public TimedDelay(float targetTime, float startTime = 0f, EaseFunction easeFunction = null, EaseCurve easeCurve = null, bool useRealtimeElaspedtime = false)
+        /// <param name="useRealtime">to specify whether real time or game time is used</param>
+        public TimedDelay(float targetTime, float startTime = 0f, EaseFunction easeFunction = null, EaseCurve easeCurve = null, bool useRealtime = false)
         {
-            _saveDelayElapsedtime = startTime;
+            _startTime = startTime;
             _timeBeforeCompleted = targetTime;
             _easeCurve = easeCurve;
-            _useRealtimeElaspedtime = useRealtimeElaspedtime;
+            _useRealtime = useRealtime;
         }
 
         public Str GetLabel()
@@ -49,7 +49,7 @@ namespace Timing
 
         public bool UsesRealTime()
         {
-            return _useRealtimeElaspedtime;
+            return _useRealtime;
         }
 
         public void SetCompletedCallback(ActionCallback callback)
@@ -74,11 +74,11 @@ namespace Timing
             _delayCompleted = false;
         }
 
-        public Tween CreateDelay(float a, object directionTime, EaseFunction easeFunction = null, EaseCurve easeCurve = null)
+        public Tween CreateDelay(float duration, object endValue, EaseFunction easeFunction = null, EaseCurve easeCurve = null)
         {
             if (easeCurve == null)
                 easeCurve = _easeCurve;
-            return new FloatTween(a, _saveDelayElapsedtime, (float) directionTime, easeFunction, easeCurve, false);
+            return new FloatTween(duration, _startTime, (float) endValue, easeFunction, easeCurve, false);
         }
 
         public bool IsComplete()
@@ -109,13 +109,13 @@ namespace Timing
             if (_elapsedTime <= 0.00f)
             {
                 _elapsedTime = Clock.GetOneFrameTime(useRealtime);
-                _startTime = thisTime;
+                _lastUpdateTime = thisTime;
             }
             else
             {
-                var deltaTime = thisTime - _startTime;
+                var deltaTime = thisTime - _lastUpdateTime;
                 
-                _startTime = thisTime;
+                _lastUpdateTime = thisTime;
                 _elapsedTime += deltaTime;
             }
 

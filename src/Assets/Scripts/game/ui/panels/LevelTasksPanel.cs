@@ -348,7 +348,7 @@ namespace dracula.ui
                 myBonusTimers = new TextObjectTMP[GameConfig.BoostersCount + 1];
                 myBonusTimerJobs = new JobHandle[GameConfig.BoostersCount + 1];
                 
-                ActionCallback onHoverEnterDelegate = () =>
+                ActionCallback onHoverLeaveDelegate = () =>
                 {
                     if (PositionHelper.isInputEnabled())
                     {
@@ -372,16 +372,16 @@ namespace dracula.ui
 
                     if (myBonusButtons[i] != null)
                     {
-                        myBonusButtons[i].addOnHoverLeaveDelegate(onHoverEnterDelegate);
+                        myBonusButtons[i].addOnHoverLeaveDelegate(onHoverLeaveDelegate);
                     }
                     else
                     {
-                        myBonusActives[i].addOnHoverLeaveDelegate(onHoverEnterDelegate);
+                        myBonusActives[i].addOnHoverLeaveDelegate(onHoverLeaveDelegate);
                     }
 
                     if (myBonusButtonsDark[i] != null)
                     {
-                        myBonusButtonsDark[i].addOnHoverLeaveDelegate(onHoverEnterDelegate);
+                        myBonusButtonsDark[i].addOnHoverLeaveDelegate(onHoverLeaveDelegate);
                     }
                 }
 
@@ -507,8 +507,8 @@ namespace dracula.ui
                 int index = myDraculaLevel.getBoosterGroup(boosterName);
                 if (index > 0)
                 {
-                    MeshAnimatorObject tip = myBonuses[index];                    
-                    tip.setActive(true);
+                    MeshAnimatorObject bonus = myBonuses[index];                    
+                    bonus.setActive(true);
 
                     ActionCallback onHoverEnterDelegate = () =>
                     {
@@ -531,7 +531,7 @@ namespace dracula.ui
                                     }
                                     myBonusInfoTooltip.hidePopup(false);
                                     myBonusInfoTooltip.setTexts("%" + boosterName + "_desc%");
-                                    UnityEngine.Vector3 pos = tip.transform.position;
+                                    UnityEngine.Vector3 pos = bonus.transform.position;
                                     myBonusInfoTooltip.showPopup(new UnityEngine.Vector3(pos.x, pos.y + 0.2f, pos.z), CameraUtils.getMinX(), CameraUtils.getMaxX() - 0.8f);
                                     myLastOwnerBoosterName = boosterName;
                                 }, "ShowBonusInfoTooltipJob");
@@ -586,10 +586,10 @@ namespace dracula.ui
 
                                 if (index > 2)
                                 {
-                                    CalcVarBase var = GameContext.gameVariableRegistry.getVariable(str_used_activebooster);
-                                    var.inc(1);                                    
+                                    CalcVarBase usedActiveBoosters = GameContext.gameVariableRegistry.getVariable(str_used_activebooster);
+                                    usedActiveBoosters.inc(1);                                    
                                     
-                                    if (TypeConvert.asInt(var.getValue()) >= 10)
+                                    if (TypeConvert.asInt(usedActiveBoosters.getValue()) >= 10)
                                     {
                                         GameContext.gameVariableRegistry.getVariable(str_used_activebooster10_onlevel).inc(1);
                                     }
@@ -735,8 +735,8 @@ namespace dracula.ui
 
                         float deltaTime = 100;
                         float maxWidth = getBonusMultilineProgressbarWidth(index);
-                        float complexProcent = (GameConfig.BoosterHorizontalProgressbarTime * maxWidth) / getBonusMultilineProgressbarFullWidth();
-                        float numTicks = complexProcent / deltaTime;
+                        float barFillTime = (GameConfig.BoosterHorizontalProgressbarTime * maxWidth) / getBonusMultilineProgressbarFullWidth();
+                        float numTicks = barFillTime / deltaTime;
                         float deltaWidth = getBonusMultilineProgressbarWidth(index) / numTicks;
 
                         myBonusMultilineProgressJobs[index] = GameContext.jobManager.addDelayed((int)deltaTime, () =>
@@ -1083,20 +1083,19 @@ namespace dracula.ui
                 if (localizedTaskText.Contains("{0}"))
                 {
                     string finishVal = StringUtils.formatAsInt(myTask.getSubCondition(0).getValue());
-                    string curVal = StringUtils.formatAsInt((IComparable)(object)myTask.getSubCondition(0).getCalcVar().getValue());
-                    string val = string.Format(GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_taskTemplateKey), curVal, finishVal);
-                    string resultString = string.Format(localizedTaskText, val);
-                    myTaskText.setTextAsIs(resultString);
+                    string curVal = StringUtils.formatAsInt((IComparable)myTask.getSubCondition(0).getCalcVar().getValue());
+                    string progressText = string.Format(GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_taskTemplateKey), curVal, finishVal);
+                    myTaskText.setTextAsIs(string.Format(localizedTaskText, progressText));
                     setTaskCompleteLinePosition();
 
                     myTaskTriggerEventDelegate = myTask.addTriggerEventDelegate((TriggerEvent evt) =>
                     {
                         if (!myTask.isComplete() && evt.TRIGGER_SUB_CONDITION.getOp() == ">=")
                         {
-                            int finishVall = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getValue());
-                            int curVall = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getCalcVar().getValue());
-                            string vall = string.Format(GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_taskTemplateKey), StringUtils.formatInt(curVall), StringUtils.formatInt(finishVall));
-                            myTaskText.setTextAsIs(string.Format(localizedTaskText, vall));
+                            int finishCount = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getValue());
+                            int currentCount = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getCalcVar().getValue());
+                            string updatedProgressText = string.Format(GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_taskTemplateKey), StringUtils.formatInt(currentCount), StringUtils.formatInt(finishCount));
+                            myTaskText.setTextAsIs(string.Format(localizedTaskText, updatedProgressText));
                             setTaskCompleteLinePosition();
                         }
                         else
