@@ -325,14 +325,14 @@ namespace dracula.ui
                 myPanel = panel;
                 myVarName = calcVar.getName();
 
-                ulong listenerId = calcVar.addValueListener(varListenerHolder);
+                ulong listenerId = calcVar.addValueListener(onValueChanged);
 
                 addHandler(new HookHandler(() => {
                     calcVar.removeValueListener(listenerId);
                 }));
             }
 
-            public void varListenerHolder(CalcVarBase calcVar, float oldValue, float newValue)
+            public void onValueChanged(CalcVarBase calcVar, float oldValue, float newValue)
             {
                 myVarValue = TypeConvert.asInt(newValue);
                 myPanel.setSpecialResourceComponentValue(myVarName, myVarValue);

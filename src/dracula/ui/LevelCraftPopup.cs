@@ -225,7 +225,7 @@ namespace dracula.ui
         {
             List<CraftRecipe> recipes = GameContext.objectsManager.getCraftRecipesByType(craftRecipeType);
             
-            DraculaLevel dracula = LevelObject.getLevelObject() as DraculaLevel;
+            DraculaLevel level = LevelObject.getLevelObject() as DraculaLevel;
 
             if (recipes == null || recipes.Count == 0 )
             {
@@ -242,7 +242,7 @@ namespace dracula.ui
                 }
 
                 CraftRecipe recipe = recipes[i];
-                if (!recipe.isAvailable(dracula.getLevelNum()))
+                if (!recipe.isAvailable(level.getLevelNum()))
                 {
                     continue;
                 }
@@ -299,7 +299,7 @@ namespace dracula.ui
 
                 myCompleteCraftButtons[k].removeAllListeners();
 
-                if (dracula.isRecipeNeeded(recipe))
+                if (level.isRecipeNeeded(recipe))
                 {
                     myCompleteCraftButtons[k].setEnabled(false);
                     addPopupToCraftButton(k, strTextCraftNotNeeded);
@@ -317,9 +317,9 @@ namespace dracula.ui
 						recipe.completeCraft();
 						lockAllCompleteCraftButtons();
 
-                        dracula.reduceRecipeRequirement(recipe);
+                        level.reduceRecipeRequirement(recipe);
 					});
-                    if (dracula.isTimeToUseCraftRecipe(recipe))
+                    if (level.isTimeToUseCraftRecipe(recipe))
                     {
                         myCompleteCraftButtons[k].startBlinking();
                     }
@@ -357,8 +357,8 @@ namespace dracula.ui
                 CompleteCraftButton button  = myCompleteCraftButtons[index];
                 Vector3 position            = button.transform.position;
 
-                Vector3 myPosition = new Vector3(position.x, position.y + 0.2f, position.z - 10.0f);
-                myCraftButtonTooltip.showPopup(myPosition);
+                Vector3 tooltipPosition = new Vector3(position.x, position.y + 0.2f, position.z - 10.0f);
+                myCraftButtonTooltip.showPopup(tooltipPosition);
             }));
 
             myCompleteCraftButtons[index].addOnHoverLeaveDelegate(new ActionCallback(() =>

@@ -209,7 +209,7 @@ namespace dracula.ui
 				this.myTextObject = textObject;
 				this.myIcon = resIcon;
 				
-				calcVar.addValueListener(varListenerHolder);
+				calcVar.addValueListener(onValueChanged);
 				
 				string str = GameRules.isNumberFormattingEnabled() ? StringUtils.formatNumber(TypeConvert.asInt(calcVar.getValue()), GameContext.TranslationManager.getLocalizedString(DraculaStrings.str_digitGroupingSymbolKey)) : calcVar.getValue().ToString();
                 if (varName == Str.create("workers"))
@@ -227,7 +227,7 @@ namespace dracula.ui
 			// PRIVATE/PROTECTED METHODS
 			//======================
 
-			public void varListenerHolder(CalcVarBase calcVar, float oldValue, float newValue)
+			public void onValueChanged(CalcVarBase calcVar, float oldValue, float newValue)
 			{
 				if (myTextObject != null)
 				{

@@ -142,11 +142,11 @@ namespace dracula.ui
 				}
 			}
 
-			var lfo = LevelObject.getLevelObject();
-			if (lfo != null)
+			var levelObject = LevelObject.getLevelObject();
+			if (levelObject != null)
 			{
 				myNextButton.removeAllListeners();
-				if (lfo.getLevelNum() >= GameRules.getTotalLevelsCount())
+				if (levelObject.getLevelNum() >= GameRules.getTotalLevelsCount())
 				{
 					myNextButton.BUTTON_ACTION = string.Empty;
 					myNextButton.addListener(delegate(NIButtonBaseMesh btn) {

@@ -51,8 +51,7 @@ namespace dracula.ui
 			}
 			GameContext.eventsManager.fireEvent(new ActionEvent("mainMenuWindowCreated"));
 			this.listenEvents(delegate(UserChangedEvent evt) {
-				var localUserName = GameContext.userProfiles.getCurrentProfileName();
-				setUserName(localUserName);
+				setUserName(GameContext.userProfiles.getCurrentProfileName());
 				myUserName.setActive(true);
 				setAllButtonsEnabled(true);
 				LogicHelper.setTutorialsPermissions();
@@ -102,8 +101,8 @@ namespace dracula.ui
 			if (myChangeGameplayModeButton0 != null) {
 				myChangeGameplayModeButton0.addListener(delegate(NIButtonBaseMesh b) {
 					var currentMode = GameContext.getGameplayModeIndex();
-					var num = currentMode <= 0 ? GameContext.getGameplayModeCount() - 1 : currentMode - 1;
-					var str = GameContext.getGameplayModeAt(num);
+					var modeIndex = currentMode <= 0 ? GameContext.getGameplayModeCount() - 1 : currentMode - 1;
+					var str = GameContext.getGameplayModeAt(modeIndex);
 
 					GameContext.setGameplayMode(str);
 					if (myGameplayModeText != null) {
@@ -116,8 +115,8 @@ namespace dracula.ui
 			if (myChangeGameplayModeButton1 != null) {
 				myChangeGameplayModeButton1.addListener(delegate(NIButtonBaseMesh b) {
 					var currentMode = GameContext.getGameplayModeIndex();
-					var num = currentMode >= GameContext.getGameplayModeCount() - 1 ? 0 : currentMode + 1;
-					var str = GameContext.getGameplayModeAt(num);
+					var modeIndex = currentMode >= GameContext.getGameplayModeCount() - 1 ? 0 : currentMode + 1;
+					var str = GameContext.getGameplayModeAt(modeIndex);
 
 					GameContext.setGameplayMode(str);
 					if (myGameplayModeText != null) {

@@ -65,21 +65,21 @@ namespace dracula.ui
 			myPlayedTime = createObject<NITextContainer>();
 			myPlayedTime.name = "myDescriptorHolder";
 			myPlayedTime.HeightStep = 0.36f;
-			var myDescriptorHolderText = myPlayedTime.Text;
-			myDescriptorHolderText.setAlignment(NITextAlignmentOptions.Center);
-			myDescriptorHolderText.setFontStyle(str_TextStyle);
-			myDescriptorHolderText.setTextAsIs(string.Empty);
-			myDescriptorHolderText.drawGizmos(Color.green);
+			var playedTimeText = myPlayedTime.Text;
+			playedTimeText.setAlignment(NITextAlignmentOptions.Center);
+			playedTimeText.setFontStyle(str_TextStyle);
+			playedTimeText.setTextAsIs(string.Empty);
+			playedTimeText.drawGizmos(Color.green);
 			myPlayedTime.initSize();
 
 			myBestTime = createObject<NITextContainer>();
 			myBestTime.name = "myBestTime";
 			myBestTime.HeightStep = 0.36f;
-			var myDescriptorHolder2Text = myBestTime.Text;
-			myDescriptorHolder2Text.setAlignment(NITextAlignmentOptions.Center);
-			myDescriptorHolder2Text.setFontStyle(str_TextStyle);
-			myDescriptorHolder2Text.setTextAsIs(string.Empty);
-			myDescriptorHolder2Text.drawGizmos(Color.green);
+			var bestTimeText = myBestTime.Text;
+			bestTimeText.setAlignment(NITextAlignmentOptions.Center);
+			bestTimeText.setFontStyle(str_TextStyle);
+			bestTimeText.setTextAsIs(string.Empty);
+			bestTimeText.drawGizmos(Color.green);
 			myBestTime.initSize();
 
 			//add to content
@@ -95,7 +95,7 @@ namespace dracula.ui
 		{
 			var tutorialVar = GameContext.gameVariableRegistry.getVariable(SystemStrings.str_IsTutorialActive);
 			var tutorialVarListenerId = tutorialVar.addValueListener(delegate (CalcVarBase calcVar, float oldValue, float newValue) {
-				myIsShowEnabled = TypeConvert.asFloat(newValue) <= 0;
+				myIsShowEnabled = newValue <= 0;
 			});
 			addDestroyHandler(delegate {
 				tutorialVar.removeValueListener(tutorialVarListenerId);

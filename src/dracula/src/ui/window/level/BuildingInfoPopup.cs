@@ -186,12 +186,12 @@ namespace dracula.ui
                             items.Add(getResourceItem(DraculaStrings.str_people, people.ToString()));
                         }
 
-                        CalcVarBase goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
-                        if (goldChange != null)
+                        CalcVarBase resourceChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
+                        if (resourceChange != null)
                         {
-                            var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
-                            var goldChangeStr = goldChangeInt > 0 ? "+" + StringUtils.formatInt(goldChangeInt) : StringUtils.formatInt(goldChangeInt);
-                            items.Add(getResourceItem(DraculaStrings.str_gold, goldChangeStr));
+                            var changeAmount = TypeConvert.asInt(resourceChange.getValue());
+                            var changeText = changeAmount > 0 ? "+" + StringUtils.formatInt(changeAmount) : StringUtils.formatInt(changeAmount);
+                            items.Add(getResourceItem(DraculaStrings.str_gold, changeText));
 
                             if (productionTime > 0)
                             {
@@ -226,12 +226,12 @@ namespace dracula.ui
                         myBuildingIconsByLevel[i].setActive(true);
                         List<ResourceItem> items = new List<ResourceItem>();
 
-                        CalcVarBase goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
-                        if (goldChange != null)
+                        CalcVarBase resourceChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_gold_" + objName + "_" + i));
+                        if (resourceChange != null)
                         {
-                            var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
-                            var goldChangeStr = goldChangeInt > 0 ? "+" + StringUtils.formatInt(goldChangeInt) : StringUtils.formatInt(goldChangeInt);
-                            items.Add(getResourceItem(DraculaStrings.str_gold, goldChangeStr));
+                            var changeAmount = TypeConvert.asInt(resourceChange.getValue());
+                            var changeText = changeAmount > 0 ? "+" + StringUtils.formatInt(changeAmount) : StringUtils.formatInt(changeAmount);
+                            items.Add(getResourceItem(DraculaStrings.str_gold, changeText));
 
                             if (i > 0 && productionTime > 0)
                             {
@@ -240,12 +240,12 @@ namespace dracula.ui
                             }
                         }
 
-                        goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_food_" + objName + "_" + i));
-                        if (goldChange != null)
+                        resourceChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_food_" + objName + "_" + i));
+                        if (resourceChange != null)
                         {
-                            var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
-                            var goldChangeStr = goldChangeInt > 0 ? "+" + StringUtils.formatInt(goldChangeInt) : StringUtils.formatInt(goldChangeInt);
-                            items.Add(getResourceItem(DraculaStrings.str_food, goldChangeStr));
+                            var changeAmount = TypeConvert.asInt(resourceChange.getValue());
+                            var changeText = changeAmount > 0 ? "+" + StringUtils.formatInt(changeAmount) : StringUtils.formatInt(changeAmount);
+                            items.Add(getResourceItem(DraculaStrings.str_food, changeText));
                             // если что-то заработал, то нужно указать, как часто
                             if (i > 0 && productionTime > 0)
                             {
@@ -254,12 +254,12 @@ namespace dracula.ui
                             }
                         }
 
-                        goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_stone_" + objName + "_" + i));
-                        if (goldChange != null)
+                        resourceChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create("item_stone_" + objName + "_" + i));
+                        if (resourceChange != null)
                         {
-                            var goldChangeInt = TypeConvert.asInt(goldChange.getValue());
-                            var goldChangeStr = goldChangeInt > 0 ? "+" + StringUtils.formatInt(goldChangeInt) : StringUtils.formatInt(goldChangeInt);
-                            items.Add(getResourceItem(DraculaStrings.str_stone, goldChangeStr));
+                            var changeAmount = TypeConvert.asInt(resourceChange.getValue());
+                            var changeText = changeAmount > 0 ? "+" + StringUtils.formatInt(changeAmount) : StringUtils.formatInt(changeAmount);
+                            items.Add(getResourceItem(DraculaStrings.str_stone, changeText));
                             // если что-то заработал, то нужно указать, как часто
                             if (i > 0 && productionTime > 0)
                             {
@@ -293,11 +293,11 @@ namespace dracula.ui
             int result = 0;
             for (int i = 1; i <= upgradeLevel; i++)
             {
-                CalcVarBase goldChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create(
+                CalcVarBase resourceChange = GameContext.gameVariableRegistry.tryGetVariable(Str.create(
                     resourceName + "_" + objName + "_" + i + "_delta"));
-                if (goldChange != null)
+                if (resourceChange != null)
                 {
-                    result += TypeConvert.asInt(goldChange.getValue());
+                    result += TypeConvert.asInt(resourceChange.getValue());
                 }
             }
             return result;

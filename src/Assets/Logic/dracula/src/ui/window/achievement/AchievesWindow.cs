@@ -74,8 +74,6 @@ namespace dracula.ui
                 }
             });
 
-            var achivesCount = AchieveManager.getAchievesCount();
-
             if (string.IsNullOrEmpty(myCollectedText.getText()))
             {
                 myCollectedText.setText(AchieveManager.getCompletedAchievesCount() + "/" + AchieveManager.getAchievesCount());
