@@ -51,7 +51,7 @@ namespace ni.game.logic.features
 
         public FeatureBase getUpgradeFeature()
         {
-            FeatureBase uf = null;
+            FeatureBase upgradeFeature = null;
             for (int i = 0; i < myFeaturesInMenu.size(); i++)
             {
                 var feature = myFeaturesInMenu.get(i);
@@ -59,11 +59,11 @@ namespace ni.game.logic.features
                 {
                     if (feature.getPresentationName() == str_upgrade)
                     {
-                        uf = feature;
+                        upgradeFeature = feature;
                     }
                 }
             }
-            return uf;
+            return upgradeFeature;
         }
         
         public override void loadFromJson(JsonSerializer json)
@@ -108,10 +108,10 @@ namespace ni.game.logic.features
 
         public override void doActions(Entity entity, ActionCallback completed = null)
         {
-            var blackboard = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
+            var blackboardComponent = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
             
-            var work = blackboard.blackboard.getParameter(SystemStrings.str_acceptedForWork);
-            if (work == null && !blackboard.blackboard.containsKey(SystemStrings.str_clickActionsDisabled))
+            var work = blackboardComponent.blackboard.getParameter(SystemStrings.str_acceptedForWork);
+            if (work == null && !blackboardComponent.blackboard.containsKey(SystemStrings.str_clickActionsDisabled))
             {
                 GameContext.eventsManager.fireEvent<FeaturesMenuEvent>(new FeaturesMenuEvent(this, entity, true));
             }
@@ -122,9 +122,9 @@ namespace ni.game.logic.features
             MeshAnimator indicator = (MeshAnimator)AnimatorRegistry.createFromResource(upgradeIndicator, true);
             indicator.setSequence(SystemStrings.str_idle0, SequenceSwitchType.Normal);
             
-            var meshRenderComponent = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
-            var effectsObject = meshRenderComponent.getBaseObject();
-            effectsObject.addPart(SystemStrings.str_indicator, indicator, Vector3.zero, PartTypeEnum.indicator, true);
+            var baseObjectComponent = entity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+            var baseObject = baseObjectComponent.getBaseObject();
+            baseObject.addPart(SystemStrings.str_indicator, indicator, Vector3.zero, PartTypeEnum.indicator, true);
             
             var job = GameContext.gameplayJobManager.addDelayed(350, () =>
             {
@@ -141,7 +141,7 @@ namespace ni.game.logic.features
             gameObjectDescriptorComponent.addBehaviour(this, () =>
             {
                 GameContext.gameplayJobManager.removeJob(job);
-                effectsObject.removePart(indicator);
+                baseObject.removePart(indicator);
                 GameContext.gameplayJobManager.addDelayed(0, () => { if (indicator.isAlive()) { indicator.destroy(); }}, "destroy indicator");
             });
         }

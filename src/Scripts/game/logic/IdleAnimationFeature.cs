@@ -70,11 +70,11 @@ namespace ni.game.logic.features
             {
                 if (mac.getAnimator().getCurrentSequenceName() == myBaseAnimation && entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.getParameter(SystemStrings.str_worker_parked) != null)
                 {
-                    var deltaTimeUpdaterComponent = entity.getComponent<AnimationController>(AnimationController.typeId);
-                    deltaTimeUpdaterComponent.setEndAnimationHook(() =>
+                    var animationController = entity.getComponent<AnimationController>(AnimationController.typeId);
+                    animationController.setEndAnimationHook(() =>
                     {
                         mac.getAnimator().setSequence(animation.name);
-                        deltaTimeUpdaterComponent.removeEndAnimationHook();
+                        animationController.removeEndAnimationHook();
                     });
 
 
@@ -84,10 +84,10 @@ namespace ni.game.logic.features
                         {
                             if (mac.getAnimator().getCurrentSequenceName() == animation.name)
                             {
-                                deltaTimeUpdaterComponent.setEndAnimationHook(() =>
+                                animationController.setEndAnimationHook(() =>
                                 {
                                     mac.getAnimator().setSequence(myBaseAnimation, mySkipBaseIn);
-                                    deltaTimeUpdaterComponent.removeEndAnimationHook();
+                                    animationController.removeEndAnimationHook();
                                 });
                             }
                         }, "cancelIdleAnimation");
@@ -112,10 +112,10 @@ namespace ni.game.logic.features
                 
             }, animation.animId.String);
                 
-            JobHandle job0 = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
-            if (job0 != null)
+            JobHandle previousJob = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
+            if (previousJob != null)
             {
-                GameContext.gameplayJobManager.removeJob(job0);
+                GameContext.gameplayJobManager.removeJob(previousJob);
             }
             blackboardComponent.blackboard.setParameter(animation.animId, job);
         }
@@ -128,12 +128,11 @@ namespace ni.game.logic.features
             blackboardComponent.blackboard.setParameter(SystemStrings.str_worker_parked, true);
             
             var mac = entity.getComponent<EntityView>(EntityView.typeId);
-            var bc = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
 
             for (int i = 0; i < myAnimations.size(); i++)
             {
                 var animation = myAnimations.get(i);
-                queue(entity, mac, animation, bc);
+                queue(entity, mac, animation, blackboardComponent);
             }
         }
 
@@ -151,10 +150,10 @@ namespace ni.game.logic.features
                 }
             }
             
-            var job0 = blackboardComponent.blackboard.getParameter(cancelIdle) as JobHandle;
-            if (job0 != null)
+            var cancelJob = blackboardComponent.blackboard.getParameter(cancelIdle) as JobHandle;
+            if (cancelJob != null)
             {
-                GameContext.gameplayJobManager.removeJob(job0);
+                GameContext.gameplayJobManager.removeJob(cancelJob);
                 blackboardComponent.blackboard.deleteParameter(cancelIdle);
             }
             

@@ -73,13 +73,13 @@ namespace ni.game.logic.features
                 {
                     mac.getAnimator().setEndAnimationHook(() =>
                     {
-                        var animatedMesh = entity.getComponent<AnimationController>(AnimationController.typeId);
+                        var animationController = entity.getComponent<AnimationController>(AnimationController.typeId);
                         if (mac.getAnimator().getCurrentSequence().outSequence != null)
                         {
-                            animatedMesh.setEndAnimationHook(() =>
+                            animationController.setEndAnimationHook(() =>
                             {
                                 mac.getAnimator().setSequence(animation.name);
-                                animatedMesh.removeEndAnimationHook();
+                                animationController.removeEndAnimationHook();
                             });
                         }
                         else
@@ -93,11 +93,11 @@ namespace ni.game.logic.features
                             {
                                 if (mac.getAnimator().getCurrentSequenceName() == animation.name)
                                 {
-                                    animatedMesh.setEndAnimationHook(() =>
+                                    animationController.setEndAnimationHook(() =>
                                     {
                                         mac.getAnimator().setSequence(myBaseAnimation, mySkipBaseIn);
                                         mac.getAnimator().setEndAnimationHook(null);
-                                        animatedMesh.removeEndAnimationHook();
+                                        animationController.removeEndAnimationHook();
                                     });
                                 }
 
@@ -130,10 +130,10 @@ namespace ni.game.logic.features
 
             }, animation.animId.String);
 
-            JobHandle job0 = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
-            if (job0 != null)
+            JobHandle previousJob = blackboardComponent.blackboard.getParameter(animation.animId) as JobHandle;
+            if (previousJob != null)
             {
-                GameContext.gameplayJobManager.removeJob(job0);
+                GameContext.gameplayJobManager.removeJob(previousJob);
             }
 
             blackboardComponent.blackboard.setParameter(animation.animId, job);
@@ -147,12 +147,11 @@ namespace ni.game.logic.features
             blackboardComponent.blackboard.setParameter(SystemStrings.str_worker_parked, true);
 
             var mac = entity.getComponent<EntityView>(EntityView.typeId);
-            var bc = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
 
             for (int i = 0; i < myAnimations.size(); i++)
             {
                 var animation = myAnimations.get(i);
-                queue(entity, mac, animation, bc);
+                queue(entity, mac, animation, blackboardComponent);
             }
         }
 
@@ -170,10 +169,10 @@ namespace ni.game.logic.features
                 }
             }
 
-            var job0 = blackboardComponent.blackboard.getParameter(cancelIdle) as JobHandle;
-            if (job0 != null)
+            var cancelJob = blackboardComponent.blackboard.getParameter(cancelIdle) as JobHandle;
+            if (cancelJob != null)
             {
-                GameContext.gameplayJobManager.removeJob(job0);
+                GameContext.gameplayJobManager.removeJob(cancelJob);
                 blackboardComponent.blackboard.deleteParameter(cancelIdle);
             }
 

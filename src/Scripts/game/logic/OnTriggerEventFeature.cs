@@ -30,9 +30,9 @@ namespace ni.game.logic.features
             }
             
             blackboardComponent.blackboard.setParameter(str_OnTriggerEventFeatureData, 
-                GameContext.eventsManager.registerListener<TriggerCompletedEvent>((ni.events.EventCallback<TriggerCompletedEvent>)(action =>
+                GameContext.eventsManager.registerListener<TriggerCompletedEvent>(evt =>
                 {
-                    if (action.TRIGGER_ACTION.Equals(myTriggerEvent.String))
+                    if (evt.TRIGGER_ACTION.Equals(myTriggerEvent.String))
                     {
                         if (myUnlistenAfterTrigger)
                         {
@@ -45,7 +45,7 @@ namespace ni.game.logic.features
                         
                         doActions(entity);
                     }
-                })));
+                }));
         }
 
         public override void unbind(Entity entity)

@@ -23,7 +23,7 @@ namespace ni.game.logic.features
     {
         public readonly ConditionDelegate check;
         private readonly ConditionBlock myConditionBlock;
-        private bool context;
+        private bool myIsChecking;
         public utils.str.Str type;
 
         public Condition(ConditionBlock conditionBlock, ConditionDelegate checkDelegate = null)
@@ -36,15 +36,15 @@ namespace ni.game.logic.features
             }
             else
             {
-                check = () => { return context; };
+                check = () => { return myIsChecking; };
             }
         }
 
         public bool checkAllConditions()
         {
-            context = true;
+            myIsChecking = true;
             var result = myConditionBlock.checkAllConditions();
-            context = false;
+            myIsChecking = false;
             return result;
         }
     }

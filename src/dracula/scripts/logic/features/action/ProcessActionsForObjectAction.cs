@@ -14,20 +14,20 @@ namespace dracula.logic.features
 {
     public class ProcessActionsForObjectAction : ActionBase
     {
-        private Str myTargerRole;
+        private Str myTargetRole;
 		private ItemList<ActionBase> myActions = new ItemList<ActionBase>(8);
 
 		public override void loadFromJson(JsonSerializer json)
 		{
 			base.loadFromJson(json);
-			myTargerRole = json.getStr("role", Str.Empty);
-			JsonSerializer.Array array = json.getArray("actions");
-			if (array != null)
+			myTargetRole = json.getStr("role", Str.Empty);
+			JsonSerializer.Array actions = json.getArray("actions");
+			if (actions != null)
 			{
-				for (int i = 0; i < array.size(); i++)
+				for (int i = 0; i < actions.size(); i++)
 				{
-					JsonSerializer json2 = array.getItem(i);
-					myActions.add(ActionFabric.loadFromJson(json2));
+					JsonSerializer actionJson = actions.getItem(i);
+					myActions.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
 		}
@@ -43,7 +43,7 @@ namespace dracula.logic.features
 			base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                List<Entity> entities = GameContext.objectsManager.getEntitiesWithRole(myTargerRole);
+                List<Entity> entities = GameContext.objectsManager.getEntitiesWithRole(myTargetRole);
 
                 if (entities == null || entities.Count == 0)
                 {

@@ -26,13 +26,13 @@ namespace dracula.logic.features
             myVar = json.getStr("var");
             delayBetweenRepeat = json.getInt("delayBetween", 300);
 
-            JsonSerializer.Array array = json.getArray("actions");
-            if (array != null)
+            JsonSerializer.Array actions = json.getArray("actions");
+            if (actions != null)
             {
-                for (int i = 0; i < array.size(); i++)
+                for (int i = 0; i < actions.size(); i++)
                 {
-                    JsonSerializer json2 = array.getItem(i);
-                    myActions.add(ActionFabric.loadFromJson(json2));
+                    JsonSerializer actionJson = actions.getItem(i);
+                    myActions.add(ActionFabric.loadFromJson(actionJson));
                 }
             }
         }

@@ -26,23 +26,23 @@ namespace dracula.logic.features
 			blackboardEntity = json.getStr("blackboardEntity");
 			entityDot = json.getStr("dot");
 			mySequence = json.getStr("sequence");
-			JsonSerializer.Array array = json.getArray("actionsAtPlace");
-			JsonSerializer.Array array2;
-			if (array != null)
+			JsonSerializer.Array actionsAtPlace = json.getArray("actionsAtPlace");
+			JsonSerializer.Array actionsAtPlaceOnTarget;
+			if (actionsAtPlace != null)
 			{
-				for (int i = 0; i < array.size(); i++)
+				for (int i = 0; i < actionsAtPlace.size(); i++)
 				{
-					JsonSerializer json2 = array.getItem(i);
-					myActions.add(ActionFabric.loadFromJson(json2));
+					JsonSerializer actionJson = actionsAtPlace.getItem(i);
+					myActions.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
-			array2 = json.getArray("actionsAtPlaceOnTarget");
-			if (array2 != null)
+			actionsAtPlaceOnTarget = json.getArray("actionsAtPlaceOnTarget");
+			if (actionsAtPlaceOnTarget != null)
 			{
-				for (int j = 0; j < array2.size(); j++)
+				for (int j = 0; j < actionsAtPlaceOnTarget.size(); j++)
 				{
-					JsonSerializer json3 = array2.getItem(j);
-					myActionsOnTarget.add(ActionFabric.loadFromJson(json3));
+					JsonSerializer actionJson = actionsAtPlaceOnTarget.getItem(j);
+					myActionsOnTarget.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
 		}

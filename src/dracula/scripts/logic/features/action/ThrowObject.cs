@@ -46,23 +46,23 @@ namespace dracula.logic.features
 			myScaleY = json.getFloat("scaleY", 0.6f);
 			myRole = json.getStr("role");
 			isRotating = json.getBool("isRotating", true);
-			JsonSerializer.Array array = json.getArray("actionsAtPlace");
-			JsonSerializer.Array array2;
-			if (array != null)
+			JsonSerializer.Array actionsAtPlace = json.getArray("actionsAtPlace");
+			JsonSerializer.Array actionsAtPlaceOnTarget;
+			if (actionsAtPlace != null)
 			{
-				for (int i = 0; i < array.size(); i++)
+				for (int i = 0; i < actionsAtPlace.size(); i++)
 				{
-					JsonSerializer json2 = array.getItem(i);
-					myActions.add(ActionFabric.loadFromJson(json2));
+					JsonSerializer actionJson = actionsAtPlace.getItem(i);
+					myActions.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
-			array2 = json.getArray("actionsAtPlaceOnTarget");
-			if (array2 != null)
+			actionsAtPlaceOnTarget = json.getArray("actionsAtPlaceOnTarget");
+			if (actionsAtPlaceOnTarget != null)
 			{
-				for (int i = 0; i < array2.size(); i++)
+				for (int i = 0; i < actionsAtPlaceOnTarget.size(); i++)
 				{
-					JsonSerializer json3 = array2.getItem(i);
-					myActionsOnTarget.add(ActionFabric.loadFromJson(json3));
+					JsonSerializer actionJson = actionsAtPlaceOnTarget.getItem(i);
+					myActionsOnTarget.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
 		}
@@ -86,17 +86,17 @@ namespace dracula.logic.features
                     newEntity.getComponent<NameComponent>(NameComponent.typeId).setName(myObjName);
                     GameContext.objectsManager.bindEntity(newEntity);
 
-                    BaseObjectComponent tdc = newEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
-                    EntityView m = newEntity.getComponent<EntityView>(EntityView.typeId);
+                    BaseObjectComponent baseObjectComponent = newEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+                    EntityView view = newEntity.getComponent<EntityView>(EntityView.typeId);
 
-                    tdc.setScale(0.2f, 0.2f);
-                    float oldScaleX = tdc.getScaleX();
-                    float oldScaleY = tdc.getScaleY();
+                    baseObjectComponent.setScale(0.2f, 0.2f);
+                    float oldScaleX = baseObjectComponent.getScaleX();
+                    float oldScaleY = baseObjectComponent.getScaleY();
 
                     float deltaScaleX = myScaleX - oldScaleX;
                     float deltaScaleY = myScaleY - oldScaleY;
 
-                    float oldAngle = tdc.getAngle();
+                    float oldAngle = baseObjectComponent.getAngle();
                     float deltaAngle = 360 - oldAngle;
 
 
@@ -105,7 +105,7 @@ namespace dracula.logic.features
                     Vector3 target = DotComponent.getDotWorldPosition(workRequest.myEntity, targetDot);
                     
                     //летим
-                    flyToTarget(newEntity, tdc.getPosition(), target);
+                    flyToTarget(newEntity, baseObjectComponent.getPosition(), target);
                     
                     Tween tween = new FloatTween(1.5f, 1, 0, EaseIn.ease, delegate(object value)
                     {
@@ -114,15 +114,15 @@ namespace dracula.logic.features
                         float scaleX = oldScaleX + deltaScaleX * (1 - t);
                         float scaleY = oldScaleY + deltaScaleY * (1 - t);
                         
-                        tdc.setScale(scaleX, scaleY);
+                        baseObjectComponent.setScale(scaleX, scaleY);
 
                         if(isRotating)
                         {
                             float angle = oldAngle - deltaAngle * t;
-                            tdc.setAngle(angle);
+                            baseObjectComponent.setAngle(angle);
                         }
                     }, true);
-                    m.getAnimator().addDestroyHandler(new HookHandler(delegate { if (!tween.isFinished()) { tween.complete(false); tween.destroy(); } }));
+                    view.getAnimator().addDestroyHandler(new HookHandler(delegate { if (!tween.isFinished()) { tween.complete(false); tween.destroy(); } }));
                     
                     TweenManager.startTween(tween);
                     

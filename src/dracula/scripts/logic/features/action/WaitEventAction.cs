@@ -36,9 +36,9 @@ namespace dracula.logic.features
 			{
 				listener.unlisten();
 			}
-			listener = GameContext.eventsManager.registerListener<TriggerCompletedEvent>(action =>
+			listener = GameContext.eventsManager.registerListener<TriggerCompletedEvent>(evt =>
 			{
-				if (action.TRIGGER_ACTION.Equals(myEvent.String))
+				if (evt.TRIGGER_ACTION.Equals(myEvent.String))
 				{
 					listener.unlisten();
 					complete();
