@@ -63,8 +63,7 @@ namespace dracula.ui
 
             myActionEventListenerHolder = GameContext.eventsManager.registerListener<ActionEvent>((evt) =>
             {
-                var action = evt.ACTION;
-                if (action == "levelCompleted")
+                if (evt.ACTION == "levelCompleted")
                 {
                     GameContext.jobManager.addDelayed(0, () => { cancelShow(); }, "CancelShowCraftCompleteWindowJob", false, 0);
                 }
@@ -135,7 +134,7 @@ namespace dracula.ui
 
             if (myTween1 == null)
             {
-                Tween[] ar = new Tween[]
+                Tween[] scaleTweens = new Tween[]
                 {
                     new FloatTween(0.5f, 0.6f, 1.06f, Ease.BackOut, (val) => {
                         float value = (float)val;
@@ -147,7 +146,7 @@ namespace dracula.ui
                         transform.localScale = new Vector3(value, value, transform.localScale.z);
                     }, false)
                 };
-                myTween1 = new TweenSequence(ar, false);
+                myTween1 = new TweenSequence(scaleTweens, false);
             }
             myTween1.restart();
             TweenManager.startTween(myTween1);

@@ -79,7 +79,7 @@ namespace dracula.ui
 			
 			initBack();
 			
-			string key = GameContext.TranslationManager.getLocalizedString(PASSED_LEVELS);
+			string passedLevelsText = GameContext.TranslationManager.getLocalizedString(PASSED_LEVELS);
 			string passedLevelsCountStr;
 			if (!GameRules.isNumberFormattingEnabled())
 			{
@@ -93,8 +93,8 @@ namespace dracula.ui
 			int maxLevelsCount = LogicHelper.isExtraMode()
 				? GameRules.getTotalExtraLevelsCount()
 				: GameRules.getTotalLevelsCount();
-			key = string.Format(key, passedLevelsCountStr, maxLevelsCount.ToString());
-			myInfoText.setTextAsIs(key);
+			passedLevelsText = string.Format(passedLevelsText, passedLevelsCountStr, maxLevelsCount.ToString());
+			myInfoText.setTextAsIs(passedLevelsText);
 			
 			myFirstNotPassedLevel = LogicHelper.getFirstNotPassedLevel();
 			
@@ -195,11 +195,11 @@ namespace dracula.ui
 						int firstNotPassedStandardLevel = LogicHelper.getFirstNotPassedStandardLevel();
 						if (firstNotPassedStandardLevel > 50)
 						{
-							((DraculaBootManager) GameContext.getBootManager()).playLevel("50");
+							GameContext.getBootManager().playLevel("50");
 						}
 						else
 						{
-							((DraculaBootManager) GameContext.getBootManager()).playLevel(firstNotPassedStandardLevel.ToString());
+							GameContext.getBootManager().playLevel(firstNotPassedStandardLevel.ToString());
 						}
 					}
 				});

@@ -25,8 +25,8 @@ namespace dracula.ui
 		
 		public override void setup(BaseObject tooltipOwner)
 		{
-			var myContentWindow = getContent();
-			addChild(myContentWindow);
+			var content = getContent();
+			addChild(content);
 			
 			if (!string.IsNullOrEmpty(myText))
 			{
@@ -37,7 +37,7 @@ namespace dracula.ui
 				popup.TransformDataComponent.addLERP(10);
 
 				popup.setText(myText);
-				myContentWindow.addChild(popup, new Vector3(0, 0.7f + popup.getSize().y, -0.1f));
+				content.addChild(popup, new Vector3(0, 0.7f + popup.getSize().y, -0.1f));
 
 				Tween tween = TweenFactory.alphaTween(popup, false, 0.5f);
 				TweenManager.startTween(tween);

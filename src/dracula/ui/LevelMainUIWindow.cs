@@ -68,8 +68,8 @@ namespace dracula.ui
                 {
                     for (int i = 0; i < actorHeadsRoles.Length; i++)
                     {
-                        Str str = actorHeadsRoles[i];
-                        updateActorsAtBaseInfo(str, UnitWorkQueue.getWorkersAtBaseCount(str));
+                        Str role = actorHeadsRoles[i];
+                        updateActorsAtBaseInfo(role, UnitWorkQueue.getWorkersAtBaseCount(role));
                     }
                 }
             }));

@@ -57,20 +57,19 @@ namespace dracula.ui
                 if (evt.myEntity != null)
                 {
                     myTargetEntity = evt.myEntity;
-                    var transformComponent = myTargetEntity.getComponent<EntityView>(EntityView.typeId);
+                    var entityView = myTargetEntity.getComponent<EntityView>(EntityView.typeId);
                     
-                    var posFeature = myTargetEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
-                    UnityEngine.Vector3 scale = posFeature;
+                    var targetPosition = myTargetEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId).getPosition();
                     
-                    if (transformComponent != null && transformComponent.getAnimator() != null)
+                    if (entityView != null && entityView.getAnimator() != null)
                     {
-                        UnityEngine.Bounds bounds = transformComponent.getAnimator().calculateFrameAABB();
+                        UnityEngine.Bounds bounds = entityView.getAnimator().calculateFrameAABB();
                         this.transform.position = new UnityEngine.Vector3(
-                            scale.x, 
-                            scale.y + bounds.max.y,
-                            scale.z);
+                            targetPosition.x, 
+                            targetPosition.y + bounds.max.y,
+                            targetPosition.z);
                         
-                        transformComponent.getAnimator().removeCollider();
+                        entityView.getAnimator().removeCollider();
                     }
                 }
                 
@@ -105,10 +104,10 @@ namespace dracula.ui
         {
             if (myTargetEntity != null)
             {
-                var transformComponent = myTargetEntity.getComponent<EntityView>(EntityView.typeId);
-                if (transformComponent != null && transformComponent.getAnimator() != null)
+                var entityView = myTargetEntity.getComponent<EntityView>(EntityView.typeId);
+                if (entityView != null && entityView.getAnimator() != null)
                 {
-                    transformComponent.getAnimator().addCollider();
+                    entityView.getAnimator().addCollider();
                 }
                 myTargetEntity = null;
             }
@@ -170,13 +169,13 @@ namespace dracula.ui
 				this.myMenuButtons.Add(menuButtonComponent);
 			}
 
-			float step = 1.2f;
+			float radius = 1.2f;
 			float offsetAngle = -22 * (this.myMenuButtons.Count - 1);
 			float angleStep = 45.0f;
 			for (int i = 0; i < this.myMenuButtons.Count; i++)
 			{
 				MenuButtonComponent menuButton = this.myMenuButtons[i];
-				UnityEngine.Vector3 position = UnityEngine.Quaternion.AngleAxis(i * angleStep + offsetAngle, UnityEngine.Vector3.forward) * UnityEngine.Vector3.up * step;
+				UnityEngine.Vector3 position = UnityEngine.Quaternion.AngleAxis(i * angleStep + offsetAngle, UnityEngine.Vector3.forward) * UnityEngine.Vector3.up * radius;
 				this.addChild(menuButton, new UnityEngine.Vector3(NIMathUtils.roundXdigits(position.x, 2), NIMathUtils.roundXdigits(position.y, 2), 0f));
 			}
 

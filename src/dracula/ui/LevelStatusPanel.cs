@@ -56,9 +56,9 @@ namespace dracula.ui
 			
 			clearHoverCollider();
 			
-			GameContext.eventsManager.registerListener<TriggerCompletedEvent>(delegate(TriggerCompletedEvent action)
+			GameContext.eventsManager.registerListener<TriggerCompletedEvent>(delegate(TriggerCompletedEvent evt)
 			{
-				if (action.TRIGGER_ACTION == "levelCompleted")
+				if (evt.TRIGGER_ACTION == "levelCompleted")
 				{
 					cancelTimeProgressbarUpdateJob();
 				}
@@ -105,7 +105,7 @@ namespace dracula.ui
 			});
         }
 
-		public void globalWorkersListenerHolder(CalcVarBase calcVar, System.IComparable oldValue, System.IComparable newValue)
+		public void onGlobalWorkersChanged(CalcVarBase calcVar, System.IComparable oldValue, System.IComparable newValue)
 		{
 			globalWorkers = "/" + newValue;
 			myWorkersTextObject.setTextAsIs(calcVar.getValue().ToString() + globalWorkers);
@@ -154,7 +154,7 @@ namespace dracula.ui
 							cancelTimeProgressbarUpdateJob();
                             if (myTimeProgressBarBlinkingTween == null)
 							{
-								myTimeProgressBarBlinkingTween = new TweenSequence(TweenFactory.alphaTween((IAlphable)myTimeProgressBar.myMeshAnimator, false, 1f, 0f, 1f, (EaseFunction)null), false).setLooped(true);
+								myTimeProgressBarBlinkingTween = new TweenSequence(TweenFactory.alphaTween(myTimeProgressBar.myMeshAnimator, false, 1f, 0f, 1f, null), false).setLooped(true);
 							}
 							
 							myTimeProgressBarBlinkingTween.restart();
@@ -231,8 +231,8 @@ namespace dracula.ui
 			{
 				if (myTextObject != null)
 				{
-					var index = UnityEngine.Mathf.Clamp(TypeConvert.asInt(newValue), 0, 999);
-					myTextObject.setTextAsIs(StringUtils.formatInt(index));
+					var amount = UnityEngine.Mathf.Clamp(TypeConvert.asInt(newValue), 0, 999);
+					myTextObject.setTextAsIs(StringUtils.formatInt(amount));
 				}
 				
 				if (myIcon != null)

@@ -74,13 +74,13 @@ namespace dracula.ui
 				this.myResCounts[i] = this.getChildByName<TextObjectTMP>("ResCount" + i);
 			}
 			
-			var TC = getEntity().getComponent<EntityView>((ComponentType)GameContext.componentsManager.getType<EntityView>());
-			TC.setAnimator(this.myButtonIcon.myMeshAnimator);
-			getEntity().getComponent<RendererComponent>(RendererComponent.typeId).rendererHolder = TC.getAnimator().rendererHolder;
-			getEntity().getComponent<DescriptorComponent>((ComponentType)GameContext.componentsManager.getType<DescriptorComponent>()).descriptor = new GameObjectDescriptor();
+			var entityView = getEntity().getComponent<EntityView>(GameContext.componentsManager.getType<EntityView>());
+			entityView.setAnimator(this.myButtonIcon.myMeshAnimator);
+			getEntity().getComponent<RendererComponent>(RendererComponent.typeId).rendererHolder = entityView.getAnimator().rendererHolder;
+			getEntity().getComponent<DescriptorComponent>(GameContext.componentsManager.getType<DescriptorComponent>()).descriptor = new GameObjectDescriptor();
 			
-			var pf = getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
-			pf.setBaseObject((BaseObject)this.myButtonIcon.myMeshAnimator);
+			var baseObjectComponent = getEntity().getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+			baseObjectComponent.setBaseObject(this.myButtonIcon.myMeshAnimator);
 			
 			if (myButtonMesh != null)
 			{
@@ -147,7 +147,7 @@ namespace dracula.ui
 				if (myMenuButtonComponentsHolder == null)
 				{
 					myMenuButtonComponentsHolder = BaseObject.createObject<BaseObject>();
-					((UnityEngine.Object)myMenuButtonComponentsHolder).name = "MenuButtonComponentsHolder";
+					myMenuButtonComponentsHolder.name = "MenuButtonComponentsHolder";
 					GameContext.addObject(myMenuButtonComponentsHolder);
 				}
 
@@ -170,19 +170,19 @@ namespace dracula.ui
 			this.myFeature = feature;
 			
 			Entity menuButtonEntity = getEntity();
-            BaseObjectComponent eePf = menuButtonEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
-            eePf.setPosition(this.transform.position);
+            BaseObjectComponent baseObjectComponent = menuButtonEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+            baseObjectComponent.setPosition(this.transform.position);
 			
 			GameObjectDescriptor gameObjectDescriptor = menuButtonEntity.getComponent<DescriptorComponent>(DescriptorComponent.typeId).descriptor;
 			gameObjectDescriptor.addFeature(feature);
 
-            eePf = menuButtonEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
-            eePf.setPosition(this.transform.position);
+            baseObjectComponent = menuButtonEntity.getComponent<BaseObjectComponent>(BaseObjectComponent.typeId);
+            baseObjectComponent.setPosition(this.transform.position);
             
-			EntityView targetTransformComponent = targetEntity.getComponent<EntityView>(EntityView.typeId);
-			if (targetTransformComponent != null && targetTransformComponent.getAnimator() != null)
+			EntityView targetEntityView = targetEntity.getComponent<EntityView>(EntityView.typeId);
+			if (targetEntityView != null && targetEntityView.getAnimator() != null)
 			{
-				gameObjectDescriptor.setName(targetTransformComponent.getAnimator().getName());
+				gameObjectDescriptor.setName(targetEntityView.getAnimator().getName());
 			}
 			
 			gameObjectDescriptor.setLocalizedName(feature.getPresentationName());
