@@ -144,7 +144,6 @@ namespace UnityEngine
 			this.size = size;
 		}
 
-		public Vector3 min => center - size / 2;
 		public Vector3 max => center + size / 2;
 	}
 

@@ -25,7 +25,7 @@ using Xunit;
 
 namespace Dracula.Tests
 {
-	/// <summary>Crafting (J8), the building info popup with its resource items and the level border (J14), driven through events and clicks as the level drives them.</summary>
+	/// <summary>Crafting, the building info popup with its resource items and the level border, driven through events and clicks as the level drives them.</summary>
 	public class CraftTests : WindowsTestBase
 	{
 		private static readonly Str str_potionfly = Str.create("potionfly");

@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's sound player: no audio device; it keeps what was asked to play so the screen and tests can read it.
+// Stand-in for the ni framework's sound player: no audio device; it keeps what was asked to play.
 using System.Collections.Generic;
 
 namespace ni.audio

@@ -11,7 +11,7 @@ namespace ni.camera
 		private static readonly float ASPECT_21_BY_9 = 21f / 9f;
 
 		private static float myHalfHeight = 5.4f;
-		private static float myScreenAspect = 16f / 9f;
+		private static float myScreenAspect = ASPECT_16_BY_9;
 
 		/// <summary>The game area's aspect: the screen's, kept between 4:3 and 21:9.</summary>
 		public static float getAspect()

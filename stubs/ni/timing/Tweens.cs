@@ -53,7 +53,6 @@ namespace Gameplay
 		private bool myFinished;
 		private bool myStarted;
 		private bool myEnabled = true;
-		private bool myDestroyed;
 		private ActionCallback myCompleteHandler;
 		private ActionCallback myStartHandler;
 
@@ -75,7 +74,6 @@ namespace Gameplay
 			myTime = 0f;
 			myFinished = false;
 			myStarted = false;
-			myDestroyed = false;
 		}
 
 		public Tween setLooped(bool looped)
@@ -97,11 +95,6 @@ namespace Gameplay
 		public void setEnable(bool enabled)
 		{
 			myEnabled = enabled;
-		}
-
-		public bool isEnabled()
-		{
-			return myEnabled;
 		}
 
 		public bool isFinished()
@@ -130,17 +123,11 @@ namespace Gameplay
 		public void destroy(bool callCompleteHandler = false)
 		{
 			TweenManager.remove(this);
-			myDestroyed = true;
 			if (callCompleteHandler && !myFinished)
 			{
 				myCompleteHandler?.Invoke();
 			}
 			myFinished = true;
-		}
-
-		public bool isDestroyed()
-		{
-			return myDestroyed;
 		}
 
 		private void finish(bool suppressCompleteHandler)

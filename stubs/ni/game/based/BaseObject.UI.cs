@@ -225,10 +225,7 @@ namespace ni.game.based
 		{
 			return new Vector3(x, position.y, position.z);
 		}
-	}
 
-	public static partial class PositionHelper
-	{
 		public static Vector3 offsetX(Vector3 position, float dx)
 		{
 			return new Vector3(position.x + dx, position.y, position.z);

@@ -355,7 +355,7 @@ namespace ni.game.logic
 		/// <summary>Tasks not done first.</summary>
 		public void sortTasks()
 		{
-			var sorted = new List<Task>(myTasks.FindAll(task => !task.isComplete()));
+			var sorted = myTasks.FindAll(task => !task.isComplete());
 			sorted.AddRange(myTasks.FindAll(task => task.isComplete()));
 			myTasks.Clear();
 			myTasks.AddRange(sorted);

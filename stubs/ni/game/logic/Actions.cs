@@ -133,8 +133,7 @@ namespace ni.game.logic.actions
 			var variables = json.getArray("variables");
 			for (int i = 0; variables != null && i < variables.size(); i++)
 			{
-				var item = variables.getItem(i);
-				addVariable(item);
+				addVariable(variables.getItem(i));
 			}
 		}
 

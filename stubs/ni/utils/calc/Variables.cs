@@ -71,16 +71,16 @@ namespace ni.utils.calc
 		{
 			if (myValue is float f)
 			{
-				setValue((object)(f + delta));
+				setValue(f + delta);
 			} else
 			{
-				setValue((object)(Convert.ToInt32(myValue) + delta));
+				setValue(Convert.ToInt32(myValue) + delta);
 			}
 		}
 
 		public void inc(float delta)
 		{
-			setValue((object)(getFloatValue() + delta));
+			setValue(getFloatValue() + delta);
 		}
 
 		public void setDefaultValue()

@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's logic helper, menu part: the level scripts of type tutorial run in the gameplay modes that have tutorials.
+// Stand-in for the ni framework's logic helper, tutorials part: the level scripts of type tutorial run in the gameplay modes that have tutorials.
 using Gameplay;
 using ni.manuscript;
 

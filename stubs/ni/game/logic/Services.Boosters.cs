@@ -19,8 +19,6 @@ namespace ni.game.logic.workqueue
 {
 	public static partial class UnitWorkQueue
 	{
-		private static readonly Str str_acceptedForWork = Str.create("acceptedForWork");
-
 		/// <summary>Takes workers of the role away (from those waiting at their base).</summary>
 		public static void unRegisterWorkersAmount(Str role, int amount)
 		{
@@ -31,7 +29,7 @@ namespace ni.game.logic.workqueue
 		/// <summary>The item is no longer waiting for a worker.</summary>
 		public static void tryCancelWorkOnItem(Entity entity)
 		{
-			entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.deleteParameter(str_acceptedForWork);
+			entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId).blackboard.deleteParameter(SystemStrings.str_acceptedForWork);
 		}
 
 		/// <summary>The bases of the workers of the role.</summary>
@@ -82,7 +80,7 @@ namespace ni.game.logic.features
 	/// <summary>A building making "amount" of "resource" every "time" seconds (gameplay time) while bound.</summary>
 	public partial class ProductionFeature
 	{
-		public Str myItemProductionId = Str.create("itemProduction");
+		public Str myItemProductionId = SystemStrings.str_itemProduction;
 		private Str myResource;
 		private int myAmount;
 		private float myTime;

@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's small start-time helpers: descriptor bind hooks, guards, the in-level flag, window texts by child name, info window and options state, window and dialog tweens.
+// Stand-in for the ni framework's small helpers: descriptor bind hooks, guards, the in-level flag, window texts by child name, info window and options state, window and dialog tweens.
 using System;
 using ni.entities;
 using ni.game.based;

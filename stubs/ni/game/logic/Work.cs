@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's work in play: an actorWork feature calls a worker from its base, the worker runs the work's actions and walks back; speeds from the characters' providers; level descriptors.
+// Stand-in for the ni framework's work: an actorWork feature calls a worker from its base, the worker runs the work's actions and walks back; speeds from the characters' providers; level descriptors.
 using System.Collections.Generic;
 using Gameplay;
 using ni.entities;

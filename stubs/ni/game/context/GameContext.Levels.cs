@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's GameContext, start part: the boot manager, level transitions, briefings, the level's time limit and the entity filter.
+// Stand-in for the ni framework's GameContext, levels part: the boot manager, level transitions, briefings, the level's time limit and the entity filter.
 using System;
 using ni.core;
 using ni.entities;

@@ -105,13 +105,11 @@ namespace ni.game.logic
 
 	public static partial class EntityUtils
 	{
-		private static readonly Str str_clickActionsDisabled = Str.create("clickActionsDisabled");
-
 		/// <summary>Clicks do nothing on an entity whose blackboard says so.</summary>
 		public static bool isClickActionsDisabled(Entity entity)
 		{
 			var blackboard = entity.getComponent<BlackboardComponent>(BlackboardComponent.typeId);
-			return blackboard != null && blackboard.blackboard.getParameter(str_clickActionsDisabled) != null;
+			return blackboard != null && blackboard.blackboard.getParameter(SystemStrings.str_clickActionsDisabled) != null;
 		}
 	}
 }

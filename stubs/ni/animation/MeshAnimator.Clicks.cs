@@ -1,4 +1,4 @@
-// Stand-in for the ni framework's art, start part: every object may have a renderer holder; an animator's bounds follow its object's scale; a collider makes the art take clicks, which reach its entity.
+// Stand-in for the ni framework's art, clicks part: every object may have a renderer holder; an animator's bounds follow its object's scale; a collider makes the art take clicks, which reach its entity.
 using Gameplay;
 using ni.animation;
 using ni.entities;
