@@ -4,7 +4,6 @@ using ni.game.logic;
 using ni.ui;
 using ni.ui.alignment;
 using ni.utils.calc;
-using ni.utils.math;
 using ni.utils.str;
 using UnityEngine;
 
